@@ -1,0 +1,10 @@
+namespace Rallevex.EnterpriseServices.DomainObjects2.Dql {
+    /// <summary>
+    /// Punctuation tokens.
+    /// </summary>
+    enum Symbol {
+        Comma,
+        Dot,
+        SemiColon
+    }
+}

@@ -1,0 +1,29 @@
+namespace Rallevex.EnterpriseServices.SimpleScript
+{
+    /// <summary>
+    /// Inequality, the negation of EqualExpr: null differs from every non-null value, and other
+    /// values differ when their hash codes differ.
+    /// </summary>
+    internal sealed class InEqualExpr : BinExprBase
+    {
+        public InEqualExpr(IExpression left, IExpression right)
+            : base(left, right, Expr.PRIORTY_LOW, " != ")
+        { }
+
+        protected override object doCompute(object lval, object rval)
+        {
+            if (lval == null)
+            {
+                return rval != null;
+            }
+            else if (rval == null)
+            {
+                return true;
+            }
+            else
+            {
+                return lval.GetHashCode() != rval.GetHashCode();
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Reflection;
+using Rallevex.Utils;
+
+namespace Rallevex.EnterpriseServices.SimpleScript.TypeSystems {
+    internal sealed class RealConstructorDef : MethodDef {
+        private readonly ConstructorInfo mCtor;
+
+        public RealConstructorDef(ConstructorInfo method) : base(method) {
+            mCtor = method;
+        }
+
+        /// <summary>
+        /// Arguments are computed from the call and passed to the constructor in order.
+        /// </summary>
+        public override object Invoke(Runner runner, FunctionCallExpr function) {
+            return mCtor.Invoke(ComputeArgs(runner, function));
+        }
+    }
+}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Rallevex.Utils.Selections;
 using Rallevex.Utils.TypeDescs;
 
 namespace Rallevex.Utils

@@ -138,7 +138,7 @@ namespace Rallevex.Utils
 		/// <summary>
 		/// 标准显示的时间
 		/// </summary>
-		public static string CommonDateTimeToString(DateTime val)
+		public static string CommonDateTimeToString(this DateTime val)
 		{
 			// Fields that are zero are dropped. Midnight gives the date only, and a zero second
 			// gives HH:mm. Milliseconds are never shown.

@@ -50,7 +50,7 @@ namespace Rallevex.Utils
 			// Nullable<Money<X>> also counts as a money type.
 			return doGetIsMoneyType(ReflectionUtil.UnWrapNullable(type));
 		}
-        public static bool IsMoneyType(ITypeDesc type, out Type idType)
+        public static bool IsMoneyType(this ITypeDesc type, out Type idType)
 		{
             DotNetTypeDesc dnt = type as DotNetTypeDesc;
             if (dnt == null)

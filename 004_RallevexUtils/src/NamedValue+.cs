@@ -208,7 +208,7 @@ namespace Rallevex.Utils
             return IsNamedValueType(idotNetTypeDesc.Type);
         }
 
-        public static bool IsNamedValueType(ITypeDesc type, out Type idType)
+        public static bool IsNamedValueType(this ITypeDesc type, out Type idType)
         {
             var idotNetTypeDesc = type as IDotNetTypeDesc;
             if (idotNetTypeDesc == null)

@@ -80,7 +80,7 @@ namespace Rallevex.Utils
             return Attribute.IsDefined(member, typeof(T), inherit);
         }
 
-        public static T GetAttribute<T>(MemberInfo member) where T : Attribute {
+        public static T GetAttribute<T>(this MemberInfo member) where T : Attribute {
             return Freezable.TryFreeze((T)Attribute.GetCustomAttribute(member, typeof(T)));
         }
 
@@ -111,17 +111,17 @@ namespace Rallevex.Utils
             return fullName;
         }
 
-        public static bool IsNullableType(Type type) {
+        public static bool IsNullableType(this Type type) {
             PCheck.IsNotNullA(type, "type");
             return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>);
         }
 
-        public static Type UnWrapNullable(Type type) {
+        public static Type UnWrapNullable(this Type type) {
             Type underType = Nullable.GetUnderlyingType(type);
             return underType ?? type;
         }
 
-        public static Type MakeNullableType(Type type) {
+        public static Type MakeNullableType(this Type type) {
             if(!type.IsValueType || IsNullableType(type))
                 return type;
             return typeof(Nullable<>).MakeGenericType(type);
@@ -139,7 +139,7 @@ namespace Rallevex.Utils
             return result;
         }
 
-        public static bool TryCastType<T>(object o, out T result) where T : class {
+        public static bool TryCastType<T>(this object o, out T result) where T : class {
             result = o as T;
             return result != null;
         }

@@ -222,13 +222,24 @@ namespace Rallevex.Utils
             }
         }
 
-        public static int CountChar(string s, char charBeCount)
+        public static int CountChar(this string s, char charBeCount)
         {
             int ret = 0;
             for (int i = 0; i < s.Length; i++)
                 if (charBeCount == s[i])
                     ret++;
             return ret;
+        }
+
+        /// <summary>
+        /// The characters from begin up to (not including) end; a negative index counts from the
+        /// end, so Slice(0, -1) drops the last character.
+        /// </summary>
+        public static string Slice(this string s, int begin, int end)
+        {
+            if (begin < 0) begin += s.Length;
+            if (end < 0) end += s.Length;
+            return s.Substring(begin, end - begin);
         }
 
         public static string GetFirstWord(string s)

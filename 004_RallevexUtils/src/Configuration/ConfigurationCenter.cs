@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 using Rallevex.Utils.Collections;
-using Rallevex.Utils.Collections.Search;
 using Rallevex.Utils.IO;
 
 using Action=System.Action;
@@ -40,8 +39,13 @@ namespace Rallevex.Utils.Configuration
         /// <summary>
         /// 在删除Items 或者 重载配置文件时，所有Pin住的东西都需要重新拿到配置文件种配置值！Pin用来指定为程序挂载提供的ConfigurationItem项，可以通过变量(以及其他方式) 持续使用而不断更新，但却能持续数据
         /// </summary>
-        public void Add(BaseConfigurationItem item, bool pin = false)
+        public void Add(BaseConfigurationItem item, bool pin = false, bool allowOverwrite = false)
         {
+            // With allowOverwrite, an item of the same name is replaced instead of refused.
+            if (allowOverwrite && Items.Contains(item.Name))
+            {
+                Items.Remove(item.Name);
+            }
             try
             {
                 Items.Add(item);

@@ -15,7 +15,7 @@ namespace Rallevex.Utils.Configuration
         /// <summary>
         /// Returns the CLR type an item data type stores.
         /// </summary>
-        internal static Type ToType(ItemDataType enumType)
+        internal static Type ToType(this ItemDataType enumType)
         {
             // The switched-container flag is cleared first, so a switched item maps to the same
             // type as its plain form.

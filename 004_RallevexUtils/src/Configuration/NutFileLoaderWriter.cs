@@ -35,7 +35,7 @@ namespace Rallevex.Utils.Configuration
             file.Write(FS.OpenWriter(filename, null, true));
         }
 
-        private static string ConvertToRaw(ConfigurationItem item)
+        private static string ConvertToRaw(BaseConfigurationItem item)
         {
             return IO.NutToConverters.GetByType(ItemDataTypeUtil.ToType(item.DataType))(item.Value);
         }

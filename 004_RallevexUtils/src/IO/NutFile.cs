@@ -95,7 +95,7 @@ namespace Rallevex.Utils.IO
         /// </summary>
         /// <param name="name">名称</param>
         /// <param name="defaultValue">默认值</param>
-        public string GetRaw(string name, string defaultValue) { return Get(name, defaultValue, x => x); }
+        public string GetRaw(string name, string defaultValue = null) { return Get(name, defaultValue, x => x); }
         #endregion
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace Rallevex.Utils.IO {
         /// <summary>
         /// 添加后缀，但是不能改变扩展名.
         /// </summary>
-        public static string AddSurfixWithoutChangeExt(string path,string surfix) {
+        public static string AddSurfixWithoutChangeExt(this string path,string surfix) {
             PCheck.Assert(!string.IsNullOrWhiteSpace(path));
             PCheck.Assert(!string.IsNullOrEmpty(surfix));
             string name, ext;

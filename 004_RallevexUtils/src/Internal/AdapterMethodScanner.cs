@@ -156,7 +156,8 @@ namespace Rallevex.Utils.Internal
         }
         static IEnumerable<Type> ScanMarkedTypes(Assembly asm ,Type markerAttribute)
         {
-            return ReflectionUtil.GetMarkedTypes(asm, markerAttribute);
+            // Adapter classes are usually internal (PPrintAdapters), so non-public types count.
+            return ReflectionUtil.GetMarkedTypes(asm, markerAttribute, includePrivate: true);
         }
         bool IsAdapter(MethodInfo method, bool generic)
         {

@@ -9,7 +9,7 @@ namespace Rallevex.Utils.Timers
             return Service.Create(name, func, first, period, initialStop);
         }
 
-        public static int Delay(string name, Action func, int delay, bool disableLog = false)
+        public static int Delay(string name, Action func, int delay = 0, bool disableLog = false)
         {
             return Service.Delay(name, func, delay, disableLog);
         }

@@ -261,7 +261,7 @@ namespace Rallevex.Utils.TypeDescs
     /// 表示.Net平台上面的类型的描述
     /// </summary>
     [Serializable]
-    internal sealed class DotNetTypeDesc : IDotNetTypeDesc, ISerializable
+    public sealed class DotNetTypeDesc : IDotNetTypeDesc, ISerializable
     {
         #region Field
         /// <summary>

@@ -1,0 +1,7 @@
+namespace Rallevex.Utils.Configuration
+{
+    public interface IConfigurationItemRef
+    {
+        void Init(string configName);
+    }
+}

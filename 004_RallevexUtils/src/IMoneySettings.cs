@@ -1,0 +1,9 @@
+using System;
+
+namespace Rallevex.Utils
+{
+    public interface IMoneySettings
+    {
+        MoneySetting GetSetting(Type idType);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Rallevex.Utils
+{
+    /// <summary>
+    /// An object that PPrint prints as the object ToPPrintable returns.
+    /// </summary>
+    public interface IPPrintable
+    {
+        object ToPPrintable();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Rallevex.Utils.Logging
+{
+    public interface ILogHandler : IDisposable
+    {
+        void OnLog(LogRecord rec);
+
+        void Flush();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Rallevex.Utils
+{
+    public enum NamedValueStorageType
+    {
+        Byte,
+        Int16
+    }
+}

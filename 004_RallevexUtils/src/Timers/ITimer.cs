@@ -1,0 +1,9 @@
+namespace Rallevex.Utils.Timers
+{
+    public interface ITimer
+    {
+        void Start();
+
+        void Stop();
+    }
+}

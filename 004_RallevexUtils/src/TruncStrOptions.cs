@@ -1,0 +1,8 @@
+namespace Rallevex.Utils
+{
+    public enum TruncStrOptions
+    {
+        None,
+        FullChinese
+    }
+}

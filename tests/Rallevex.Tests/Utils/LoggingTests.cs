@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using Rallevex.Utils;
+using Rallevex.Utils.IO;
+using Rallevex.Utils.Logging;
+using Xunit;
+
+namespace Rallevex.Tests.Utils
+{
+    public class LoggingTests
+    {
+        [Fact]
+        public void LoggerRecordsReachTheConsoleAndFileHandlers()
+        {
+            TextWriter oldError = Console.Error;
+            var console = new StringWriter();
+            using (var dir = new TempDirectory())
+            {
+                string file = dir.CombinePath("app.log");
+                try
+                {
+                    Console.SetError(console);
+                    var handler = new CompositeLogHandler(2);
+                    handler.Add(new ConsoleLogHandler());
+                    handler.Add(new FileLogHandler(file, FileLogHandler.DISABLE_AUTO_MANAGE_LOG_FILE));
+                    Log.Init(handler);
+
+                    new Logger("U2Module").Warning("disk low");
+                    Log.ShutDown();
+                }
+                finally
+                {
+                    Console.SetError(oldError);
+                }
+
+                Assert.Contains("[Warning] U2Module: disk low", console.ToString());
+                Assert.Contains("[Warning] U2Module: disk low", File.ReadAllText(file));
+            }
+        }
+    }
+}

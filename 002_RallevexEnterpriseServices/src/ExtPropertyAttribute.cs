@@ -28,7 +28,7 @@ namespace Rallevex.EnterpriseServices
             // Counts marked properties on the reflected class, inherited ones included; more than
             // one fails the assertion below.
             foreach (PropertyInfo p in prop.ReflectedType.GetProperties()) {
-                if (p.EIsDefined<ExtPropertyAttribute>(allowInheritance: true))
+                if (p.EIsDefined<ExtPropertyAttribute>(inherit: true))
                     cnt++;
             }
             PCheck.Assert(cnt < 2, "类'{0}'上定义了多个IExtPropertyCollection属性", type.FullName);

@@ -5,6 +5,17 @@ namespace Rallevex.Utils
     public static class Extension
     {
         /// <summary>
+        /// Disposes the object when it is not null.
+        /// </summary>
+        public static void EDispose(this IDisposable obj)
+        {
+            if (obj != null)
+            {
+                obj.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Calls the delegate when it is not null.
         /// </summary>
         public static void ESafeCall(this Action action)

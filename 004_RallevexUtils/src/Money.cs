@@ -45,7 +45,7 @@ namespace Rallevex.Utils
 			}
 			return IsMoneyType(dnt.Type);
 		}
-		public static bool IsMoneyType(Type type)
+		public static bool IsMoneyType(this Type type)
 		{
 			// Nullable<Money<X>> also counts as a money type.
 			return doGetIsMoneyType(ReflectionUtil.UnWrapNullable(type));

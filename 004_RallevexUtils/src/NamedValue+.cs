@@ -171,7 +171,7 @@ namespace Rallevex.Utils
             return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(NamedValue<>);
         }
 
-        public static bool IsNamedValueType(Type type)
+        public static bool IsNamedValueType(this Type type)
         {
             // Nullable wrappers are removed so that NamedValue<T>? is also recognized.
             type = ReflectionUtil.UnWrapNullable(type);

@@ -21,7 +21,7 @@ namespace Rallevex.Utils
         [DebuggerNonUserCodeAttribute]
         [DebuggerHiddenAttribute]
         [Conditional("DEBUG")]
-        public static void Assert(bool expr, string msg) { PCheck.IsTrue(expr, msg); }
+        public static void Assert(this bool expr, string msg) { PCheck.IsTrue(expr, msg); }
 
         [DebuggerHiddenAttribute]
         [DebuggerNonUserCodeAttribute]
@@ -230,7 +230,7 @@ namespace Rallevex.Utils
         [Conditional("DEBUG")]
         [DebuggerStepThroughAttribute]
         [DebuggerNonUserCodeAttribute]
-        public static void IsNotNullA(object obj, string argument)
+        public static void IsNotNullA(this object obj, string argument)
         {
             // argument is the parameter name shown in the message, not the value.
             if (obj == null) { Fail(String.Format("参数'{0}'不能为null", argument)); }

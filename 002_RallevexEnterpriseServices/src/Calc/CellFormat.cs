@@ -33,6 +33,7 @@ namespace Rallevex.EnterpriseServices.Calc {
 		Align,
 		Font,
         ColWidth,
-        RowHeight
+        RowHeight,
+        Display
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using Rallevex.EnterpriseServices.DataViewBuilder;
 using Rallevex.EnterpriseServices.SimpleScript;
 using Rallevex.Utils;
 using Rallevex.Drawing;

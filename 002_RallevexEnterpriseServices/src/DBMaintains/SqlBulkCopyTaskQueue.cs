@@ -93,7 +93,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 		public void Dispose()
 		{
 			QueueLock.Dispose();
-			mBulkCopy.Dispose();
+			((IDisposable)mBulkCopy).Dispose();
 		}
 		
 		public void MapColumn(int srcIdx, int dstIdx)

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Xml.Linq;
 
 using Rallevex.Utils;
+using ObjectManipulators = Rallevex.Utils.ObjectManipulators;
 using Rallevex.EnterpriseServices.DomainObjects2;
 
 namespace Rallevex.EnterpriseServices.DFXaml2

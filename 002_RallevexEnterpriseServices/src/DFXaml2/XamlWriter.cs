@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections;
 
 using Rallevex.Utils;
+using ObjectManipulators = Rallevex.Utils.ObjectManipulators;
 
 using Rallevex.EnterpriseServices.DomainObjects2;
 

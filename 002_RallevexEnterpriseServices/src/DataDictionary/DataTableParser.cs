@@ -1,4 +1,5 @@
 using System.Data;
+using Rallevex.Utils.Data;
 
 namespace Rallevex.EnterpriseServices.DataDictionary
 {

@@ -6,6 +6,7 @@ namespace Rallevex.EnterpriseServices.DataDictionary {
     /// </summary>
     [Flags]
     public enum TableType {
+        None = 0,
         userTable = 0x01,
         userView = 0x02
     }

@@ -18,5 +18,10 @@ namespace Rallevex.EnterpriseServices.DataForm
             // slot.
             DFDataColumnBase.OwnerAsDataRow(owner)[this] = ValidAndConvert(userInput);
         }
+
+        public object ValidAndConvert(object userInput)
+        {
+            return DefaultConvertor.Default.Convert(userInput, FieldType, new ValidatorContext(Prompt));
+        }
     }
 }

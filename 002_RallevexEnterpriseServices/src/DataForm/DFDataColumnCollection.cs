@@ -102,5 +102,10 @@ namespace Rallevex.EnterpriseServices.DataForm
         {
             get { return "DFDataTable"; }
         }
+
+        IDFLiveInfo IDFInfo.GetLiveInfo(object dfObject)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

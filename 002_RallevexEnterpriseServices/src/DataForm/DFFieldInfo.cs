@@ -100,7 +100,7 @@ namespace Rallevex.EnterpriseServices.DataForm {
             this.mName = propDesc.Name;
             this.mDataKind = meta.DataKind;
             // An explicit data kind from meta wins. Otherwise a lookup attribute on a property
-            // whose type kind is infer yields "LV_" + TypeID, e.g. TypeID "Unit" gives "LV_Unit".
+            // whose type kind is infer yields "LV_" + TypeID, e.g. TypeID 5 gives "LV_5".
             if (this.mDataKind.Length == 0) {
                 var attr = propDesc.GetAttribute<DFLookupTypeIDAttribute>();
                 if (attr != null) {

@@ -1,6 +1,5 @@
 using Rallevex.Utils;
 using Rallevex.Utils.Data;
-using Rallevex.Utils.OQL;
 
 namespace Rallevex.EnterpriseServices.DataForm
 {

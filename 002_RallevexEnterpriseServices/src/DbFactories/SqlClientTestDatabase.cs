@@ -1,6 +1,5 @@
 using Rallevex.Utils;
 using Rallevex.Utils.Data;
-using Rallevex.Utils.OQL;
 using Microsoft.Win32;
 using System;
 using System.Collections.Concurrent;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using Rallevex.Utils;
 using Rallevex.Utils.Data;
-using MongoDB.Driver;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2
 {

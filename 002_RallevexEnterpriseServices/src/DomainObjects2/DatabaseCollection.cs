@@ -1,11 +1,4 @@
-using MongoDB.Driver;
-using MongoDB.Driver.Builders;
-using MongoDB.Bson;
-
 using Rallevex.Utils;
-using Rallevex.Utils.Text;
-using Rallevex.EnterpriseServices.DataSource;
-using Rallevex.EnterpriseServices.Resources;
 
 
 namespace Rallevex.EnterpriseServices.DomainObjects2

@@ -1,7 +1,5 @@
 using System;
 using Rallevex.Utils;
-using Rallevex.EnterpriseServices.Resources;
-using Rallevex.EnterpriseServices.DataSource;
 namespace Rallevex.EnterpriseServices.DomainObjects2
 {
     /// <summary>

@@ -27,6 +27,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         AsUpdate = 0x04,
 
         /// <summary>
+        /// The same as AsUpdate.
+        /// </summary>
+        Update = AsUpdate,
+
+        /// <summary>
         /// 此字段可以作为 where 出现
         /// </summary>
         AsKey = 0x08,
@@ -44,6 +49,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         /// <summary>
         /// for AsReadyonlyField
         /// </summary>
-        Readonly = 0x40
+        Readonly = 0x40,
+
+        /// <summary>
+        /// The field is written by inserts only.
+        /// </summary>
+        InsertOnly = 0x80
     }
 }

@@ -15,6 +15,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         normal = 0,
 
         /// <summary>
+        /// No kind given: the same as normal, so a property named ID becomes the key.
+        /// </summary>
+        none = normal,
+
+        /// <summary>
         /// IsKey
         /// </summary>
         key = IsKey + 2,
@@ -42,6 +47,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         /// <summary>
         /// IDmoFieldPlugin
         /// </summary>
-        extension = 8
+        extension = 8,
+
+        /// <summary>
+        /// IsExtProperty: an extension field.
+        /// </summary>
+        extProperty = extension
     }
 }

@@ -9,7 +9,6 @@ using Rallevex.EnterpriseServices.DomainObjects2.Notification;
 using Rallevex.EnterpriseServices.DomainObjects2.Tasks;
 using Rallevex.Utils;
 using Rallevex.Utils.Collections;
-using Rallevex.Utils.Tasks;
 using Rallevex.Utils.TypeDescs;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2
@@ -191,9 +190,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
         IDmoDeleterFactory mDeleterFactory = DefaultTasksFactory.Default;
         /// <summary>
         /// This field is replaced only when a row version field exists, because only
-        /// RowVersionFactory also handles delete by id.
+        /// RowVersionFactory also handles delete by id, and when delete triggers are registered.
         /// </summary>
-        readonly IDmoDeleterByIDFactory mDeleterByIDFactory = DefaultTasksFactory.Default;
+        IDmoDeleterByIDFactory mDeleterByIDFactory = DefaultTasksFactory.Default;
         IDmoUpdaterFactory mUpdaterFactory = DefaultTasksFactory.Default;
 
         internal IDmoTask CreateInserter(object dmo)
@@ -214,6 +213,69 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
         internal IDmoTask CreateUpdater(object dmoObject)
         {
             return mUpdaterFactory.CreateUpdater(dmoObject);
+        }
+
+        #endregion
+
+        #region Triggers
+
+        /// <summary>
+        /// The first trigger registered in a list wraps the matching task factories, outside the
+        /// wrappers made so far.
+        /// </summary>
+        void InitTriggers()
+        {
+            mBeforeInsertTriggers = new BeforeTriggerList(() => mInserterFactory = new BeforeTriggerInserterFactory(mInserterFactory, this));
+            mAfterInsertTriggers = new AfterTriggerList(() => mInserterFactory = new AfterTriggerInsertFactory(mInserterFactory, this));
+            mBeforeUpdateTriggers = new BeforeTriggerList(() => mUpdaterFactory = new BeforeTriggerUpdaterFactory(mUpdaterFactory, this));
+            mAfterUpdateTriggers = new AfterTriggerList(() => mUpdaterFactory = new AfterTriggerUpdaterFactory(mUpdaterFactory, this));
+            mBeforeDeleteTriggers = new BeforeTriggerList(() =>
+            {
+                mDeleterFactory = new BeforeTriggerDeleteFactory(mDeleterFactory, this);
+                mDeleterByIDFactory = new BeforeTriggerDeleteByIDFactory(mDeleterByIDFactory, this);
+            });
+            mAfterDeleteTriggers = new AfterTriggerList(() =>
+            {
+                mDeleterFactory = new AfterTriggerDeleteFactory(mDeleterFactory, this);
+                mDeleterByIDFactory = new AfterTriggerDeleteByIDFactory(mDeleterByIDFactory, this);
+            });
+        }
+
+        BeforeTriggerList mBeforeInsertTriggers;
+        AfterTriggerList mAfterInsertTriggers;
+        BeforeTriggerList mBeforeUpdateTriggers;
+        AfterTriggerList mAfterUpdateTriggers;
+        BeforeTriggerList mBeforeDeleteTriggers;
+        AfterTriggerList mAfterDeleteTriggers;
+
+        internal BeforeTriggerList BeforeInsertTriggers
+        {
+            get { return mBeforeInsertTriggers; }
+        }
+
+        internal AfterTriggerList AfterInsertTriggers
+        {
+            get { return mAfterInsertTriggers; }
+        }
+
+        internal BeforeTriggerList BeforeUpdateTriggers
+        {
+            get { return mBeforeUpdateTriggers; }
+        }
+
+        internal AfterTriggerList AfterUpdateTriggers
+        {
+            get { return mAfterUpdateTriggers; }
+        }
+
+        internal BeforeTriggerList BeforeDeleteTriggers
+        {
+            get { return mBeforeDeleteTriggers; }
+        }
+
+        internal AfterTriggerList AfterDeleteTriggers
+        {
+            get { return mAfterDeleteTriggers; }
         }
 
         #endregion
@@ -329,6 +391,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
                 mDeleterFactory = oneToMany;
             }
 
+            InitTriggers();
         }
 
         readonly ITypeDesc mDmoClass;

@@ -8,13 +8,14 @@ using Rallevex.EnterpriseServices.SqlDoms;
 using Rallevex.Utils;
 using Rallevex.Utils.Collections;
 using Rallevex.Utils.Data;
+using Rallevex.Utils.TypeDescs;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2 {
     /// <summary>
     /// Unit of work over one transaction: tasks are queued, run on Go or around direct calls, and
     /// change notices are held until Commit succeeds.
     /// </summary>
-    internal sealed class DmoSession : IDmoSessionWithTransaction, IMultiDbEnabled {
+    internal sealed class DmoSession : IDmoSessionWithTransaction, IDmoSessionService, IMultiDbEnabled {
         private readonly Database mDatabase;
         private readonly IList<DmoCollectionBase> mAttachedCollections = new LazyList<DmoCollectionBase, List<DmoCollectionBase>>();
 
@@ -28,6 +29,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         public TaskQueue mCurrentTaskQueue = new TaskQueue();
         private readonly IDmoTransaction mTransaction;
         private readonly IList<NotificationRec> mNotifies = new List<NotificationRec>(0);
+        private readonly IDictionary<Guid, object> mTriggerContextValues = new Dictionary<Guid, object>();
         public DmoSession(IDmoTransaction transaction, Database db) {
             PCheck.IsNotNullA(transaction, "transaction");
             TraceLog.NewLine(this, "New");
@@ -224,6 +226,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
 
         public IDmoTransaction Transaction {
             get { return mTransaction; }
+        }
+
+        public IDictionary<Guid, object> TriggerContextValues {
+            get { return mTriggerContextValues; }
         }
         /// <summary>
         /// An empty queue does nothing, so no transaction is opened just to run zero tasks.

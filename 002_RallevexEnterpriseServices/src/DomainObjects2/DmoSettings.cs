@@ -1,6 +1,5 @@
 using Rallevex.Utils;
 using Rallevex.Utils.Data;
-using MongoDB.Driver;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2
 {

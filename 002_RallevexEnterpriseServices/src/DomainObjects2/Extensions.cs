@@ -13,13 +13,10 @@ using System.Data;
 using Rallevex.Utils.Data;
 using Rallevex.Utils.TypeDescs;
 using System.Diagnostics;
-using Rallevex.EnterpriseServices.DomainObjects2.Diagnose;
-using Rallevex.EnterpriseServices.DomainObjects2.Data;
 using Rallevex.EnterpriseServices.DomainObjects2.Tasks;
 using Rallevex.EnterpriseServices.DomainObjects2.DmoInfos;
 using Guid = System.Guid;
 using Rallevex.Utils.Threading;
-using Debug = Rallevex.Utils.Debug;
 
 #endregion
 
@@ -136,7 +133,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
 
         public bool InTransaction
         {
-            get { return mSession.InTransaction; }
+            get { return mService.Transaction.InTransaction; }
         }
 
         public IDQDataReader ExecuteReader(DQueryDom dquery)
@@ -273,6 +270,26 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
         public void AddUpdateOrInsert(object dmoObject)
         {
             mService.EnqueueUpdateOrInsert(dmoObject);
+        }
+
+        public void NotifyLostSync(Type dmoClass)
+        {
+            mService.NotifyLostSync(dmoClass);
+        }
+
+        public void NotifyInsert(object dmoObject)
+        {
+            mService.NotifyInsert(dmoObject);
+        }
+
+        public void NotifyUpdate(object dmoObject)
+        {
+            mService.NotifyUpdate(dmoObject);
+        }
+
+        public void NotifyDelete(object dmoObject)
+        {
+            mService.NotifyDelete(dmoObject);
         }
 
         #endregion

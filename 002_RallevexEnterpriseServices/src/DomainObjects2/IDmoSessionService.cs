@@ -1,5 +1,6 @@
 using Rallevex.Utils.Data;
 using System;
+using System.Collections.Generic;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2
 {
@@ -42,5 +43,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
         /// Undoes the most recent Push.
         /// </summary>
         void Pop();
+
+        /// <summary>
+        /// Values that the triggers of this session share through TriggerContext.
+        /// </summary>
+        IDictionary<Guid, object> TriggerContextValues { get; }
     }
 }

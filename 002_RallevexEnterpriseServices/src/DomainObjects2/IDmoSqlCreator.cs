@@ -1,6 +1,5 @@
 using System;
 using Rallevex.Utils.Data;
-using Rallevex.Utils.Validation;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2 {
     /// <summary>

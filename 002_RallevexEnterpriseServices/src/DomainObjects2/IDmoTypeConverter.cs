@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.Contracts;
 using Rallevex.Utils.Data;
 using Rallevex.Utils.TypeDescs;
-using Rallevex.Utils.Validation;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2 {
     /// <summary>

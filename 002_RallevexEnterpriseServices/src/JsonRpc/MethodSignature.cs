@@ -17,7 +17,7 @@ namespace Rallevex.EnterpriseServices.JsonRpc
             mArguments = new List<string>(0);
         }
 
-        [Json.JsonConstructor]
+        [JsonConstructor]
         public MethodSignature(string returnType, List<string> arguments)
         {
             // Null arguments are rejected so Arguments is never null.

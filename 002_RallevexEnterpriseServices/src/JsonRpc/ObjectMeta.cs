@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Rallevex.EnterpriseServices.Ert;
-using Rallevex.EnterpriseServices.BusinessObjs;
 using Rallevex.EnterpriseServices.DomainObjects2;
-using Rallevex.EnterpriseServices.Validation;
-using Rallevex.EnterpriseServices.Validation.MetaInfo;
 using Rallevex.Json;
 using Rallevex.Utils;
 using Rallevex.Utils.TypeDescs;

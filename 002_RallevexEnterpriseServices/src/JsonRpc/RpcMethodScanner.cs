@@ -4,7 +4,6 @@ using Rallevex.EnterpriseServices.BusinessInterfaces;
 using System.Reflection;
 using Rallevex.Utils;
 using Rallevex.Utils.Reflection;
-using Rallevex.Utils.Extensions.Collections;
 
 
 namespace Rallevex.EnterpriseServices.JsonRpc

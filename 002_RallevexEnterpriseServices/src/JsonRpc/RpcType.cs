@@ -7,14 +7,12 @@ using FendaVan.WebPluginFramework;
 using Rallevex.EnterpriseServices.DataForm;
 using Rallevex.EnterpriseServices.Ert;
 using Rallevex.EnterpriseServices.JsonRpc.RpcTypes;
-using DOFactory = Rallevex.EnterpriseServices.DomainObjects2.DOFactory;
 using Rallevex.EnterpriseServices.DomainObjects2;
 using Rallevex.Json;
 using Rallevex.Utils;
 using Rallevex.Utils.TypeDescs;
 using System.Collections.Concurrent;
 using System.IO;
-using Rallevex.Utils.TypeDescs.MetaData;
 
 namespace Rallevex.EnterpriseServices.JsonRpc
 {

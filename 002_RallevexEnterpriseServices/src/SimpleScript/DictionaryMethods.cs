@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 
-using Rallevex.EnterpriseServices.Tracking;
 using Rallevex.Json;
 using Rallevex.Utils;
 using System.Security.Cryptography;

@@ -1,5 +1,3 @@
-using Rallevex.Utils.Worksheets;
-
 namespace Rallevex.EnterpriseServices.SimpleScript {
     /// <summary>
     /// A target that a value can be assigned to.

@@ -1,6 +1,5 @@
 using System;
 
-using Rallevex.EnterpriseServices.Tracking;
 using Rallevex.Utils;
 
 

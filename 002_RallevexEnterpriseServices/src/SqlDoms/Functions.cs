@@ -2,9 +2,7 @@ using System;
 
 using Rallevex.Utils;
 using Rallevex.Utils.Data;
-using Rallevex.Utils.StringUtil;
 
-using SF = Rallevex.EnterpriseServices.SqlDoms.SqlFunctions;
 
 namespace Rallevex.EnterpriseServices.SqlDoms
 {

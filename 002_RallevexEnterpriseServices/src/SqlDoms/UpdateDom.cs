@@ -1,7 +1,6 @@
 using System;
 
 using Rallevex.Utils;
-using Rallevex.Utils.StringUtil;
 
 namespace Rallevex.EnterpriseServices.SqlDoms
 {

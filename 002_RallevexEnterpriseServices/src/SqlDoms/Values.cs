@@ -2,7 +2,6 @@ using System;
 
 using Rallevex.Utils;
 using Rallevex.Utils.Data;
-using Rallevex.Utils.StringUtil;
 
 namespace Rallevex.EnterpriseServices.SqlDoms
 {

@@ -33,6 +33,20 @@ namespace Rallevex.Utils.Threading
             get { return mMaxDegreeOfParallelism; }
         }
 
+        /// <summary>
+        /// True when no task is queued or running: a worker ends only once the queue is empty.
+        /// </summary>
+        public bool IsIdle
+        {
+            get
+            {
+                lock (mTasks)
+                {
+                    return mRunningWorkers == 0;
+                }
+            }
+        }
+
         protected sealed override void QueueTask(System.Threading.Tasks.Task task)
         {
             lock (mTasks)

@@ -14,5 +14,10 @@ namespace Rallevex.Utils.TypeDescs
             }
             return desc.Type;
         }
+
+        public static ITypeDesc GetTypeDesc(this System.Type type)
+        {
+            return TypeDesc.Get(type);
+        }
     }
 }

@@ -14,7 +14,6 @@ using Rallevex.Utils.Caching;
 using Rallevex.Utils.Collections;
 using Rallevex.Utils.Data;
 using Rallevex.Utils.TypeDescs;
-using MongoDB.Driver;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
 {

@@ -1,7 +1,6 @@
 namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery {
     using System;
     using Rallevex.EnterpriseServices.SqlDoms;
-    using Rallevex.Utils.Converts;
 
     /// <summary>
     /// Holds a value together with the converter that turns it into a database value; the default

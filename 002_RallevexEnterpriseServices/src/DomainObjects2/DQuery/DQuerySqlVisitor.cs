@@ -4,10 +4,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery {
     using System.Data;
     using System.Linq;
     using Rallevex.EnterpriseServices.SqlDoms;
-    using Rallevex.Utils.Converts;
     using Rallevex.Utils.Data;
-    using Rallevex.Utils.Extensions;
-    using Rallevex.Utils.Reflections;
     using Rallevex.Utils.TypeDescs;
 
     /// <summary>

@@ -86,7 +86,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery
                 newDQ.Columns.Add(DQSelectColumn.Create((IDQExpression)mRefExpr.Clone(), "field"));
                 newDQ.Range = SelectRange.Top(dquery.Range.Offset);
 
-                using (IDQDataReader objReader = session.ExecuteReader(newDQ))
+                using (IDQDataReader objReader = ((IDmoSession)session).ExecuteReader(newDQ))
                 {
                     while (objReader.Read())
                     {

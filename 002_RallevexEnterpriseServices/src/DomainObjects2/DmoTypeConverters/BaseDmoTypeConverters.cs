@@ -62,7 +62,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DmoTypeConverters {
                 case TypeKind.Guid:
                     return new DirectTypeConverter<Guid>();
                 // Of the Enum kind only EntityKey itself is handled; anything else falls to the
-                // exception below.
+                // exception below. DotNetTypeDesc reports the EntityKey struct as Object.
+                case TypeKind.Object:
                 case TypeKind.Enum:
                     // EntityKey<T>是Special的，这里只处理EntityKey，但不处理更变态的，如EntityKey<X>?
                     if (ReferenceEquals(desc, TypeDesc.Get(typeof(EntityKey)))) {

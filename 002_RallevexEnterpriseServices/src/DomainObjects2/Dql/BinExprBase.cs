@@ -23,6 +23,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
                 PRIORTY_INVALID,
                 PRIORTY_INVALID,
                 10,
+                10,
+                PRIORTY_INVALID,
                 10
             };
 

@@ -7,7 +7,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
         private readonly bool mNot;
 
         public ContainsExpr(IExpression left, IExpression right, bool not)
-            : base(left, right, BinExprBase.Priorties[(int) OperatorType.Like])
+            : base(left, right, BinExprBase.Priorties[(int) Operator.Like])
         {
             mNot = not;
         }

@@ -6,8 +6,6 @@ using System.Runtime.Serialization;
 using System.Threading;
 using Rallevex.EnterpriseServices.DomainObjects2.DQuery;
 using Rallevex.Json;
-using Rallevex.Json.Converters;
-using Rallevex.Json.Serialization;
 using Rallevex.Utils;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2.Dql

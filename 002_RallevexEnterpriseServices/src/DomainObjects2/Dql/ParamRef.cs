@@ -1,6 +1,5 @@
 namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 {
-	using Expr = DomainObjects2.DQuery.IDQExpression;
 	using Rallevex.EnterpriseServices.DomainObjects2.DQuery;
 
 	/// <summary>
@@ -41,7 +40,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 		/// </summary>
 		/// <param name="context">构建上下文</param>
 		/// <returns>DQExpression</returns>
-		public Expr Build(DqlContext context)
+		public IDQExpression Build(DqlContext context)
 		{
 			object p;
 			// A missing name yields null rather than an error, so callers must treat null as "no

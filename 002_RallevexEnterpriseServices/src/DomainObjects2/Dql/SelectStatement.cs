@@ -86,8 +86,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 				dom.Columns.Add(column.Build(context));
 			}
 			// Conditions that build to null are skipped, so an all-optional WHERE adds nothing.
-			BuildDQConditionDom(dom.Where, Where);
-			BuildDQConditionDom(dom.Having, Having);
+			BuildDQConditionDom(dom.Where, Where, context);
+			BuildDQConditionDom(dom.Having, Having, context);
 			OrderBy.Build(dom, context);
 			GroupBy.Build(dom, context);
 			return dom;
@@ -99,13 +99,12 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 		}
 
 
-		private static void BuildDQConditionDom(DQGroupCondition dom, IExpression expr)
+		private static void BuildDQConditionDom(DQGroupCondition dom, IExpression expr, DqlContext context)
 		{
 			if (expr == null)
 				return;
 
-			// Conditions are built with a new empty context rather than the one passed in.
-			IDQExpression condition = expr.Build(new DqlContext());
+			IDQExpression condition = expr.Build(context);
 			if (condition != null)
 			{
 				dom.Conditions.Add(condition);

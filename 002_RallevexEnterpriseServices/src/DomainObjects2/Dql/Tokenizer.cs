@@ -425,6 +425,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 		}
 	}
 
+#if false // second copies of TokenType.cs and Operator.cs, which are the ones built
 	/* ..Enums */
 
 	internal enum TokenType
@@ -549,4 +550,5 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 		/// </summary>
 		ParenRight
 	}
+#endif
 }

@@ -1,13 +1,7 @@
-#region Using Directives
-
-using Rallevex.EnterpriseServices.DomainObjects2.DmoTypeConverters;
-
-#endregion
-
 namespace Rallevex.EnterpriseServices.DomainObjects2.ObjectTransactions
 {
     /// <summary>
-    /// Backs up and restores an object's field state through its class converter.
+    /// Backs up and restores an object's field state through its DmoInfo.
     /// </summary>
     internal sealed class DmoObjectRestorer : IObjectRestorer
     {
@@ -15,16 +9,15 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.ObjectTransactions
 
         public object Backup(object obj)
         {
-            return DmoInfo.Get(obj).TypeConverter.Backup(obj);
+            return DmoInfo.Get(obj).Backup(obj);
         }
 
         /// <summary>
-        /// Restoring in place needs the converter to be a SimpleEntityDmoTypeConverter; any other
-        /// type fails the cast.
+        /// Restores in place; savedData must come from Backup of an object of the same class.
         /// </summary>
         public void Restore(object obj, object savedData)
         {
-            ((SimpleEntityDmoTypeConverter)DmoInfo.Get(obj).TypeConverter).RestoreByRef(obj, savedData);
+            DmoInfo.Get(obj).Restore(obj, savedData);
         }
 
         #endregion

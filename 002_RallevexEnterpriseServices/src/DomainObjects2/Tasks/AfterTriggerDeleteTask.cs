@@ -16,12 +16,17 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
             mTriggers = triggers;
             mDmoObject = dmoObject;
         }
+
+        public object DmoObject
+        {
+            get { return mDmoObject; }
+        }
     }
 
     /// <summary>
     /// Runs the inner task first, then the after hooks; hooks never run if the inner task throws.
     /// </summary>
-    internal class AfterTriggerTask<TTask> : TriggerTaskBase<DmoInfos.AfterTriggerList, TTask>, IDmoTask where TTask:IDmoTask
+    internal class AfterTriggerTask<TTask> : TriggerTaskBase<DmoInfos.AfterTriggerList, TTask>, IDmoObjectTask where TTask:IDmoTask
     {
         public AfterTriggerTask(TTask baseTask, DmoInfos.AfterTriggerList triggers, object dmoObject) : base(baseTask, triggers, dmoObject)
         {
@@ -65,9 +70,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
     /// <summary>
     /// Non-generic form used for inserts and updates.
     /// </summary>
-    internal sealed class AfterTriggerTask : AfterTriggerTask<IDmoTask>
+    internal sealed class AfterTriggerTask : AfterTriggerTask<IDmoObjectTask>
     {
-        public AfterTriggerTask(IDmoTask baseTask, DmoInfos.AfterTriggerList triggers, object dmoObject)
+        public AfterTriggerTask(IDmoObjectTask baseTask, DmoInfos.AfterTriggerList triggers, object dmoObject)
             : base(baseTask, triggers, dmoObject)
         {
         }

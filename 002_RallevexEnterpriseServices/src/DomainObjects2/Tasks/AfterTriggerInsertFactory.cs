@@ -13,7 +13,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 
         #region IDmoInserterFactory Members
 
-        public IDmoTask CreateInserter(object dmoObject)
+        public IDmoObjectTask CreateInserter(object dmoObject)
         {
             // Hooks get the same object the insert was created for.
             return new AfterTriggerTask(BaseFactory.CreateInserter(dmoObject), mDmoInfo.AfterInsertTriggers, dmoObject);

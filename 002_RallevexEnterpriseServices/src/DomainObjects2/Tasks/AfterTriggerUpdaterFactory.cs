@@ -14,7 +14,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 
         #region IDmoUpdaterFactory Members
 
-        public IDmoTask CreateUpdater(object dmoObject)
+        public IDmoObjectTask CreateUpdater(object dmoObject)
         {
             // Hooks get the same object the update was created for.
             return new AfterTriggerTask(BaseFactory.CreateUpdater(dmoObject), mDmoInfo.AfterUpdateTriggers, dmoObject);

@@ -6,7 +6,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
     /// <summary>
     /// Runs the before hooks, then the inner task; a hook that throws stops the change.
     /// </summary>
-    internal class BeforeTriggerTask<TTask> : TriggerTaskBase<DmoInfos.BeforeTriggerList, TTask> , IDmoTask where TTask : IDmoTask
+    internal class BeforeTriggerTask<TTask> : TriggerTaskBase<DmoInfos.BeforeTriggerList, TTask> , IDmoObjectTask where TTask : IDmoTask
     {
         public BeforeTriggerTask(TTask baseInserter, DmoInfos.BeforeTriggerList triggers, object dmoObject) : base(baseInserter, triggers, dmoObject)
         {
@@ -47,9 +47,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
     /// <summary>
     /// Non-generic form used for inserts and updates.
     /// </summary>
-    internal sealed class BeforeTriggerTask : BeforeTriggerTask<IDmoTask>
+    internal sealed class BeforeTriggerTask : BeforeTriggerTask<IDmoObjectTask>
     {
-        public BeforeTriggerTask(IDmoTask baseInserter, DmoInfos.BeforeTriggerList triggers, object dmoObject) :
+        public BeforeTriggerTask(IDmoObjectTask baseInserter, DmoInfos.BeforeTriggerList triggers, object dmoObject) :
                 base(baseInserter, triggers, dmoObject)
         {
 

@@ -13,7 +13,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 
         #region IDmoInserterFactory Members
 
-        public IDmoTask CreateInserter(object dmoObject)
+        public IDmoObjectTask CreateInserter(object dmoObject)
         {
             // Hooks see the object before the row is inserted.
             return new BeforeTriggerTask(BaseFactory.CreateInserter(dmoObject), mDmoInfo.BeforeInsertTriggers, dmoObject);

@@ -14,7 +14,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 
         #region IDmoUpdaterFactory Members
 
-        public IDmoTask CreateUpdater(object dmoObject)
+        public IDmoObjectTask CreateUpdater(object dmoObject)
         {
             // Hooks see the object before the row is updated.
             return new BeforeTriggerTask(BaseFactory.CreateUpdater(dmoObject), mDmoInfo.BeforeUpdateTriggers, dmoObject);

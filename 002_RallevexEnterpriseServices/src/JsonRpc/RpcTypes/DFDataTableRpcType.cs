@@ -121,7 +121,7 @@ namespace Rallevex.EnterpriseServices.JsonRpc.RpcTypes {
             case "type":
               return this.onType;
             case "defaultvalue":
-              return this.onDefaultValue;
+              return onDefaultValue;
             default:
               return null;
           }

@@ -10,7 +10,7 @@ namespace Rallevex.EnterpriseServices.JsonRpc.RpcTypes
     ///     defaultvalue: value
     /// }
     /// </summary>
-    internal sealed class RpcPropertyMetaRpcType : ErtObjectRpcType<RpcPropertyMeta>
+    internal sealed partial class RpcPropertyMetaRpcType : ErtObjectRpcType<RpcPropertyMeta>
     {
         /// <summary>
         /// Reads {"name", "type", "defaultvalue"}. Keys not listed get no handler.

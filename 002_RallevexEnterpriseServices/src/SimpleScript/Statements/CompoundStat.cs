@@ -32,7 +32,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript.Statements
         public override string ToString()
         {
             // One line per child statement, using each statement's own ToString.
-            return String.Join("\n", mStatements);
+            return String.Join("\n", (object[])mStatements);
         }
     }
 }

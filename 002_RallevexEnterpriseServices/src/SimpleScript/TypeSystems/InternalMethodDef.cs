@@ -1,0 +1,16 @@
+using System.Reflection;
+
+namespace Rallevex.EnterpriseServices.SimpleScript.TypeSystems {
+    /// <summary>
+    /// A static method of a built-in table (BuiltinFunction, ListMethods...); a method of a value
+    /// takes the value as its ThisArg argument 0.
+    /// </summary>
+    internal sealed class InternalMethodDef : MethodDef {
+        public InternalMethodDef(MethodInfo method) : base(method) {
+        }
+
+        public override object Invoke(Runner runner, FunctionCallExpr function) {
+            return Method.Invoke(null, ComputeArgs(runner, function));
+        }
+    }
+}

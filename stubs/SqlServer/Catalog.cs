@@ -9,7 +9,8 @@ namespace SqlServerStandIn
 {
     /// <summary>
     /// The SQL Server catalog views the project reads (sysobjects, sys.tables/columns/indexes/..., INFORMATION_SCHEMA,
-    /// the DMVs of DbDiag), as SQLite temp views over sqlite_master, created for each database.
+    /// the DMVs of DbDiag), as SQLite temp tables with SQL Server's column types, refilled from sqlite_master before a
+    /// statement reads them (sys.tables -> sys_tables, INFORMATION_SCHEMA.COLUMNS -> INFORMATION_SCHEMA_COLUMNS).
     /// </summary>
     internal static class Catalog
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -46,6 +45,7 @@ namespace SqlServerStandIn
             }
             foreach (string sql in Catalog.Fixed)
                 Exec(sql);
+            Exec("create temp view __db as select " + Token.Str(name).Text + " as name");
         }
 
         public void Close()
@@ -178,7 +178,7 @@ namespace SqlServerStandIn
         {
             if (st.IfCondition != null)
             {
-                string condition = SqlRewriter.RewriteCondition(st.IfCondition, parameters, session.TransactionId != 0);
+                string condition = SqlRewriter.RewriteCondition(st.IfCondition, parameters, session.TransactionId != 0, ColumnType);
                 if (st.Body != null && Convert.ToInt64(Scalar(condition, parameters)) == 1)
                     Run(session, st.Body, parameters, w, ref status, ref curCmd, ref count);
                 return;
@@ -230,7 +230,7 @@ namespace SqlServerStandIn
                 session.RollbackTransaction(w);
                 return;
             }
-            if (kw == "print" || kw == "declare")
+            if (kw == "print" || kw == "declare" || kw == "begin")
                 return;
             if (kw == "exec" || kw == "execute")
             {
@@ -290,7 +290,7 @@ namespace SqlServerStandIn
                 return;
 
             bool rows = false;
-            foreach (string sql in SqlRewriter.Rewrite(t, parameters, session.TransactionId != 0))
+            foreach (string sql in SqlRewriter.Rewrite(t, parameters, session.TransactionId != 0, ColumnType))
             {
                 RefreshCatalog(sql);
                 if (sql.StartsWith(SqlRewriter.Optional, StringComparison.Ordinal))
@@ -303,6 +303,8 @@ namespace SqlServerStandIn
                     {
                     }
                 }
+                else if (sql.EndsWith(SqlRewriter.NotNull, StringComparison.Ordinal))
+                    AddNotNullColumn(t[2].Name, sql);
                 else
                 {
                     try
@@ -339,18 +341,29 @@ namespace SqlServerStandIn
                 status = DoneCount;
         }
 
+        // SQL Server adds a NOT NULL column without default only to an empty table; SQLite only with a default,
+        // so the column is added nullable and then declared not null.
+        private void AddNotNullColumn(string table, string sql)
+        {
+            if (Convert.ToInt64(Scalar("select count(*) from [" + table + "]", null)) > 0)
+                throw new SqlError(4901, "ALTER TABLE only allows columns to be added that can contain nulls, or have a DEFAULT definition specified. Table '" + table + "' is not empty.");
+            Exec(sql);
+            List<Token> t = Token.Parse(sql);
+            int at = t.FindIndex(x => x.Is("column")) + 1;
+            List<Token> def = new List<Token>();
+            for (int i = at; i < t.Count && (i == at || !(t[i].Is("collate") || t[i].Is("null") || t[i].Is("constraint") || t[i].Is("default"))); i++)
+                def.Add(t[i]);
+            def.AddRange(Token.Parse("not null"));
+            SetTableSql(table, TableEditor.AlterColumn(TableSql(table), def).Replace(" " + SqlRewriter.NotNull, string.Empty));
+        }
+
         // alter column, add constraint ... default ... for, drop constraint (of a default) edit the stored table text.
         private bool AlterTable(List<Token> t)
         {
             if (t.Count < 6)
                 return false;
             string table = t[2].Name;
-            string tableSql = null;
-            using (SqliteCommand cmd = new SqliteCommand("select sql from sqlite_master where type = 'table' and name = @n collate nocase", mConnection))
-            {
-                cmd.Parameters.Add(new SqliteParameter("@n", table));
-                tableSql = cmd.ExecuteScalar() as string;
-            }
+            string tableSql = TableSql(table);
             if (tableSql == null)
                 throw new SqlError(4902, "Cannot find the object \"" + table + "\" because it does not exist or you do not have permissions.");
             string newSql = null;
@@ -374,19 +387,34 @@ namespace SqlServerStandIn
             else
                 return false;
             if (newSql != null)
-            {
-                long version = Convert.ToInt64(Scalar("pragma schema_version", null));
-                Exec("pragma writable_schema = on");
-                using (SqliteCommand cmd = new SqliteCommand("update sqlite_master set sql = @s where type = 'table' and name = @n collate nocase", mConnection))
-                {
-                    cmd.Parameters.Add(new SqliteParameter("@s", newSql));
-                    cmd.Parameters.Add(new SqliteParameter("@n", table));
-                    cmd.ExecuteNonQuery();
-                }
-                Exec("pragma schema_version = " + (version + 1));
-                Exec("pragma writable_schema = off");
-            }
+                SetTableSql(table, newSql);
             return true;
+        }
+
+        private string TableSql(string table)
+        {
+            using (SqliteCommand cmd = new SqliteCommand("select sql from sqlite_master where type = 'table' and name = @n collate nocase", mConnection))
+            {
+                cmd.Parameters.Add(new SqliteParameter("@n", table));
+                return cmd.ExecuteScalar() as string;
+            }
+        }
+
+        // Only the declared text changes (SQLite's documented writable_schema way), the stored rows stay as they are.
+        private void SetTableSql(string table, string newSql)
+        {
+            if (newSql == null)
+                return;
+            long version = Convert.ToInt64(Scalar("pragma schema_version", null));
+            Exec("pragma writable_schema = on");
+            using (SqliteCommand cmd = new SqliteCommand("update sqlite_master set sql = @s where type = 'table' and name = @n collate nocase", mConnection))
+            {
+                cmd.Parameters.Add(new SqliteParameter("@s", newSql));
+                cmd.Parameters.Add(new SqliteParameter("@n", table));
+                cmd.ExecuteNonQuery();
+            }
+            Exec("pragma schema_version = " + (version + 1));
+            Exec("pragma writable_schema = off");
         }
 
         // A unique violation names the constraint (2627) or the unique index (2601) as SQL Server does.
@@ -494,14 +522,16 @@ namespace SqlServerStandIn
                 names[i] = r.GetName(i);
                 bool identity = declared[i] == "INTEGER";
                 identities[i] = identity;
-                if (string.IsNullOrEmpty(declared[i]) || identity)
+                bool expression = names[i].IndexOf('(') >= 0 || names[i].IndexOf(' ') >= 0;
+                if (string.IsNullOrEmpty(declared[i]) || identity || expression)
                 {
                     if (origins == null)
                     {
                         origins = ResultTypes.Find(sql, n, ColumnType, out unnamed) ?? new string[n];
                         unnamed = unnamed ?? new bool[n];
                     }
-                    declared[i] = origins[i] ?? (identity ? IdentityType(sql, names[i]) : null);
+                    if (string.IsNullOrEmpty(declared[i]) || identity)
+                        declared[i] = origins[i] ?? (identity ? IdentityType(sql, names[i]) : null);
                     // SQL Server gives an expression without an alias no name.
                     if (unnamed[i])
                         names[i] = string.Empty;
@@ -521,13 +551,24 @@ namespace SqlServerStandIn
                 columns.Add(Values.MakeColumn(names[i], declared[i], rows, i));
                 columns[i].Identity = identities[i];
             }
-            w.ColMetadata(columns);
+            // Every value is converted before anything is written, so a failed conversion leaves no half row.
             foreach (object[] row in rows)
             {
                 for (int i = 0; i < n; i++)
-                    row[i] = Values.Coerce(columns[i].Kind, row[i]);
-                w.Row(columns, row);
+                {
+                    try
+                    {
+                        row[i] = Values.Coerce(columns[i].Kind, row[i]);
+                    }
+                    catch (Exception e)
+                    {
+                        throw new SqlError(245, "Conversion failed for column '" + names[i] + "' (" + columns[i].Kind + "): " + e.Message);
+                    }
+                }
             }
+            w.ColMetadata(columns);
+            foreach (object[] row in rows)
+                w.Row(columns, row);
             return rows.Count;
         }
 

@@ -13,6 +13,9 @@ namespace SqlServerStandIn
         /// <summary>A SQLite statement starting with this marker may fail without failing the batch.</summary>
         public const string Optional = "--optional\n";
 
+        /// <summary>Marks an added column that is to be NOT NULL (see Database.AddNotNullColumn).</summary>
+        public const string NotNull = "/*NOTNULL*/";
+
         private static readonly HashSet<string> mStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "select", "insert", "update", "delete", "create", "alter", "drop", "truncate", "if", "declare", "set",
@@ -112,9 +115,9 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Rewrites one statement (not an IF) into one or more SQLite statements.</summary>
-        public static List<string> Rewrite(List<Token> source, IDictionary<string, object> parameters, bool inTransaction)
+        public static List<string> Rewrite(List<Token> source, IDictionary<string, object> parameters, bool inTransaction, Func<string, string, string> columnType)
         {
-            List<Token> tokens = Common(source, parameters, inTransaction);
+            List<Token> tokens = Common(source, parameters, inTransaction, columnType);
             List<string> result = new List<string>();
             string kind = tokens.Count == 0 ? string.Empty : tokens[0].Text.ToLowerInvariant();
             if (kind == "create" && FindWord(tokens, 1, "table") == 1)
@@ -148,13 +151,13 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Rewrites an expression (an IF condition) into a SQLite query that returns 1 or 0.</summary>
-        public static string RewriteCondition(List<Token> condition, IDictionary<string, object> parameters, bool inTransaction)
+        public static string RewriteCondition(List<Token> condition, IDictionary<string, object> parameters, bool inTransaction, Func<string, string, string> columnType)
         {
-            List<Token> tokens = Common(condition, parameters, inTransaction);
+            List<Token> tokens = Common(condition, parameters, inTransaction, columnType);
             return "select case when " + Token.Join(tokens) + " then 1 else 0 end";
         }
 
-        private static List<Token> Common(List<Token> source, IDictionary<string, object> parameters, bool inTransaction)
+        private static List<Token> Common(List<Token> source, IDictionary<string, object> parameters, bool inTransaction, Func<string, string, string> columnType)
         {
             List<Token> tokens = new List<Token>();
             for (int i = 0; i < source.Count; i++)
@@ -263,7 +266,7 @@ namespace SqlServerStandIn
             ObjectFunctions(tokens);
             Convert(tokens);
             Top(tokens);
-            Concat(tokens, parameters);
+            Concat(tokens, new Operands(tokens, parameters, columnType));
             Xor(tokens);
             return tokens;
         }
@@ -453,12 +456,27 @@ namespace SqlServerStandIn
                 if (tokens[i].Kind != TokenKind.Word || tokens[i + 1].Text != "(")
                     continue;
                 string fn = tokens[i].Text.ToLowerInvariant();
-                if (fn != "object_id" && fn != "objectproperty" && fn != "object_name")
+                if (fn != "object_id" && fn != "objectproperty" && fn != "object_name" && fn != "columnproperty" && fn != "type_name" &&
+                    fn != "schema_name" && fn != "object_schema_name" && fn != "db_name" && fn != "user_name" && fn != "suser_sname")
                     continue;
                 int close = Close(tokens, i + 1);
                 List<List<Token>> args = SplitList(tokens, i + 1, close);
                 string sql;
-                if (fn == "object_name")
+                if (fn == "schema_name" || fn == "object_schema_name" || fn == "user_name")
+                    sql = "'dbo'";
+                else if (fn == "suser_sname")
+                    sql = "'sa'";
+                else if (fn == "db_name")
+                    sql = "( select name from __db )";
+                else if (fn == "type_name")
+                    sql = "( select name from sys_types where user_type_id = ( " + Token.Join(args[0]) + " ) )";
+                else if (fn == "columnproperty")
+                {
+                    string prop = args.Count > 2 && args[2].Count == 1 && args[2][0].Kind == TokenKind.String ? args[2][0].StringValue.ToLowerInvariant() : string.Empty;
+                    string column = prop == "allowsnull" ? "is_nullable" : prop == "precision" ? "precision" : prop == "scale" ? "scale" : "is_identity";
+                    sql = "( select " + column + " from sys_columns where object_id = ( " + Token.Join(args[0]) + " ) and name = ( " + Token.Join(args[1]) + " ) )";
+                }
+                else if (fn == "object_name")
                     sql = "( select name from sqlite_master where rowid = ( " + Token.Join(args[0]) + " ) )";
                 else if (fn == "object_id")
                     sql = "( select rowid from sqlite_master where type in ( 'table' , 'view' ) and lower ( name ) = lower ( objectname ( " + Token.Join(args[0]) + " ) ) )";
@@ -519,11 +537,15 @@ namespace SqlServerStandIn
                     end = at + 1;
                     count = tokens.GetRange(at + 1, 1);
                 }
-                if (end + 1 < tokens.Count && tokens[end + 1].Is("percent"))
+                bool percent = end + 1 < tokens.Count && tokens[end + 1].Is("percent");
+                if (percent)
                     end++;
                 if (end + 2 < tokens.Count && tokens[end + 1].Is("with") && tokens[end + 2].Is("ties"))
                     end += 2;
                 tokens.RemoveRange(at, end - at + 1);
+                // "top 100 percent" (views with order by) limits nothing.
+                if (percent)
+                    continue;
 
                 int depth = 0;
                 int pos = at;
@@ -546,67 +568,16 @@ namespace SqlServerStandIn
             }
         }
 
-        // "+" between strings is "||" in SQLite: decided from literals, char casts and string parameters.
-        private static void Concat(List<Token> tokens, IDictionary<string, object> parameters)
+        // "+" between strings is "||" in SQLite: decided from literals, char casts, string parameters and char columns.
+        private static void Concat(List<Token> tokens, Operands operands)
         {
             for (int i = 1; i + 1 < tokens.Count; i++)
             {
                 if (tokens[i].Kind != TokenKind.Op || tokens[i].Text != "+")
                     continue;
-                if (IsStringEnd(tokens, i - 1, parameters) || IsStringStart(tokens, i + 1, parameters))
+                if (operands.IsStringEnd(i - 1) || operands.IsStringStart(i + 1))
                     tokens[i] = new Token(TokenKind.Op, "||");
             }
-        }
-
-        private static bool IsStringEnd(List<Token> tokens, int i, IDictionary<string, object> parameters)
-        {
-            Token t = tokens[i];
-            if (t.Kind == TokenKind.String)
-                return true;
-            if (t.Kind == TokenKind.Param)
-                return IsStringParam(t, parameters);
-            if (t.Kind == TokenKind.Op && t.Text == ")")
-            {
-                int depth = 0;
-                for (int j = i; j >= 0; j--)
-                {
-                    if (tokens[j].Text == ")" && tokens[j].Kind == TokenKind.Op)
-                        depth++;
-                    else if (tokens[j].Text == "(" && tokens[j].Kind == TokenKind.Op && --depth == 0)
-                        return j > 0 && IsStringStart(tokens, j - 1, parameters);
-                }
-            }
-            return false;
-        }
-
-        private static bool IsStringStart(List<Token> tokens, int i, IDictionary<string, object> parameters)
-        {
-            Token t = tokens[i];
-            if (t.Kind == TokenKind.String)
-                return true;
-            if (t.Kind == TokenKind.Param)
-                return IsStringParam(t, parameters);
-            if (t.Is("cast") && i + 1 < tokens.Count && tokens[i + 1].Text == "(")
-            {
-                int close = Close(tokens, i + 1);
-                for (int j = close - 1; j > i; j--)
-                {
-                    if (tokens[j].Is("as"))
-                    {
-                        string type = tokens[j + 1].Name.ToLowerInvariant();
-                        return type.EndsWith("char") || type.EndsWith("text");
-                    }
-                }
-            }
-            string fn = t.Text.ToLowerInvariant();
-            return t.Kind == TokenKind.Word && i + 1 < tokens.Count && tokens[i + 1].Text == "(" &&
-                (fn == "datename" || fn == "ltrim" || fn == "rtrim" || fn == "upper" || fn == "lower" || fn == "substr" || fn == "replace");
-        }
-
-        private static bool IsStringParam(Token t, IDictionary<string, object> parameters)
-        {
-            object value;
-            return parameters != null && parameters.TryGetValue(t.Text, out value) && value is string;
         }
 
         // identity columns become INTEGER PRIMARY KEY AUTOINCREMENT (named after the PK constraint);
@@ -829,11 +800,15 @@ namespace SqlServerStandIn
                 }
                 List<string> indexes = new List<string>();
                 ColumnDef(def, table, indexes);
+                // SQLite adds a NOT NULL column only with a default: the database marks it not null afterwards.
                 if (FindWord(def, 0, "default") < 0)
                 {
                     int notAt = FindWord(def, 0, "not");
                     if (notAt > 0 && notAt + 1 < def.Count && def[notAt + 1].Is("null"))
+                    {
                         def.RemoveRange(notAt, 2);
+                        def.Add(Token.Word(NotNull));
+                    }
                 }
                 result.Add(prefix + "add column " + Token.Join(def));
                 result.AddRange(indexes);

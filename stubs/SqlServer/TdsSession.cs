@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
-using System.Text;
 
 namespace SqlServerStandIn
 {
@@ -25,21 +24,16 @@ namespace SqlServerStandIn
             mClient = client;
         }
 
-        public Server Server
-        {
-            get { return mServer; }
-        }
-
-        public Database Database;
+        public Database Database { get; set; }
 
         /// <summary>The transaction descriptor, 0 outside a transaction.</summary>
-        public long TransactionId;
+        public long TransactionId { get; private set; }
 
         /// <summary>SET FMTONLY ON: selects return their columns only.</summary>
-        public bool FmtOnly;
+        public bool FmtOnly { get; set; }
 
         /// <summary>The table and columns of the INSERT BULK that the next bulk-load message fills.</summary>
-        public BulkInsert PendingBulk;
+        public BulkInsert PendingBulk { get; set; }
 
         public void Run()
         {
@@ -79,7 +73,7 @@ namespace SqlServerStandIn
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine("session ended: " + e);
+                Console.Error.WriteLine("session ended: " + e.GetType().Name + ": " + e.Message);
             }
             finally
             {

@@ -35,7 +35,9 @@ namespace Rallevex.EnterpriseServices.Calc
             foreach (string line in new Rallevex.Utils.IO.LineReader(new StringReader(template), true))
             {
                 string curLine = line.Trim();
-                Current.Parse(curLine);
+                // A blank line is skipped (SectionParser.Parse needs a first character) but counted.
+                if (curLine.Length != 0)
+                    Current.Parse(curLine);
                 LineNo++;
             }
             Current.OnEndSection();

@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using Rallevex.EnterpriseServices;
+using Rallevex.EnterpriseServices.DomainObjects2;
+using Rallevex.EnterpriseServices.DomainObjects2.DQuery;
+using Rallevex.Utils.Data;
+using Xunit;
+
+namespace Rallevex.Tests.Core
+{
+    [MapToTable("DqCustomer")]
+    [KeyField("Code")]
+    public class DqCustomer
+    {
+        public string Code { get; set; }
+        public string Name { get; set; }
+    }
+
+    [MapToTable("DqOrder")]
+    [KeyField("Id")]
+    public class DqOrder
+    {
+        public int Id { get; set; }
+        public string CustomerCode { get; set; }
+        public decimal Amount { get; set; }
+
+        [ReferenceTo(typeof(DqCustomer), "Name")]
+        [Join("CustomerCode", "Code")]
+        public string CustomerName { get; set; }
+    }
+
+    public class DQuerySqlTests
+    {
+        private static string Sql(DQueryDom dom)
+        {
+            return dom.NewBuild(DbProviderType.SqlClient, DbmsType.SqlServer).Sql;
+        }
+
+        [Fact]
+        public void DmoQueryJoinsTheTableOfAReferenceField()
+        {
+            DmoQuery query = new DmoQuery(typeof(DqOrder));
+            query.Where.Conditions.Add(DQCondition.EQ("Id", 3));
+
+            SqlExecutor sql = query.NewBuild(new SqlServerDb());
+
+            Assert.Equal("select [_t0].[Id], [_t0].[CustomerCode], [_t0].[Amount], [_t1].[Name] from [DqOrder] [_t0]"
+                         + " left outer join [DqCustomer] [_t1] on ([_t0].[CustomerCode] = [_t1].[Code])"
+                         + " where ([_t0].[Id] = @P1)", sql.Sql);
+            Assert.Equal(3, sql[0]);
+        }
+
+        [Fact]
+        public void DqlConditionTakesItsParameterOrIsDroppedWithoutIt()
+        {
+            const string dql = "select a.Id from [Rallevex.Tests.Core.DqOrder] as a where a.Amount > @min order by a.Id desc";
+
+            SqlExecutor sql = DQueryDom.Parse(dql, new Dictionary<string, object> { { "@min", 5m } })
+                                       .NewBuild(DbProviderType.SqlClient, DbmsType.SqlServer);
+            Assert.Equal("select [a].[Id] from [DqOrder] [a] where ([a].[Amount] > @P1) order by [a].[Id] desc", sql.Sql);
+            Assert.Equal(5m, sql[0]);
+
+            Assert.Equal("select [a].[Id] from [DqOrder] [a] order by [a].[Id] desc", Sql(DQueryDom.Parse(dql)));
+        }
+
+        [Fact]
+        public void XDQueryBuildsTheSameModel()
+        {
+            const string xml = "<Select xmlns='urn:Rallevex:XDQuery' length='5'>"
+                               + "<Columns><Field name='Id'/><Sum field='Amount' alias='o' prompt='Total'/></Columns>"
+                               + "<From><DmoClass class='Rallevex.Tests.Core.DqOrder, Rallevex.Tests' alias='o'/></From>"
+                               + "<GroupBy><Field name='Id' alias='o'/></GroupBy></Select>";
+
+            Assert.Equal("select top (@P1) [o].[Id], SUM([o].[Amount]) 'Total' from [DqOrder] [o] group by [o].[Id]",
+                         Sql(DQueryDom.Parse(xml)));
+        }
+
+        [Fact]
+        public void SubQueryAliasesDoNotHideTheOuterOnes()
+        {
+            DQueryDom sub = new DQueryDom(new JoinAlias(typeof(DqCustomer)));
+            sub.Columns.Add(DQSelectColumn.Field("Code"));
+            DQueryDom query = new DQueryDom(new JoinAlias(typeof(DqOrder)));
+            query.Columns.Add(DQSelectColumn.Field("Id"));
+            query.Where.Conditions.Add(DQCondition.InSubQuery(DQExpression.Field("CustomerCode"), sub));
+
+            Assert.Equal("select [_t0].[Id] from [DqOrder] [_t0] where [_t0].[CustomerCode] in"
+                         + " (select [_t1].[Code] from [DqCustomer] [_t1])", Sql(query));
+        }
+
+        [Fact]
+        public void TableStatementsNameTheirSingleTableWithoutAlias()
+        {
+            var creator = DmoInfo.Get(typeof(DqOrder)).SqlCreator;
+
+            Assert.Equal("insert into [DqOrder] ([Id], [CustomerCode], [Amount]) values (@P1, @P2, @P3)",
+                         creator.CreateInsert().Sql);
+            Assert.Equal("update [DqOrder] set [Id] = @P1, [CustomerCode] = @P2, [Amount] = @P3 where ([Id] = @P4)",
+                         creator.CreateUpdate().Sql);
+            Assert.Equal("delete from [DqOrder] where ([Id] = @P1)", creator.CreateDelete().Sql);
+        }
+
+        private sealed class SqlServerDb : IMultiDbEnabled
+        {
+            public DbProviderType DbProvider { get { return DbProviderType.SqlClient; } }
+            public DbmsType DBMS { get { return DbmsType.SqlServer; } }
+        }
+    }
+}

@@ -3,6 +3,7 @@ using Rallevex.EnterpriseServices;
 using Rallevex.EnterpriseServices.DomainObjects2;
 using Rallevex.EnterpriseServices.DomainObjects2.DQuery;
 using Rallevex.Utils.Data;
+using Rallevex.Utils.TypeDescs;
 using Xunit;
 
 namespace Rallevex.Tests.Core
@@ -97,6 +98,41 @@ namespace Rallevex.Tests.Core
             Assert.Equal("update [DqOrder] set [Id] = @P1, [CustomerCode] = @P2, [Amount] = @P3 where ([Id] = @P4)",
                          creator.CreateUpdate().Sql);
             Assert.Equal("delete from [DqOrder] where ([Id] = @P1)", creator.CreateDelete().Sql);
+        }
+
+        [Fact]
+        public void DqlJoinsAndKeepsOperatorPrecedence()
+        {
+            const string dql = "select a.Id, c.Name, a.CustomerName from [Rallevex.Tests.Core.DqOrder] as a"
+                               + " left join [Rallevex.Tests.Core.DqCustomer] as c on a.CustomerCode = c.Code"
+                               + " where c.Name like 'x%' and a.Amount > 1 + 2 * 3";
+
+            Assert.Equal("select [a].[Id], [c].[Name], [_t0].[Name] from [DqOrder] [a]"
+                         + " left outer join [DqCustomer] [c] on ([a].[CustomerCode] = [c].[Code])"
+                         + " left outer join [DqCustomer] [_t0] on ([a].[CustomerCode] = [_t0].[Code])"
+                         + " where ([c].[Name] like @P1 and ([a].[Amount] > (@P2 + (@P3 * @P4))))",
+                         Sql(DQueryDom.Parse(dql)));
+
+            // "contains" had no entry in the operator priority table.
+            SqlExecutor contains = DQueryDom.Parse("select a.Id from [Rallevex.Tests.Core.DqOrder] as a where a.Id = 1 and a.CustomerCode contains 'x'")
+                                            .NewBuild(DbProviderType.SqlClient, DbmsType.SqlServer);
+            Assert.Equal("select [a].[Id] from [DqOrder] [a] where (([a].[Id] = @P1) and [a].[CustomerCode] like @P2)", contains.Sql);
+            Assert.Equal("%x%", contains[1]);
+        }
+
+        [Fact]
+        public void OnlyQueriesHaveACacheKey()
+        {
+            DQueryDom query = new DQueryDom(new JoinAlias(typeof(DqOrder)));
+            query.Columns.Add(DQSelectColumn.Sum(JoinAlias.Empty, "Amount", null));
+            query.Where.Conditions.Add(DQCondition.EQ("CustomerCode", "c1"));
+
+            DQueryDomHash hash;
+            Assert.True(query.TryGetQueryHash(out hash));
+            Assert.Equal(((DQueryDom)query.Clone()).GetQueryHash().ToString(), hash.ToString());
+            Assert.Contains(TypeDesc.Get(typeof(DqOrder)), hash.GetDepends());
+
+            Assert.False(new DQDeleteDom(typeof(DqOrder)).TryGetQueryHash(out hash));
         }
 
         private sealed class SqlServerDb : IMultiDbEnabled

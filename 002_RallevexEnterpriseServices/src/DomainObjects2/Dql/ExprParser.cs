@@ -288,9 +288,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 		}
 
 		/// <summary>
-		/// If the left node binds tighter than the new operator, the new one takes over its right
-		/// child. With "a + b * c", Plus priority above Mul's slot yields Plus(a, Mul(b, c)); only
-		/// the top node is inspected, so the table's ordering decides the shape.
+		/// If the left node binds less tightly than the new operator, the new one takes over its
+		/// right child. With "a + b * c", Plus priority above Mul's slot yields Plus(a, Mul(b, c));
+		/// the right spine is followed down, so "a > 1 + 2 * 3" gives Greater(a, Plus(1, Mul(2, 3))).
 		/// </summary>
 		private IExpression ParseBinExpr(IExpression cur, CreateBinExprFunc func)
 		{
@@ -302,6 +302,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 			{
 				if (curAsBinOpr.Priority > BinExprBase.Priorties[(Int32)opr])
 				{
+					while (curAsBinOpr.Right is BinExprBase && ((BinExprBase)curAsBinOpr.Right).Priority > BinExprBase.Priorties[(Int32)opr])
+						curAsBinOpr = (BinExprBase)curAsBinOpr.Right;
 					curAsBinOpr.Right = func(curAsBinOpr.Right, ParseSubExpr());
 					return cur;
 				}

@@ -5,3 +5,5 @@ using Rallevex.EnterpriseServices.Ert;
 [assembly: ErtAbbr("sbin", "Rallevex.EnterpriseServices.JsonRpc")]
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Rallevex.Tests")]
+// The server (server/) builds its IRpcRequest/IRpcRespose from BatchRpcHandler's nested classes.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Rallevex.Server")]

@@ -41,15 +41,19 @@ namespace Rallevex.Utils
     }
 
     /// <summary>
-    /// Calls compile away outside DEBUG builds, so no hooks are ever registered there.
+    /// Calls compile away outside DEBUG builds, so no hooks are ever registered there. Requests
+    /// served at the same time call it, hence the lock.
     /// </summary>
     [Conditional("DEBUG")]
     public static void Add(Action func)
     {
       // A delegate already on the stack is not added again, so it runs at most once per Reset.
-      if (!Stack.Contains(func))
+      lock (Stack)
       {
-        Stack.Push(func);
+        if (!Stack.Contains(func))
+        {
+          Stack.Push(func);
+        }
       }
     }
 

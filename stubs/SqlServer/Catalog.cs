@@ -33,6 +33,10 @@ namespace SqlServerStandIn
             new object[] { "nchar", 239, 8000, 0, 0 }, new object[] { "xml", 241, -1, 0, 0 },
         };
 
+        /// <summary>A view's text as created (kept in a /*DEF:...:DEF*/ comment), else the stored SQLite text.</summary>
+        private const string ViewText = "case when instr(m.sql, '/*DEF:') > 0 then substr(m.sql, instr(m.sql, '/*DEF:') + 6, " +
+            "instr(m.sql, ':DEF*/') - instr(m.sql, '/*DEF:') - 6) else m.sql end";
+
         /// <summary>Catalog tables: name, SQL Server column types, and the query over sqlite_master that fills them.</summary>
         public static List<string[]> Tables(string db)
         {
@@ -57,7 +61,7 @@ namespace SqlServerStandIn
                 new[] { "sys_tables", ObjectColumns, "select * from __v_sys_objects where type = 'U'" },
                 new[] { "sys_views", ObjectColumns, "select * from __v_sys_objects where type = 'V'" },
                 new[] { "sys_schemas", "name sysname, schema_id int", "select 'dbo', 1" },
-                new[] { "sys_sql_modules", "object_id int, definition nvarchar(2147483647)", "select m.rowid, m.sql from main.sqlite_master m where m.type = 'view'" },
+                new[] { "sys_sql_modules", "object_id int, definition nvarchar(2147483647)", "select m.rowid, " + ViewText + " from main.sqlite_master m where m.type = 'view'" },
                 new[] { "sys_types", "name sysname, system_type_id tinyint, user_type_id int, max_length smallint, precision tinyint, scale tinyint, " +
                     "is_user_defined bit, schema_id int, is_nullable bit", types.ToString() },
                 new[] { "sys_columns", ColumnColumns,
@@ -82,7 +86,11 @@ namespace SqlServerStandIn
                     "from main.sqlite_master m join pragma_table_info(m.name) p where m.type = 'table' and m.sql like '%autoincrement%' and p.pk = 1 union all " +
                     "select m.rowid, il.seq + 2, ii.seqno + 1, ii.cid + 1, ii.seqno + 1, ii.\"desc\", 0 " +
                     "from main.sqlite_master m join pragma_index_list(m.name) il join pragma_index_xinfo(il.name) ii " +
-                    "where m.type = 'table' and m.name not like 'sqlite_%' and ii.\"key\" = 1" },
+                    "where m.type = 'table' and m.name not like 'sqlite_%' and ii.\"key\" = 1 union all " +
+                    "select m.rowid, il.seq + 2, 1000 + instr(lower(x.sql), lower('/*inc[' || p.name || ']*/')), p.cid + 1, 0, 0, 1 " +
+                    "from main.sqlite_master m join pragma_index_list(m.name) il join main.sqlite_master x on x.type = 'index' and x.name = il.name " +
+                    "join pragma_table_info(m.name) p where m.type = 'table' and m.name not like 'sqlite_%' " +
+                    "and instr(lower(x.sql), lower('/*inc[' || p.name || ']*/')) > 0" },
                 new[] { "sys_key_constraints", "name sysname, object_id int, schema_id int, parent_object_id int, type char(2), type_desc nvarchar(60), unique_index_id int",
                     "select name, object_id * 100 + index_id, 1, object_id, case when is_primary_key = 1 then 'PK' else 'UQ' end, " +
                     "case when is_primary_key = 1 then 'PRIMARY_KEY_CONSTRAINT' else 'UNIQUE_CONSTRAINT' end, index_id " +
@@ -95,7 +103,7 @@ namespace SqlServerStandIn
                     "select " + name + ", 'dbo', m.name, case m.type when 'table' then 'BASE TABLE' else 'VIEW' end from " + Objects },
                 new[] { "INFORMATION_SCHEMA_VIEWS", "TABLE_CATALOG nvarchar(128), TABLE_SCHEMA nvarchar(128), TABLE_NAME sysname, " +
                     "VIEW_DEFINITION nvarchar(4000), CHECK_OPTION varchar(7), IS_UPDATABLE varchar(2)",
-                    "select " + name + ", 'dbo', m.name, m.sql, 'NONE', 'NO' from main.sqlite_master m where m.type = 'view'" },
+                    "select " + name + ", 'dbo', m.name, " + ViewText + ", 'NONE', 'NO' from main.sqlite_master m where m.type = 'view'" },
                 new[] { "INFORMATION_SCHEMA_COLUMNS", "TABLE_CATALOG nvarchar(128), TABLE_SCHEMA nvarchar(128), TABLE_NAME sysname, COLUMN_NAME sysname, " +
                     "ORDINAL_POSITION int, COLUMN_DEFAULT nvarchar(4000), IS_NULLABLE varchar(3), DATA_TYPE nvarchar(128), CHARACTER_MAXIMUM_LENGTH int, " +
                     "CHARACTER_OCTET_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, DATETIME_PRECISION smallint, COLLATION_NAME sysname",

@@ -24,6 +24,7 @@ namespace SqlServerStandIn
         private readonly List<string[]> mCatalog;
         private TdsSession mOwner;
         private int mDepth;
+        private string mBatch;
 
         public readonly string Name;
 
@@ -136,6 +137,7 @@ namespace SqlServerStandIn
             }
             try
             {
+                mBatch = sql;
                 foreach (Statement st in SqlRewriter.Split(sql))
                 {
                     if (pending)
@@ -290,7 +292,11 @@ namespace SqlServerStandIn
                 return;
 
             bool rows = false;
-            foreach (string sql in SqlRewriter.Rewrite(t, parameters, session.TransactionId != 0, ColumnType))
+            List<string> statements = SqlRewriter.Rewrite(t, parameters, session.TransactionId != 0, ColumnType);
+            // sys.sql_modules gives a view's text as its batch had it (create view is a batch of its own); it is kept in a comment.
+            if (kw == "create" && st.Is(1, "view"))
+                statements[0] = statements[0].Insert(statements[0].IndexOf(t[2].Text, StringComparison.Ordinal) + t[2].Text.Length, " /*DEF:" + mBatch.Trim() + ":DEF*/");
+            foreach (string sql in statements)
             {
                 RefreshCatalog(sql);
                 if (sql.StartsWith(SqlRewriter.Optional, StringComparison.Ordinal))
@@ -590,7 +596,7 @@ namespace SqlServerStandIn
 
         private string ColumnType(string table, string column)
         {
-            using (SqliteCommand cmd = new SqliteCommand("select ifnull(identitytype(m.sql, p.name, p.type), p.type) from sqlite_master m join pragma_table_info(m.name) p " +
+            using (SqliteCommand cmd = new SqliteCommand("select ifnull(identitytype(m.sql, p.name, p.type), p.type) from (select name, sql from sqlite_master union all select name, sql from sqlite_temp_master) m join pragma_table_info(m.name) p " +
                 "where m.name = @t collate nocase and p.name = @c collate nocase", mConnection))
             {
                 cmd.Parameters.Add(new SqliteParameter("@t", table));

@@ -748,12 +748,21 @@ namespace SqlServerStandIn
             int close = Close(tokens, open);
             string name = tokens[on - 1].Text;
             bool dropExisting = false;
+            List<Token> includes = new List<Token>();
             for (int i = close + 1; i < tokens.Count; i++)
+            {
                 if (tokens[i].Is("drop_existing"))
                     dropExisting = true;
+                // Included columns are kept as comments in the stored text (one per column, in order) for sys.index_columns.
+                if (tokens[i].Is("include"))
+                    for (i++; i < tokens.Count && !tokens[i].Is(")"); i++)
+                        if (tokens[i].Kind != TokenKind.Op)
+                            includes.Add(Token.Word("/*INC[" + tokens[i].Name + "]*/"));
+            }
             tokens.RemoveRange(close + 1, tokens.Count - close - 1);
             if (dropExisting)
                 result.Add("drop index if exists " + name);
+            tokens.InsertRange(on, includes);
             if (clustered)
                 tokens.Insert(on, Token.Word("/*CL*/"));
             result.Add(Token.Join(tokens));

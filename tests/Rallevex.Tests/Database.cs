@@ -15,6 +15,8 @@ namespace Rallevex.Tests
     public static class Database
     {
         private static readonly Lazy<int> mPort = new Lazy<int>(Start);
+        // Held so that its stdin pipe is not finalized (closed) by a GC, which would stop the stand-in.
+        private static Process mProcess;
         private static readonly Lazy<int> mDmo = new Lazy<int>(() =>
             Dmo.Init(DbFactory.GetDmoSettings(DmoSettingsType.Direct, ConnectionString("Tests"), DbProviderType.SqlClient)));
 
@@ -38,8 +40,8 @@ namespace Rallevex.Tests
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
             };
-            Process process = Process.Start(info);
-            string line = process.StandardOutput.ReadLine();
+            mProcess = Process.Start(info);
+            string line = mProcess.StandardOutput.ReadLine();
             return int.Parse(line.Substring(line.LastIndexOf(':') + 1));
         }
     }

@@ -55,9 +55,9 @@ namespace Rallevex.EnterpriseServices.DBMaintains
         {
             if (val.TimeOfDay == TimeSpan.Zero)
             {
-                return val.ToString("yyyy-M-dd");
+                return val.ToString("yyyy-MM-dd");
             }
-            return val.ToString("yyyy-M-dd HH:mmm:sss");
+            return val.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
         private static string TranslateString(string s)
@@ -78,6 +78,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
         {
             if (s.IndexOfAny(new char[]
                                  {
+                                     ',',
                                      '\r',
                                      '\n',
                                      '"'

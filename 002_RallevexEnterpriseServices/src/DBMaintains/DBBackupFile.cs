@@ -92,6 +92,8 @@ namespace Rallevex.EnterpriseServices.DBMaintains
                 RallevexBinaryReader reader = new RallevexBinaryReader(stream);
                 RallevexBinaryWriter writer = new RallevexBinaryWriter(stream);
 
+                stream.Seek(BackupFileDescription.Length, SeekOrigin.Begin);
+                reader.ReadDecimal();
                 reader.ReadString();
                 writer.Write(newDbVersion);
             }

@@ -24,7 +24,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
             {
                 mCurrentRow[col.Name] = DBNull.Value;
             }
-            mColIndexes = cols.Select(col => Array.IndexOf(colsInFile, col)).ToArray();
+            mColIndexes = cols.Select(col => Array.FindIndex(colsInFile, fileCol => fileCol.Name == col.Name)).ToArray();
         }
 
         #region IDataTransferDataSource ³ÉÔ±

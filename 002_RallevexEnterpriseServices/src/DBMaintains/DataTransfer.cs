@@ -61,8 +61,8 @@ namespace Rallevex.EnterpriseServices.DBMaintains
             NamePairCollection<ColumnDef> srcCols = sourceTable.Columns;
             foreach (ColumnDef dstCol in dstTable.Columns)
             {
-                ColumnDef srcCol = srcCols[dstCol.PhyName];
-                if (srcCol != null)
+                ColumnDef srcCol;
+                if (srcCols.TryGetValue(dstCol.PhyName, out srcCol))
                     Columns.Add(new MappedColumn(dstCol, srcCol.PhyName));
             }
 

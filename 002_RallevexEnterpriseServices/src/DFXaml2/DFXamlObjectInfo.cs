@@ -1,5 +1,4 @@
 using System;
-using Rallevex.Utils.Reflections;
 using System.Reflection;
 using System.Collections.Generic;
 using Rallevex.Utils;

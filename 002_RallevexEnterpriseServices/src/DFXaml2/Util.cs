@@ -20,7 +20,7 @@ namespace Rallevex.EnterpriseServices.DFXaml2
         /// </summary>
         public static bool AsExtension(ParseContext context, string value, out object v)
         {
-            if (value.Length == 0 || value[0] != '{' || value[value.Length - 1] != '}') {
+            if (value.Length == 0 || value[0] != '{' || value[value.Length - 1] != '}' || value.StartsWith("{}")) {
                 v = null;
                 return false;
             }

@@ -318,7 +318,7 @@ namespace Rallevex.EnterpriseServices.DFXaml2
             }
             else {
                 foreach (var prop in type.GetProperties(BindingFlags.Instance | BindingFlags.Public)) {
-                    if (prop.IsDefined<NonDFXamlPropertyAttribute>(true))
+                    if (prop.EIsDefined<NonDFXamlPropertyAttribute>(true))
                         continue;
 
                     #region 类型不明的属性，靠'{prefix:Type TypeName}'明确

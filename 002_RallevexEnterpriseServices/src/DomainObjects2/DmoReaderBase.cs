@@ -24,7 +24,15 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
             var builtQuery = query.NewBuild(mSession);
             BeforeQuery();
             session.Transaction.Lock();
-            mReader = builtQuery.ExecuteReader(session.Transaction.SqlUtil);
+            try
+            {
+                mReader = builtQuery.ExecuteReader(session.Transaction.SqlUtil);
+            }
+            catch
+            {
+                session.Transaction.UnLock();
+                throw;
+            }
             if (!SupportOffset) SkipRows(mQuery.Range);
         }
 

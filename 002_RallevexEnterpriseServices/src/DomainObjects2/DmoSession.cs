@@ -252,6 +252,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
 
         public IEnumerable ExecuteReader(DmoQuery query) {
             RequireTransaction();
+            // Details are loaded by queries of their own, which cannot run while the reader holds
+            // the connection, so a class with one-to-many fields is read whole first.
+            if (DmoInfo.Get(query.RootType).OneToManyFields.Any())
+                return ExecuteList(query);
             return new DmoObjectReader(this, query, false);
         }
         private IEnumerable<object> CreateInterDQReader(DmoQuery query) {

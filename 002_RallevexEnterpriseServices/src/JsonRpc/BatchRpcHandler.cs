@@ -21,9 +21,9 @@ namespace Rallevex.EnterpriseServices.JsonRpc {
 
         /// <summary>
         /// Wraps one inner request so it can go through the normal RPC pipeline with the outer
-        /// call's headers.
+        /// call's headers. The server (Rallevex.Server) wraps each HTTP request in it too.
         /// </summary>
-        sealed class BatchRpcRequest : IRpcRequest {
+        internal sealed class BatchRpcRequest : IRpcRequest {
             readonly IDictionary<string, string> mHeaders;
             readonly string mJson;
 
@@ -36,7 +36,7 @@ namespace Rallevex.EnterpriseServices.JsonRpc {
             public IDictionary<string, string> Headers { get { return this.mHeaders; } }
             public string Json { get { return this.mJson; } }
         }
-        sealed class BatchRpcResponse : IRpcRespose {
+        internal sealed class BatchRpcResponse : IRpcRespose {
             readonly IDictionary<string, string> mHeaders;
             public BatchRpcResponse(IDictionary<string, string> headers) {
                 this.mHeaders = headers;

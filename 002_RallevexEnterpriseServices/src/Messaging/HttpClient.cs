@@ -42,11 +42,11 @@ namespace Rallevex.EnterpriseServices.Messaging
                 {
                     status = i.ReadStatusLine();
                     hs = i.ReadHeaders();
-                } while (status.Code == HttpStatusCode.Continue);
+                } while (status.Code == (int)HttpStatusCode.Continue);
 
                 i.SetLength(hs.GetContentLength(int.MaxValue));
 
-                if (status.Code != HttpStatusCode.OK)
+                if (status.Code != (int)HttpStatusCode.OK)
                 {
                     throw new RallevexLibException("[Messaging] HttpError: " + status.Code + " " + status.Reason + Encoding.UTF8.GetString(ReadToEnd(i)));
                 }

@@ -104,7 +104,7 @@ namespace Rallevex.EnterpriseServices.ReportServices
         /// </summary>
         internal static void Run(StoredReport report)
         {
-            lock (report)
+            lock (report.RuntimeInfo)
             {
                 var runtimeInfo = report.RuntimeInfo;
                 string runType;
@@ -150,7 +150,7 @@ namespace Rallevex.EnterpriseServices.ReportServices
         /// </summary>
         static void Clean(StoredReport report)
         {
-            lock (report)
+            lock (report.RuntimeInfo)
             {
                 Action<ReportContext, StoredReport> cleanAction = (x, r) =>
                 {

@@ -164,9 +164,18 @@ namespace Rallevex.EnterpriseServices.BusinessInterfaces.DmoTransactionPlugins
 		protected void EmitRollback()
 		{
 			// Rollback runs in the reverse order of commit: object transaction first, then the
-			// session. ObjectTransaction is read without a null test here.
+			// session. Inner wrappers have no ObjectTransaction, so it is skipped when null.
+			Label falseLabel = ILGen.DefineLabel();
+			Label endLabel = ILGen.DefineLabel();
+
 			EmitLoadObjectTransaction();
+			ILGen.Emit(OpCodes.Dup);
+			ILGen.Emit(OpCodes.Brfalse_S, falseLabel);
 			ILGen.Emit(OpCodes.Callvirt, typeof(IObjectTransaction).GetMethod("Rollback"));
+			ILGen.Emit(OpCodes.Br_S, endLabel);
+			ILGen.MarkLabel(falseLabel);
+			ILGen.Emit(OpCodes.Pop);
+			ILGen.MarkLabel(endLabel);
 			EmitLoadSession();
 			ILGen.Emit(OpCodes.Callvirt, typeof(IDmoSessionWithTransaction).GetMethod("Rollback"));
 		}
@@ -245,7 +254,15 @@ namespace Rallevex.EnterpriseServices.BusinessInterfaces.DmoTransactionPlugins
 			this.ILGen.Emit(OpCodes.Callvirt, typeof(IDmoContext).GetProperty("Session").GetGetMethod());
 			this.ILGen.Emit(OpCodes.Stfld, (FieldInfo)fb);
 			if (this.SafeMode)
+			{
+				// A null ctx branches here with this and ctx still on the stack: drop both.
+				Label storedLabel = ILGen.DefineLabel();
+				this.ILGen.Emit(OpCodes.Br_S, storedLabel);
 				this.ILGen.MarkLabel(endLabel);
+				this.ILGen.Emit(OpCodes.Pop);
+				this.ILGen.Emit(OpCodes.Pop);
+				this.ILGen.MarkLabel(storedLabel);
+			}
 		}
 
 		/// <summary>

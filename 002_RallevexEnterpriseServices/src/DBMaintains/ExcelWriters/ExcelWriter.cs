@@ -4,8 +4,8 @@ using System.IO;
 namespace Rallevex.EnterpriseServices.DBMaintains.ExcelWriters
 {
     /// <summary>
-    /// Writes one worksheet as a BIFF2 .xls file: BOF, a normal font (0) and a bold font (1), the
-    /// cells, and EOF on Close. Disposing closes it, which also disposes the stream.
+    /// Writes one worksheet as a BIFF2 .xls file: BOF, the code page (GBK), a normal font (0) and a
+    /// bold font (1), the cells, and EOF on Close. Disposing closes it, which also disposes the stream.
     /// </summary>
     public class ExcelWriter : IDisposable
     {
@@ -19,6 +19,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains.ExcelWriters
         {
             mWriter = new BiffWriter(stream);
             BegFileRecord.WorkSheet.Write(mWriter);
+            new CodePageRecord().Write(mWriter);
             new FontRecord(FontHeight, FontFormatting.xlsNoFormat, FontName).Write(mWriter);
             new FontRecord(FontHeight, FontFormatting.xlsBold, FontName).Write(mWriter);
         }

@@ -14,10 +14,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DmoTypeConverters {
         public virtual object FromDB(object dbVal) {
             return mBaseConverter.FromDB(dbVal);
         }
-        public object ToDB(object value) {
+        public virtual object ToDB(object value) {
             return mBaseConverter.ToDB(value);
         }
-        public MetaType GetDBType() {
+        public virtual MetaType GetDBType() {
             return mBaseConverter.GetDBType();
         }
         public virtual ITypeDesc Type {

@@ -40,6 +40,12 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Notification {
         /// it if delivery stops.
         /// </summary>
         internal static void SaveNotify(NotificationRec notify) {
+            // Without a service (Init not called) the change has nowhere to go: it is logged and
+            // dropped, since the commit it follows has already happened.
+            if (Service == null) {
+                mLogger.Warning("DmoNotification.Init was not called, a " + notify.OpType + " notification is dropped");
+                return;
+            }
             Service.Save(notify);
             StartTask();
         }

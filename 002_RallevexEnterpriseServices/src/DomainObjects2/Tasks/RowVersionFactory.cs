@@ -74,6 +74,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 
 			public void Execute(IDmoSessionService session)
 			{
+				// An insert writes the property as it stands, so a new object's version (-1 -> 0) is set before the row is written.
+				if (this is Inserter)
+					mRowVersionField.SetValue(DmoObject, GenRowVersion(GetRowVersion()));
 				Inner.Execute(session);
 				int ver = GenRowVersion(GetRowVersion());
 				// The new version is written to the object at the lowest priority, after the other

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Rallevex.EnterpriseServices.Messaging;
+using Rallevex.Utils.Collections;
 
 namespace Rallevex.Server
 {
@@ -14,13 +15,7 @@ namespace Rallevex.Server
         {
             lock (mQueues)
             {
-                IQueueSendService queue;
-                if (!mQueues.TryGetValue(alias, out queue))
-                {
-                    queue = new MemoryQueueSendService();
-                    mQueues.Add(alias, queue);
-                }
-                return queue;
+                return mQueues.GetOrAdd(alias, x => new MemoryQueueSendService());
             }
         }
     }

@@ -100,7 +100,8 @@ namespace Rallevex.JsonRpc.Client
                 case "guid": return new GuidRpcType();
                 case "bin": return new BinRpcType();
                 case "lookup": return new LookupValueRpcType();
-                case "entitykey": return new EntityKeyRpcType();
+                // The server's EntityKey travels as its Int64 value in a JSON number.
+                case "entitykey": return new NInt64RpcType();
                 case "object": return new ObjectRpcType(this);
                 case "table": return new TableRpcType(this);
             }

@@ -1,6 +1,7 @@
 // Stand-in for the legacy MongoDB C# driver 1.x, which NuGet does not serve, with no MongoDB server
 // behind it: only the driver members ReportServices calls, keeping every database in this process's
 // memory. BsonDocument, the attributes and serialization come from the MongoDB.Bson package.
+using System;
 using System.Collections.Generic;
 
 namespace MongoDB.Driver
@@ -20,29 +21,25 @@ namespace MongoDB.Driver
 
         public static MongoServer Create(string connectionString)
         {
-            lock (mServers)
-            {
-                MongoServer server;
-                if (!mServers.TryGetValue(connectionString, out server))
-                {
-                    server = new MongoServer();
-                    mServers.Add(connectionString, server);
-                }
-                return server;
-            }
+            return GetOrAdd(mServers, connectionString, () => new MongoServer());
         }
 
         public MongoDatabase GetDatabase(string databaseName)
         {
-            lock (mDatabases)
+            return GetOrAdd(mDatabases, databaseName, () => new MongoDatabase());
+        }
+
+        static T GetOrAdd<T>(Dictionary<string, T> items, string key, Func<T> create)
+        {
+            lock (items)
             {
-                MongoDatabase database;
-                if (!mDatabases.TryGetValue(databaseName, out database))
+                T item;
+                if (!items.TryGetValue(key, out item))
                 {
-                    database = new MongoDatabase();
-                    mDatabases.Add(databaseName, database);
+                    item = create();
+                    items.Add(key, item);
                 }
-                return database;
+                return item;
             }
         }
     }

@@ -67,6 +67,15 @@ namespace SqlServerStandIn
             throw new ArgumentException("datepart " + part + " is not served by the stand-in");
         }
 
+        /// <summary>
+        /// The part of a date argument; null when the argument is null.
+        /// </summary>
+        private static object DatePartOf(string part, object date)
+        {
+            DateTime? d = Date(date);
+            return d == null ? null : (object)DatePart(part, d.Value);
+        }
+
         [SqliteFunction(Name = "len", Arguments = 1, FuncType = FunctionType.Scalar)]
         public sealed class Len : SqliteFunction
         {
@@ -121,8 +130,7 @@ namespace SqlServerStandIn
         {
             public override object Invoke(object[] args)
             {
-                DateTime? d = Date(args[0]);
-                return d == null ? null : (object)(long)d.Value.Year;
+                return DatePartOf("year", args[0]);
             }
         }
 
@@ -131,8 +139,7 @@ namespace SqlServerStandIn
         {
             public override object Invoke(object[] args)
             {
-                DateTime? d = Date(args[0]);
-                return d == null ? null : (object)(long)d.Value.Month;
+                return DatePartOf("month", args[0]);
             }
         }
 
@@ -141,8 +148,7 @@ namespace SqlServerStandIn
         {
             public override object Invoke(object[] args)
             {
-                DateTime? d = Date(args[0]);
-                return d == null ? null : (object)(long)d.Value.Day;
+                return DatePartOf("day", args[0]);
             }
         }
 
@@ -151,8 +157,7 @@ namespace SqlServerStandIn
         {
             public override object Invoke(object[] args)
             {
-                DateTime? d = Date(args[1]);
-                return d == null ? null : (object)DatePart(Part(args[0]), d.Value);
+                return DatePartOf(Part(args[0]), args[1]);
             }
         }
 

@@ -59,10 +59,10 @@ namespace Rallevex.EnterpriseServices.DataDictionary
                 while (reader.Read())
                     tables.Add(new TableDef(reader.GetString(0)));
             }
-            ParseColumns(sqlUtil, tables);
-            ParseIdentities(sqlUtil, tables);
-            ParseDefaults(sqlUtil, tables);
-            ParseIndexes(sqlUtil, tables);
+            ReadTableRows(sqlUtil, ColumnsSql, tables, ParseColumn);
+            ReadTableRows(sqlUtil, IdentitySql, tables, ParseIdentity);
+            ReadTableRows(sqlUtil, DefaultsSql, tables, ParseDefault);
+            ReadTableRows(sqlUtil, IndexesSql, tables, ParseIndexColumn);
             return tables;
         }
 
@@ -78,30 +78,35 @@ namespace Rallevex.EnterpriseServices.DataDictionary
         }
 
         /// <summary>
-        /// INFORMATION_SCHEMA.COLUMNS lists the columns of views too; those are skipped.
+        /// Runs sql and passes each row to parseRow with the table its first column names; rows
+        /// of other tables are skipped (INFORMATION_SCHEMA.COLUMNS lists the columns of views too).
         /// </summary>
-        private static void ParseColumns(ISqlUtil sqlUtil, NamePairCollection<TableDef> tables)
+        private static void ReadTableRows(ISqlUtil sqlUtil, string sql, NamePairCollection<TableDef> tables,
+                Action<TableDef, IDataReader> parseRow)
         {
-            using (IDataReader reader = sqlUtil.ExecuteReader(ColumnsSql))
+            using (IDataReader reader = sqlUtil.ExecuteReader(sql))
             {
                 while (reader.Read())
                 {
                     TableDef table;
-                    if (!tables.TryGetValue(reader.GetString(0), out table))
-                        continue;
-
-                    MetaType meta = MetaType.CreateDefault(ToSqlDbType(reader.GetString(2)));
-                    if ((meta.IsCharType || meta.IsBinType) && !meta.IsLong && !reader.IsDBNull(3))
-                        meta.Length = Convert.ToInt32(reader[3]);
-                    if (meta.SqlDbType == SqlDbType.Decimal)
-                    {
-                        meta.Precision = Convert.ToByte(reader[4]);
-                        meta.Scale = Convert.ToByte(reader[5]);
-                    }
-                    meta.AllowNull = reader.GetString(6) == "YES";
-                    table.Columns.Add(new ColumnDef(reader.GetString(1), meta));
+                    if (tables.TryGetValue(reader.GetString(0), out table))
+                        parseRow(table, reader);
                 }
             }
+        }
+
+        private static void ParseColumn(TableDef table, IDataReader reader)
+        {
+            MetaType meta = MetaType.CreateDefault(ToSqlDbType(reader.GetString(2)));
+            if ((meta.IsCharType || meta.IsBinType) && !meta.IsLong && !reader.IsDBNull(3))
+                meta.Length = Convert.ToInt32(reader[3]);
+            if (meta.SqlDbType == SqlDbType.Decimal)
+            {
+                meta.Precision = Convert.ToByte(reader[4]);
+                meta.Scale = Convert.ToByte(reader[5]);
+            }
+            meta.AllowNull = reader.GetString(6) == "YES";
+            table.Columns.Add(new ColumnDef(reader.GetString(1), meta));
         }
 
         /// <summary>
@@ -123,32 +128,15 @@ namespace Rallevex.EnterpriseServices.DataDictionary
             }
         }
 
-        private static void ParseIdentities(ISqlUtil sqlUtil, NamePairCollection<TableDef> tables)
+        private static void ParseIdentity(TableDef table, IDataReader reader)
         {
-            using (IDataReader reader = sqlUtil.ExecuteReader(IdentitySql))
-            {
-                while (reader.Read())
-                {
-                    TableDef table;
-                    if (tables.TryGetValue(reader.GetString(0), out table))
-                        table.Columns[reader.GetString(1)].IsIdentity = true;
-                }
-            }
+            table.Columns[reader.GetString(1)].IsIdentity = true;
         }
 
-        private static void ParseDefaults(ISqlUtil sqlUtil, NamePairCollection<TableDef> tables)
+        private static void ParseDefault(TableDef table, IDataReader reader)
         {
-            using (IDataReader reader = sqlUtil.ExecuteReader(DefaultsSql))
-            {
-                while (reader.Read())
-                {
-                    TableDef table;
-                    if (!tables.TryGetValue(reader.GetString(0), out table))
-                        continue;
-                    ColumnDef col = table.Columns[reader.GetString(1)];
-                    col.Default = new DefaultDef(reader.GetString(2), ParseDefaultValue(reader.GetString(3), col.Meta));
-                }
-            }
+            ColumnDef col = table.Columns[reader.GetString(1)];
+            col.Default = new DefaultDef(reader.GetString(2), ParseDefaultValue(reader.GetString(3), col.Meta));
         }
 
         /// <summary>
@@ -186,40 +174,31 @@ namespace Rallevex.EnterpriseServices.DataDictionary
         /// The primary key and unique constraints are indexes too: they become the table's
         /// PrimaryKey and the columns' Unique; the other indexes go to Indexes.
         /// </summary>
-        private static void ParseIndexes(ISqlUtil sqlUtil, NamePairCollection<TableDef> tables)
+        private static void ParseIndexColumn(TableDef table, IDataReader reader)
         {
-            using (IDataReader reader = sqlUtil.ExecuteReader(IndexesSql))
+            string indexName = reader.GetString(1);
+            bool clustered = reader.GetString(2) == "CLUSTERED";
+            string column = reader.GetString(5);
+            if (Convert.ToBoolean(reader[3]))
             {
-                while (reader.Read())
+                table.CreateOrAddPrimarKey(column, indexName, clustered);
+            }
+            else if (Convert.ToBoolean(reader[4]))
+            {
+                table.Columns[column].Unique = new UniqueDef(indexName);
+            }
+            else
+            {
+                IndexDef index;
+                if (!table.Indexes.TryGetValue(indexName, out index))
                 {
-                    TableDef table;
-                    if (!tables.TryGetValue(reader.GetString(0), out table))
-                        continue;
-                    string indexName = reader.GetString(1);
-                    bool clustered = reader.GetString(2) == "CLUSTERED";
-                    string column = reader.GetString(5);
-                    if (Convert.ToBoolean(reader[3]))
-                    {
-                        table.CreateOrAddPrimarKey(column, indexName, clustered);
-                    }
-                    else if (Convert.ToBoolean(reader[4]))
-                    {
-                        table.Columns[column].Unique = new UniqueDef(indexName);
-                    }
-                    else
-                    {
-                        IndexDef index;
-                        if (!table.Indexes.TryGetValue(indexName, out index))
-                        {
-                            index = new IndexDef(clustered ? IndexType.Clustered : IndexType.Normal, indexName, table.PhyName);
-                            table.Indexes.Add(index);
-                        }
-                        if (Convert.ToBoolean(reader[7]))
-                            index.Includes.Add(column);
-                        else
-                            index.Columns.Add(new IndexColumnDef(column, Convert.ToBoolean(reader[6])));
-                    }
+                    index = new IndexDef(clustered ? IndexType.Clustered : IndexType.Normal, indexName, table.PhyName);
+                    table.Indexes.Add(index);
                 }
+                if (Convert.ToBoolean(reader[7]))
+                    index.Includes.Add(column);
+                else
+                    index.Columns.Add(new IndexColumnDef(column, Convert.ToBoolean(reader[6])));
             }
         }
     }

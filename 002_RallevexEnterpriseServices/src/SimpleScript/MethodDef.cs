@@ -90,7 +90,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
 
         public static MethodDef RealClassMethod(MethodInfo method)
         {
-            return new RealClassMethodDef(method);
+            return new InternalMethodDef(method);
         }
 
         public static MethodDef RealConstructor(ConstructorInfo ctor)

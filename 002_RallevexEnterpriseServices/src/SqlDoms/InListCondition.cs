@@ -28,14 +28,7 @@ namespace Rallevex.EnterpriseServices.SqlDoms
         /// </summary>
         public override BuildStates Build(BuildContext context)
         {
-            Expression.Build(context);
-            if (Not)
-                context.Append(" NOT IN (");
-            else
-                context.Append(" IN (");
-            List.Build(context);
-            context.Append(")");
-
+            SqlDomUtil.BuildIn(context, this, List);
             return BuildStates.None;
         }
     }

@@ -17,13 +17,7 @@ namespace Rallevex.EnterpriseServices.SqlDoms
         /// </summary>
         public override BuildStates Build(BuildContext context)
         {
-            Expression.Build(context);
-            if (Not)
-                context.Append(" NOT IN (");
-            else
-                context.Append(" IN (");
-            mSubQuery.Build(context);
-            context.Append(")");
+            SqlDomUtil.BuildIn(context, this, mSubQuery);
             return BuildStates.None;
         }
     }

@@ -18,10 +18,7 @@ namespace Rallevex.EnterpriseServices.SqlDoms
         public override BuildStates Build(BuildContext context)
         {
             Expression.Build(context);
-            if (Not)
-                context.Append(" NOT LIKE ");
-            else
-                context.Append(" LIKE ");
+            context.Append(Not ? " NOT LIKE " : " LIKE ");
             mPattern.Build(context);
             return BuildStates.None;
         }

@@ -29,6 +29,17 @@ namespace Rallevex.EnterpriseServices.SqlDoms
             return BuildInnerSqlDom(context, dom, 100);
         }
 
+        /// <summary>
+        /// Builds "expr IN (items)", or "expr NOT IN (items)", for the IN conditions.
+        /// </summary>
+        public static void BuildIn(BuildContext context, NotableCondition condition, ISqlDom items)
+        {
+            condition.Expression.Build(context);
+            context.Append(condition.Not ? " NOT IN (" : " IN (");
+            items.Build(context);
+            context.Append(")");
+        }
+
         public static bool HasContent(BuildStates states)
         {
             return (states & BuildStates.NoContent) == 0;

@@ -82,49 +82,12 @@ namespace Rallevex.Utils.Data
 
         public int ExecuteNonQuery(string sql, string paramList, params object[] sqlParams)
         {
-            validDisposed();
-            Context context = Current;
-            try
-            {
-                using (TCommand cmd = GetCommand(context, sql, paramList, sqlParams))
-                {
-                    using (PerfBench(context.Connection, sql))
-                    {
-                        return cmd.ExecuteNonQuery();
-                    }
-                }
-            }
-            catch (TException e)
-            {
-                throw mService.WrapException(e);
-            }
+            return Execute(sql, paramList, sqlParams, cmd => cmd.ExecuteNonQuery());
         }
 
         public int ExecuteNonQuery(string sql, IEnumerable<IDbDataParameter> parameters)
         {
-            validDisposed();
-            Context context = Current;
-            try
-            {
-                using (TCommand cmd = GetCommand(context, sql, parameters))
-                {
-                    try
-                    {
-                        using (PerfBench(context.Connection, sql))
-                        {
-                            return cmd.ExecuteNonQuery();
-                        }
-                    }
-                    finally
-                    {
-                        cmd.Parameters.Clear();
-                    }
-                }
-            }
-            catch (TException e)
-            {
-                throw mService.WrapException(e);
-            }
+            return Execute(sql, parameters, cmd => cmd.ExecuteNonQuery());
         }
 
         public object ExecuteScalar(string sql)
@@ -134,49 +97,12 @@ namespace Rallevex.Utils.Data
 
         public object ExecuteScalar(string sql, string paramList, params object[] sqlParams)
         {
-            validDisposed();
-            Context context = Current;
-            try
-            {
-                using (TCommand cmd = GetCommand(context, sql, paramList, sqlParams))
-                {
-                    using (PerfBench(context.Connection, sql))
-                    {
-                        return cmd.ExecuteScalar();
-                    }
-                }
-            }
-            catch (TException e)
-            {
-                throw mService.WrapException(e);
-            }
+            return Execute(sql, paramList, sqlParams, cmd => cmd.ExecuteScalar());
         }
 
         public object ExecuteScalar(string sql, IEnumerable<IDbDataParameter> parameters)
         {
-            validDisposed();
-            Context context = Current;
-            try
-            {
-                using (TCommand cmd = GetCommand(context, sql, parameters))
-                {
-                    try
-                    {
-                        using (PerfBench(context.Connection, sql))
-                        {
-                            return cmd.ExecuteScalar();
-                        }
-                    }
-                    finally
-                    {
-                        cmd.Parameters.Clear();
-                    }
-                }
-            }
-            catch (TException e)
-            {
-                throw mService.WrapException(e);
-            }
+            return Execute(sql, parameters, cmd => cmd.ExecuteScalar());
         }
 
         public IDataReader ExecuteReader(string sql)
@@ -199,29 +125,7 @@ namespace Rallevex.Utils.Data
 
         public IDataReader ExecuteReader(string sql, IEnumerable<IDbDataParameter> parameters)
         {
-            validDisposed();
-            Context context = Current;
-            try
-            {
-                using (TCommand cmd = GetCommand(context, sql, parameters))
-                {
-                    try
-                    {
-                        using (PerfBench(context.Connection, sql))
-                        {
-                            return cmd.ExecuteReader();
-                        }
-                    }
-                    finally
-                    {
-                        cmd.Parameters.Clear();
-                    }
-                }
-            }
-            catch (TException e)
-            {
-                throw mService.WrapException(e);
-            }
+            return Execute(sql, parameters, cmd => cmd.ExecuteReader());
         }
 
         public DataSet ExecuteSql(string sql, IEnumerable<IDbDataParameter> parameters)
@@ -236,40 +140,14 @@ namespace Rallevex.Utils.Data
         /// </summary>
         public void ExecuteSql(string sql, string newTableName, DataSet ds, IEnumerable<IDbDataParameter> parameters)
         {
-            validDisposed();
-            Context context = Current;
-            try
+            Execute(sql, parameters, cmd =>
             {
-                using (TCommand cmd = GetCommand(context, sql, parameters))
+                using (TDataAdapter adapter = new TDataAdapter())
                 {
-                    try
-                    {
-                        using (TDataAdapter adapter = new TDataAdapter())
-                        {
-                            adapter.SelectCommand = cmd;
-                            using (PerfBench(context.Connection, sql))
-                            {
-                                if (string.IsNullOrEmpty(newTableName))
-                                {
-                                    adapter.Fill(ds);
-                                }
-                                else
-                                {
-                                    adapter.Fill(ds, newTableName);
-                                }
-                            }
-                        }
-                    }
-                    finally
-                    {
-                        cmd.Parameters.Clear();
-                    }
+                    adapter.SelectCommand = cmd;
+                    return string.IsNullOrEmpty(newTableName) ? adapter.Fill(ds) : adapter.Fill(ds, newTableName);
                 }
-            }
-            catch (TException e)
-            {
-                throw mService.WrapException(e);
-            }
+            });
         }
 
         /// <summary>
@@ -445,6 +323,54 @@ namespace Rallevex.Utils.Data
                 {
                     SqlUtilTracer.PerfRec.Records.Add(new SqlUtilTraceRec(mRec.ConnectionId, mRec.Sql, mRec.ElapsedTicks));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Runs one command on the current connection (with the dynamic parameters of paramList),
+        /// timed by PerfBench; provider errors are wrapped.
+        /// </summary>
+        private T Execute<T>(string sql, string paramList, object[] sqlParams, Func<TCommand, T> run)
+        {
+            return Execute(sql, context => GetCommand(context, sql, paramList, sqlParams), run);
+        }
+
+        /// <summary>
+        /// As above with the caller's parameters, which are taken off the command afterwards so
+        /// that the caller may use them again.
+        /// </summary>
+        private T Execute<T>(string sql, IEnumerable<IDbDataParameter> parameters, Func<TCommand, T> run)
+        {
+            return Execute(sql, context => GetCommand(context, sql, parameters), cmd =>
+            {
+                try
+                {
+                    return run(cmd);
+                }
+                finally
+                {
+                    cmd.Parameters.Clear();
+                }
+            });
+        }
+
+        private T Execute<T>(string sql, Func<Context, TCommand> newCommand, Func<TCommand, T> run)
+        {
+            validDisposed();
+            Context context = Current;
+            try
+            {
+                using (TCommand cmd = newCommand(context))
+                {
+                    using (PerfBench(context.Connection, sql))
+                    {
+                        return run(cmd);
+                    }
+                }
+            }
+            catch (TException e)
+            {
+                throw mService.WrapException(e);
             }
         }
 

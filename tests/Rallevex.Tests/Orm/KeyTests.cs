@@ -51,12 +51,7 @@ namespace Rallevex.Tests.Orm
         {
             OrmTicket first = new OrmTicket { Title = "a" };
             OrmTicket second = new OrmTicket { Title = "b" };
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(first);
-                session.Insert(second);
-                session.Commit();
-            }
+            OrmDb.Insert(first, second);
 
             Assert.Equal(first.No + 1, second.No);
             using (IDmoSessionWithTransaction session = Dmo.NewSession(SessionBehaviors.NoTransaction))
@@ -70,12 +65,7 @@ namespace Rallevex.Tests.Orm
         {
             OrmNote first = new OrmNote { Text = "x" };
             OrmNote second = new OrmNote { Text = "y" };
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(first);
-                session.Insert(second);
-                session.Commit();
-            }
+            OrmDb.Insert(first, second);
 
             Assert.Equal(typeof(OrmNote), second.ID.EntityClass);
             Assert.Equal(first.ID.No + 1, second.ID.No);
@@ -86,11 +76,7 @@ namespace Rallevex.Tests.Orm
         public void RowVersionRejectsAStaleUpdate()
         {
             OrmStock stock = new OrmStock { ID = 1, Label = "L" };
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(stock);
-                session.Commit();
-            }
+            OrmDb.Insert(stock);
             Assert.Equal(0, stock.Version);
             OrmStock stale = (OrmStock)Dmo.Load(typeof(OrmStock), 1);
 

@@ -46,12 +46,7 @@ namespace Rallevex.Tests.Orm
         public MappingTests()
         {
             OrmDb.Tables(typeof(OrmCustomer), typeof(OrmOrder), typeof(OrmOrderLine));
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(new OrmCustomer { ID = 1, Name = "Ann", Credit = 500 });
-                session.Insert(new OrmCustomer { ID = 2, Name = "Bob" });
-                session.Commit();
-            }
+            OrmDb.Insert(new OrmCustomer { ID = 1, Name = "Ann", Credit = 500 }, new OrmCustomer { ID = 2, Name = "Bob" });
         }
 
         private static OrmOrder LoadOrder(int id)
@@ -62,11 +57,7 @@ namespace Rallevex.Tests.Orm
         [Fact]
         public void ReferenceFieldIsReadThroughItsJoinAndNeverWritten()
         {
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(new OrmOrder { ID = 10, CustomerID = 1, CustomerName = "ignored" });
-                session.Commit();
-            }
+            OrmDb.Insert(new OrmOrder { ID = 10, CustomerID = 1, CustomerName = "ignored" });
 
             Assert.Equal("Ann", LoadOrder(10).CustomerName);
         }
@@ -77,11 +68,7 @@ namespace Rallevex.Tests.Orm
             OrmOrder order = new OrmOrder { ID = 20, CustomerID = 2 };
             order.Lines.Add(new OrmOrderLine { LineNo = 2, Item = "b" });
             order.Lines.Add(new OrmOrderLine { LineNo = 1, Item = "a" });
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(order);
-                session.Commit();
-            }
+            OrmDb.Insert(order);
 
             OrmOrder loaded = LoadOrder(20);
             Assert.Equal(new[] { "a", "b" }, loaded.Lines.Select(x => x.Item));

@@ -17,6 +17,19 @@ namespace Rallevex.Tests.Orm
             TestDB.ReCreateTables(Instance, dmos);
         }
 
+        /// <summary>Inserts the objects in one session and commits.</summary>
+        public static void Insert(params object[] dmos)
+        {
+            using (IDmoSessionWithTransaction session = Dmo.NewSession())
+            {
+                foreach (object dmo in dmos)
+                {
+                    session.Insert(dmo);
+                }
+                session.Commit();
+            }
+        }
+
         public ISqlUtil CreateSqlUtil()
         {
             return new SqlUtil(ConnectionString);

@@ -38,11 +38,7 @@ namespace Rallevex.Tests.Orm
         public void UpdateTablesAltersAChangedClassOnceAndKeepsItsRows()
         {
             OrmDb.Tables(typeof(OrmGrow));
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(new OrmGrow { ID = 1, Name = "a" });
-                session.Commit();
-            }
+            OrmDb.Insert(new OrmGrow { ID = 1, Name = "a" });
 
             StringBuilder first = new StringBuilder();
             StringBuilder second = new StringBuilder();
@@ -63,12 +59,7 @@ namespace Rallevex.Tests.Orm
         public void TestDBTruncatesAndDropsTheTablesOfClasses()
         {
             OrmDb.Tables(typeof(OrmTicket));
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(new OrmTicket { Title = "a" });
-                session.Insert(new OrmTicket { Title = "b" });
-                session.Commit();
-            }
+            OrmDb.Insert(new OrmTicket { Title = "a" }, new OrmTicket { Title = "b" });
 
             TestDB.TruncateTables(OrmDb.Instance, typeof(OrmTicket));
             OrmTicket next = new OrmTicket { Title = "c" };

@@ -77,11 +77,7 @@ namespace Rallevex.Tests.Orm
         [Fact]
         public void DmoLoadReadsByKeyWithoutASessionOfItsOwn()
         {
-            using (IDmoSessionWithTransaction session = Dmo.NewSession())
-            {
-                session.Insert(new OrmCustomer { ID = 7, Name = "Dee" });
-                session.Commit();
-            }
+            OrmDb.Insert(new OrmCustomer { ID = 7, Name = "Dee" });
 
             Assert.Equal("Dee", ((OrmCustomer)Dmo.Load(typeof(OrmCustomer), 7)).Name);
         }

@@ -2,8 +2,9 @@ using System.Reflection;
 
 namespace Rallevex.EnterpriseServices.SimpleScript.TypeSystems {
     /// <summary>
-    /// A static method of a built-in table (BuiltinFunction, ListMethods...); a method of a value
-    /// takes the value as its ThisArg argument 0.
+    /// A static method of a built-in table (BuiltinFunction, ListMethods...), where a method of a
+    /// value takes the value as its ThisArg argument 0; also a static .NET method or static property
+    /// accessor. Called without a receiver.
     /// </summary>
     internal sealed class InternalMethodDef : MethodDef {
         public InternalMethodDef(MethodInfo method) : base(method) {

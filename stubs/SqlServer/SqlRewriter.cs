@@ -208,15 +208,6 @@ namespace SqlServerStandIn
                         case "@@trancount":
                             tokens.Add(new Token(TokenKind.Number, inTransaction ? "1" : "0"));
                             continue;
-                        case "@@error":
-                            tokens.Add(new Token(TokenKind.Number, "0"));
-                            continue;
-                        case "@@spid":
-                            tokens.Add(new Token(TokenKind.Number, "51"));
-                            continue;
-                        case "@@version":
-                            tokens.Add(Token.Str("Microsoft SQL Server 2012 (SQL Server stand-in over SQLite)"));
-                            continue;
                     }
                 }
                 if (t.Kind == TokenKind.Word && next != null && next.Text == "(")

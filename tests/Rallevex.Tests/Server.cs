@@ -35,7 +35,7 @@ namespace Rallevex.Tests
         {
             // NamedValue.Init may run once per process and NamedValueLookupTests makes that call, so the
             // server gets no namedvalues= setting here; its id types are scanned as the server scans its own.
-            new Utils.NamedValueLookupTests();
+            Utils.NamedValueLookupTests.EnsureInit();
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;

@@ -13,6 +13,14 @@ namespace Rallevex.EnterpriseServices.Calc
         {
         }
 
+        /// <summary>
+        /// A formula is the whole line, so a symbol left after the expression is a syntax error.
+        /// </summary>
+        public override IExpression Parse()
+        {
+            return doParse();
+        }
+
         protected override IExpression ParseSubExpr()
         {
             if (!mList.EOF)

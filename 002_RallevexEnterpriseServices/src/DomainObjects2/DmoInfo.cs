@@ -189,8 +189,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
         IDmoInserterFactory mInserterFactory = DefaultTasksFactory.Default;
         IDmoDeleterFactory mDeleterFactory = DefaultTasksFactory.Default;
         /// <summary>
-        /// This field is replaced only when a row version field exists, because only
-        /// RowVersionFactory also handles delete by id, and when delete triggers are registered.
+        /// This field is replaced only when a row version field exists (only RowVersionFactory
+        /// also handles delete by id) or when delete triggers are registered.
         /// </summary>
         IDmoDeleterByIDFactory mDeleterByIDFactory = DefaultTasksFactory.Default;
         IDmoUpdaterFactory mUpdaterFactory = DefaultTasksFactory.Default;

@@ -11,15 +11,10 @@ namespace Rallevex.EnterpriseServices.ExtPropertyStore
         /// <summary>
         /// Sets the service that stores the extension properties. Without one no type has any.
         /// </summary>
-        public static void RegisterService(IExtPropertyService service)
+        public static void Init(IExtPropertyService service)
         {
-            ResetUtil.Add(Reset);
             mService = service;
-        }
-
-        private static void Reset()
-        {
-            mService = null;
+            ResetUtil.Add(() => mService = null);
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
         /// <summary>
         /// Parses up to the end of the line or an end symbol, which is not consumed.
         /// </summary>
-        public IExpression Parse()
+        public virtual IExpression Parse()
         {
             return doParse(sEndSymbols);
         }

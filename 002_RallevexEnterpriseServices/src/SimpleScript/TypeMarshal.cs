@@ -152,7 +152,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
             }
             if (typeof(IEnumerable).IsAssignableFrom(type))
             {
-                throw new ExecutionException(ErrorCode.RequireList, "'" + val + "'不是列表。");
+                throw new ExecutionException(ErrorCode.FunctionError, "'" + val + "'不是列表。");
             }
             return val;
         }

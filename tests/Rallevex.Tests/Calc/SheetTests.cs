@@ -203,13 +203,7 @@ namespace Rallevex.Tests.Calc
             s.Refresh();
             var error = Assert.IsType<ErrorRec>(Value(s, x, 0));
             Assert.Equal(ErrorValue.Error, error.Value);
-        }
-
-        [Fact]
-        public void CycleMessage()
-        {
-            Sheet s = Compute("a1|=b1", "b1|=a1");
-            Assert.Equal("公式不能循环引用", ((ErrorRec)Value(s, 1, 0)).Message);
+            Assert.Equal("公式不能循环引用", error.Message);
         }
 
         [Theory]
@@ -217,6 +211,8 @@ namespace Rallevex.Tests.Calc
         [InlineData("=NOSUCH(1)", "InvalidName")]
         [InlineData("=1 +", "Error")]
         [InlineData("=a1:", "Error")]
+        [InlineData("=1)", "Error")]
+        [InlineData("=FORMAT(\"{0}\", 1)", "Error")]
         [InlineData("=ROUND(1)", "InvalidNum")]
         public void FormulaErrorsAreValues(string formula, string expected)
         {

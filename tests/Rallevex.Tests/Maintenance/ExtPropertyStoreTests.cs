@@ -63,7 +63,7 @@ namespace Rallevex.Tests.Maintenance
 
         private static ITypeDesc Product()
         {
-            ExtPropertyStoreUtil.RegisterService(Service);
+            ExtPropertyStoreUtil.Init(Service);
             return TypeDesc.Get(typeof(MxProduct));
         }
 

@@ -100,7 +100,8 @@ namespace Rallevex.Tests.Messaging
             sw.QueueSend("/a/System/Now", msg, typeof(RecordingCallback));
 
             WaitFor(store, "TransportError " + msg.ID);
-            Assert.Contains("OnTransportError " + msg.ID, RecordingCallback.Calls);
+            // The store hears of the error before the callback does.
+            Assert.True(SpinWait.SpinUntil(() => RecordingCallback.Calls.Contains("OnTransportError " + msg.ID), 20000));
             Assert.Equal(msg.ID, store.GetLastRemainMessages().Single().Item1.ID);
 
             // The endpoint comes back: the next retry (1 s after the first failure, then 2 s, 4 s...) gets through.

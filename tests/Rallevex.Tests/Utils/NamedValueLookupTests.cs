@@ -67,7 +67,7 @@ namespace Rallevex.Tests.Utils
         private static readonly object mInitLock = new object();
         private static bool mInited;
 
-        public NamedValueLookupTests()
+        internal static void EnsureInit()
         {
             lock (mInitLock)
             {
@@ -78,6 +78,11 @@ namespace Rallevex.Tests.Utils
                     mInited = true;
                 }
             }
+        }
+
+        public NamedValueLookupTests()
+        {
+            EnsureInit();
         }
 
         [Fact]

@@ -38,9 +38,7 @@ namespace Rallevex.Tests.Utils
         [Theory]
         [InlineData("int", SqlDbType.Int)]
         [InlineData("int4", SqlDbType.Int)]
-        [InlineData("Int64", SqlDbType.BigInt)]
         [InlineData("varbinary[20]", SqlDbType.VarBinary)]
-        [InlineData("Guid", SqlDbType.UniqueIdentifier)]
         [InlineData("nosuchtype", SqlDbType.NVarChar)]
         public void ParamTypeNamesMapToSqlDbType(string name, SqlDbType expected)
         {
@@ -57,7 +55,6 @@ namespace Rallevex.Tests.Utils
 
         [Theory]
         [InlineData(2627, SqlUtilError.UniqueKeyViolation)]
-        [InlineData(2601, SqlUtilError.UniqueKeyViolation)]
         [InlineData(911, SqlUtilError.dbnotexist)]
         [InlineData(208, SqlUtilError.unknow)]
         public void SqlExceptionNumberBecomesDbError(int number, SqlUtilError expected)

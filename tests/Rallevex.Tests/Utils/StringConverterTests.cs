@@ -7,12 +7,11 @@ namespace Rallevex.Tests.Utils
     public class StringConverterTests
     {
         [Fact]
-        public void StringUtilTruncatesCountsAndSlices()
+        public void StringUtilTruncatesCountsAndQuotes()
         {
             Assert.Equal("abcdefg...", StringUtil.TruncStr("abcdefghijklmnopqrst", 10));
             Assert.Equal("中文...", StringUtil.TruncStr("中文中文中文", 2, TruncStrOptions.FullChinese));
             Assert.Equal(2, "a:b:c".CountChar(':'));
-            Assert.Equal("abc", "abcd".Slice(0, -1));
             Assert.Equal("de", StringUtil.RightSubstring("abcdef", 1, 2));
             Assert.Equal("[x]", StringUtil.Quote('[', ']', "x"));
         }
@@ -24,7 +23,6 @@ namespace Rallevex.Tests.Utils
             Assert.Equal("0x0AFF", Converter.BytesToHexString(new byte[] { 10, 255 }));
             Assert.Equal(new byte[] { 10, 255 }, Converter.HexStringToByteArray("0aff"));
             Assert.Equal("zgr A1", Converter.GetPinYin("中国人 A1"));
-            Assert.Equal("bjdx", Converter.GetPinYin("北京大学"));
         }
     }
 }

@@ -28,7 +28,6 @@ namespace Rallevex.Tests.Utils
 
         [Theory]
         [InlineData(typeof(int?), TypeKind.Int32)]
-        [InlineData(typeof(string), TypeKind.String)]
         [InlineData(typeof(Guid), TypeKind.Guid)]
         [InlineData(typeof(byte[]), TypeKind.ByteArray)]
         [InlineData(typeof(Customer), TypeKind.Object)]

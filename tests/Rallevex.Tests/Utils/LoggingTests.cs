@@ -7,6 +7,13 @@ using Xunit;
 
 namespace Rallevex.Tests.Utils
 {
+    /// <summary>Log and Console.Error are process-wide: nothing else may log while this test owns them.</summary>
+    [CollectionDefinition("Logging", DisableParallelization = true)]
+    public sealed class LoggingCollection
+    {
+    }
+
+    [Collection("Logging")]
     public class LoggingTests
     {
         [Fact]

@@ -57,38 +57,7 @@ namespace Rallevex.EnterpriseServices.SqlDoms
 
         public static string SqlBinaryOperatorToString(SqlBinaryOperatorType op)
         {
-            switch (op)
-            {
-                case SqlBinaryOperatorType.Add:
-                case SqlBinaryOperatorType.StringConcat:
-                    return "+";
-                case SqlBinaryOperatorType.Subtract:
-                    return "-";
-                case SqlBinaryOperatorType.Multiply:
-                    return "*";
-                case SqlBinaryOperatorType.Divide:
-                    return "/";
-                case SqlBinaryOperatorType.Equal:
-                    return "=";
-                case SqlBinaryOperatorType.InEqual:
-                    return "<>";
-                case SqlBinaryOperatorType.GreaterThan:
-                    return ">";
-                case SqlBinaryOperatorType.GreaterThanOrEqual:
-                    return ">=";
-                case SqlBinaryOperatorType.LessThan:
-                    return "<";
-                case SqlBinaryOperatorType.LessThanOrEqual:
-                    return "<=";
-                case SqlBinaryOperatorType.BitAnd:
-                    return "&";
-                case SqlBinaryOperatorType.BitOr:
-                    return "|";
-                case SqlBinaryOperatorType.BitXor:
-                    return "^";
-                default:
-                    throw new ArgumentOutOfRangeException("op");
-            }
+            return DomainObjects2.DQuery.DQuerySqlVisitor.BinOperatorToSql(op);
         }
     }
 }

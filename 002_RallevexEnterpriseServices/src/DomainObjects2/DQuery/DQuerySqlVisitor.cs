@@ -68,7 +68,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery {
             mBuf.AppendSpace();
         }
 
-        private static string BinOperatorToSql(SqlBinaryOperatorType binOp) {
+        internal static string BinOperatorToSql(SqlBinaryOperatorType binOp) {
             switch (binOp) {
                 case SqlBinaryOperatorType.Add:
                 case SqlBinaryOperatorType.StringConcat:

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Rallevex.EnterpriseServices.SimpleScript;
+using Rallevex.Utils;
 
 namespace Rallevex.EnterpriseServices.Calc
 {
@@ -113,9 +114,14 @@ namespace Rallevex.EnterpriseServices.Calc
             if (GetNDigit(2, out month) && SkipChar('/') && GetNDigit(2, out day) && SkipChar('/') && GetNDigit(4, out year)
                 || RewindBuf(pos) && GetNDigit(4, out year) && SkipChar('-') && GetNDigit(2, out month) && SkipChar('-') && GetNDigit(2, out day))
             {
-                // An out-of-range month or day makes this constructor throw, which Parse does not
-                // catch.
-                result = new DateTime(year, month, day);
+                try
+                {
+                    result = new DateTime(year, month, day);
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    throw new RallevexLibException("'" + mRawString + "'不是正确的日期。");
+                }
                 return true;
             }
 

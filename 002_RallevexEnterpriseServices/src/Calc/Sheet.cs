@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -257,7 +258,10 @@ namespace Rallevex.EnterpriseServices.Calc
                 {
                     writer.Write(Util.CellAddrToString(kvp.Key));
                     writer.Write('|');
-                    writer.WriteLine(kvp.Value.Value);
+                    // In the invariant forms that PrimitiveParser reads back.
+                    object value = kvp.Value.Value;
+                    writer.WriteLine(value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
+                        : Convert.ToString(value, CultureInfo.InvariantCulture));
                 }
             }
         }

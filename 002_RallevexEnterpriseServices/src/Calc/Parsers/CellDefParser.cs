@@ -1,4 +1,5 @@
 using Rallevex.Drawing;
+using Rallevex.Utils;
 
 namespace Rallevex.EnterpriseServices.Calc.Parsers
 {
@@ -25,11 +26,18 @@ namespace Rallevex.EnterpriseServices.Calc.Parsers
             Sheet.Add(p, CreateCell(s, 1, 1));
         }
 
-        private static Cell CreateCell(string s, int colSpan, int rowSpan)
+        private Cell CreateCell(string s, int colSpan, int rowSpan)
         {
             if (s.Length > 0 && s[0] == '=')
                 return new Cell(null, s.Substring(1), colSpan, rowSpan);
-            return new Cell(PrimitiveParser.Parse(s), null, colSpan, rowSpan);
+            try
+            {
+                return new Cell(PrimitiveParser.Parse(s), null, colSpan, rowSpan);
+            }
+            catch (RallevexLibException e)
+            {
+                throw new RallevexLibException(e.Message + "行号：" + LineNo);
+            }
         }
     }
 }

@@ -48,6 +48,9 @@ namespace Rallevex.EnterpriseServices.DFXaml2
                 // the same defaults.
                 if (ShouldSerize(val, DefaultValue)) {
                     var strVal = Converter.ConvertToInvariantString(val);
+                    // A leading '{' gets the "{}" escape, so it reads back as text.
+                    if (strVal.StartsWith("{"))
+                        strVal = "{}" + strVal;
                     node.SetAttributeValue(PropName, strVal);
                 }
             }

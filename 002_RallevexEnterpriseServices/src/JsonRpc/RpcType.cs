@@ -364,8 +364,7 @@ namespace Rallevex.EnterpriseServices.JsonRpc
 
         static bool IsNamedValue(string rpcType)
         {
-            // Not anchored, so the pattern may match anywhere within a longer string.
-            return Regex.IsMatch(rpcType, @"namedvalue\(/[/\w]+\)", RegexOptions.Singleline);
+            return Regex.IsMatch(rpcType, @"^namedvalue\(/[/\w]+\)$", RegexOptions.Singleline);
         }
 
         static bool IsTable(string rpcType)
@@ -385,7 +384,7 @@ namespace Rallevex.EnterpriseServices.JsonRpc
 
         public static bool IsManyList(string rpcType)
         {
-            return Regex.IsMatch(rpcType, @"onetomany\(/[/\w]+\)", RegexOptions.Singleline);
+            return Regex.IsMatch(rpcType, @"^onetomany\(/[/\w]+\)$", RegexOptions.Singleline);
         }
 
         internal static bool IsRpcObject(string rpcType)

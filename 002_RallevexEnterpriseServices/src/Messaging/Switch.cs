@@ -198,19 +198,18 @@ namespace Rallevex.EnterpriseServices.Messaging
 
             if (ep == BroadcastAlias)
             {
-                // Each alias is queued separately, and this includes the default alias. The
-                // callback type is not passed on to these sends.
+                // Each alias but the default is queued separately. The callback type is not passed
+                // on to these sends.
                 foreach (string e in mEndPoints.Keys)
                 {
-                    if (e != msg.Sender)
+                    if (e != msg.Sender && e != mDefaultAlias)
                     {
                         QueueSend("/" + e + cmd, msg);
                     }
                 }
                 if (mDefaultAlias != null)
                 {
-                    // This goes to the default alias's queue a second time, wrapped as a broadcast
-                    // proxy message.
+                    // The default alias gets the broadcast once, wrapped as a broadcast proxy message.
                     DefaultSendQueue.Add(RepackProxyMessage(BroadcastAlias, msg), callbackType);
                 }
 

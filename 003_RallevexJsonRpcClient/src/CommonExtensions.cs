@@ -27,7 +27,8 @@ namespace Rallevex.JsonRpc.Client
 
         public static int IndexOf<T>(this IEnumerable<T> self, Func<T, bool> filter)
         {
-            return self.TakeWhile(item => !filter(item)).Count() - 1;
+            int count = self.TakeWhile(item => !filter(item)).Count();
+            return self.Skip(count).Any() ? count : -1;
         }
 
         public static bool IsEmpty<T>(this IList<T> self)

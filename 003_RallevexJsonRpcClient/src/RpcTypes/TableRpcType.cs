@@ -32,6 +32,10 @@ namespace Rallevex.JsonRpc.Client.RpcTypes {
                 // decode the cells.
                 WriteColumns(writer, table.Columns);
                 WriteRows(writer, table);
+                if (table.HasSumRow) {
+                    writer.WriteName("sumrow");
+                    WriteRow(writer, table.Columns, table.SumRow);
+                }
             }
             writer.EndObject();
         }

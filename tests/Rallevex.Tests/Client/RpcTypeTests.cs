@@ -98,7 +98,7 @@ namespace Rallevex.Tests.Client
         }
 
         [Fact]
-        public void TableReadsColumnsRowsAndSumRowAndWritesColumnsAndRows()
+        public void TableReadsAndWritesColumnsRowsAndSumRow()
         {
             var rpcType = mClient.Parse("table");
             var json = "{\"_meta\":[{\"name\":\"A\",\"type\":\"int\"},{\"name\":\"B\",\"type\":\"str\"}],\"rows\":[[1,\"x\"],[2,null]]";
@@ -108,7 +108,7 @@ namespace Rallevex.Tests.Client
             Assert.Equal(2, table.Rows.Count);
             Assert.Equal("x", table.Rows[0][1]);
             Assert.Equal(3, table.SumRow[0]);
-            Assert.Equal(json + "}", ToJson(rpcType, table));
+            Assert.Equal(json + ",\"sumrow\":[3,null]}", ToJson(rpcType, table));
         }
     }
 }

@@ -16,6 +16,7 @@ namespace Rallevex.WinForms
 		private readonly CommandManager mCommandManager;
 		private readonly UISpace mUISpace;
 		private readonly DomainSpace mDomainSpace;
+		private bool mRestored;
 
 		/// <summary>
 		/// "this" is registered so that commands such as CloseCommand can reach the form.
@@ -40,9 +41,12 @@ namespace Rallevex.WinForms
 		protected override void OnVisibleChanged(EventArgs e)
 		{
 			base.OnVisibleChanged(e);
-			// Restores state each time the form becomes visible, not just the first time.
-			if (Visible)
+			// Restores state once, when the form first becomes visible.
+			if (Visible && !mRestored)
+			{
+				mRestored = true;
 				RestoreCustomState();
+			}
 		}
 
 		protected override void Dispose(bool disposing)

@@ -41,6 +41,11 @@ namespace Rallevex.Tests.WinForms
                     Assert.Null(second.Note);
                     second.Show();
                     Assert.Equal(note, second.Note);
+                    // Shown again in the same session, it keeps what was edited.
+                    second.Note = "edited";
+                    second.Hide();
+                    second.Show();
+                    Assert.Equal("edited", second.Note);
                 }
             });
         }

@@ -9,7 +9,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
     using Rallevex.Utils.Serialization;
 
     
-    internal sealed class DBBackupFileDataSource : IDataTransferDataSource
+    public sealed class DBBackupFileDataSource : IDataTransferDataSource
     {
         private readonly DBBackupFileReader mReader;
         private readonly OrderedDictionary mCurrentRow;

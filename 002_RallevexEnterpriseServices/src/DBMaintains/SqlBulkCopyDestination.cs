@@ -12,7 +12,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 	/// <summary>
 	/// 可以把数据直接写入指定的目的表
 	/// </summary>
-	sealed class SqlBulkCopyDestination :  IDataTransferDestination
+	public sealed class SqlBulkCopyDestination :  IDataTransferDestination
 	{
 		/// <summary>
 		/// One reader is queued per 100 rows, and the same number is used as the SqlBulkCopy batch
@@ -111,7 +111,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 		/// </summary>
 		public void Dispose()
 		{
-			// Does not flush or join, so rows still buffered or queued may never be written.
+			// Does not flush, so rows still buffered are not written; the worker ends after the queued ones.
 			TaskQueue.Dispose();
 		}
 		#endregion

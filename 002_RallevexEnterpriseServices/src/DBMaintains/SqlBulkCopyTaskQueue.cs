@@ -33,7 +33,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 			};
 			
 			mQueue = new Queue<IDataReader>(QueueSize);
-			// The worker starts immediately and waits for tasks until Join sets the shutdown flag.
+			// The worker starts immediately and waits for tasks until Join or Dispose sets the shutdown flag.
 			mThread = new Thread(Run);
 			mThread.Start();
 		}
@@ -75,14 +75,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 		/// </summary>
 		public void Join()
 		{
-			lock(mQueue)
-			{
-				// The flag is set under the lock so the worker cannot miss it between checking the
-				// queue and waiting.
-				mShutDown = true;
-				Monitor.Pulse(mQueue);
-			}
-			mThread.Join();
+			StopWorker();
 			mBulkCopy.Close();
 			if (mInnerException != null)
 			{
@@ -92,10 +85,26 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 
 		public void Dispose()
 		{
+			StopWorker();
 			QueueLock.Dispose();
 			((IDisposable)mBulkCopy).Dispose();
 		}
 		
+		/// <summary>
+		/// Lets the worker write the readers already queued, then waits for it to end.
+		/// </summary>
+		private void StopWorker()
+		{
+			lock(mQueue)
+			{
+				// The flag is set under the lock so the worker cannot miss it between checking the
+				// queue and waiting.
+				mShutDown = true;
+				Monitor.Pulse(mQueue);
+			}
+			mThread.Join();
+		}
+
 		public void MapColumn(int srcIdx, int dstIdx)
 		{
 			mBulkCopy.ColumnMappings.Add(srcIdx, dstIdx);

@@ -36,7 +36,15 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 			// rather than being passed to the converter.
 			if (val == DBNull.Value || val == null)
 				return DBNull.Value;
-			return Converter.ChangeType(val, mDestCol.Meta.DotNetType);	
+			try
+			{
+				return Converter.ChangeType(val, mDestCol.Meta.DotNetType);
+			}
+			catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
+			{
+				// A value that cannot be converted rejects its row like any other invalid value.
+				throw new InValidValueException(ex.Message, ex);
+			}
 		}
 		#endregion
 	}

@@ -17,6 +17,7 @@ namespace Rallevex.EnterpriseServices.BusinessInterfaces
 		/// <summary>
 		/// Puts a derived type before its base, for example ArgumentNullException, then
 		/// ArgumentException, then Exception, so the narrower catch block is emitted first.
+		/// Unrelated types are ordered by depth, then by name, so each keeps its own catch block.
 		/// </summary>
 		private sealed class ExceptionTypeComparer : IComparer<Type>
 		{
@@ -31,7 +32,16 @@ namespace Rallevex.EnterpriseServices.BusinessInterfaces
 					return 1;
 				if (x.IsSubclassOf(y))
 					return -1;
-				return 0;
+				int byDepth = Depth(y).CompareTo(Depth(x));
+				return byDepth != 0 ? byDepth : string.CompareOrdinal(x.AssemblyQualifiedName, y.AssemblyQualifiedName);
+			}
+
+			private static int Depth(Type type)
+			{
+				int depth = 0;
+				for (; type != null; type = type.BaseType)
+					depth++;
+				return depth;
 			}
 
 			public static readonly ExceptionTypeComparer Default = new ExceptionTypeComparer();

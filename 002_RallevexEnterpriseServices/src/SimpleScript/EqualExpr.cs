@@ -1,7 +1,7 @@
 namespace Rallevex.EnterpriseServices.SimpleScript
 {
     /// <summary>
-    /// Equality where null equals only null and other values are compared by hash code.
+    /// Equality where null equals only null and other values are compared by Equals.
     /// </summary>
     internal sealed class EqualExpr : BinExprBase
     {
@@ -21,9 +21,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
             }
             else
             {
-                // Values are considered equal when their hash codes match, so distinct values
-                // whose hashes collide also compare equal.
-                return lval.GetHashCode() == rval.GetHashCode();
+                return lval.Equals(rval);
             }
         }
     }

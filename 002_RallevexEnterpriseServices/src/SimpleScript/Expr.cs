@@ -17,16 +17,18 @@ namespace Rallevex.EnterpriseServices.SimpleScript
 		public const int PRIORTY_INVALID = -1;
 		/// <summary>
 		/// Smaller numbers bind tighter: HIGHEST for parentheses and dot, HIGH for multiply and
-		/// divide, NORMAL for plus, LOW for comparisons and logic.
+		/// divide, NORMAL for plus, LOW for comparisons, then AND and OR.
 		/// </summary>
 		public const int PRIORTY_HIGHEST = 0;
 		public const int PRIORTY_HIGH = 1;
 		public const int PRIORTY_NORMAL = 2;
 		public const int PRIORTY_LOW = 3;
+		public const int PRIORTY_AND = 4;
+		public const int PRIORTY_OR = 5;
 		/// <summary>
 		/// Lowest priority, used for separators such as comma and colon.
 		/// </summary>
-		public const int PRIORTY_LOWEAST = 4;
+		public const int PRIORTY_LOWEAST = 6;
 
         /// <summary>
         ///     Use this for terminal symbol. It's top priority.

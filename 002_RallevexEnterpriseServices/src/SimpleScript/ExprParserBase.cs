@@ -103,10 +103,12 @@ namespace Rallevex.EnterpriseServices.SimpleScript
                     break;
                 case Symbol.And:
                     func = Expr.And;
-                    break;
+                    priority = Expr.PRIORTY_AND;
+                    return true;
                 case Symbol.Or:
                     func = Expr.Or;
-                    break;
+                    priority = Expr.PRIORTY_OR;
+                    return true;
                 default:
                     func = null;
                     priority = Expr.PRIORTY_INVALID;

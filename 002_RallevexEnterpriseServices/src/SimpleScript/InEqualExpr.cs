@@ -2,7 +2,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
 {
     /// <summary>
     /// Inequality, the negation of EqualExpr: null differs from every non-null value, and other
-    /// values differ when their hash codes differ.
+    /// values differ when Equals says so.
     /// </summary>
     internal sealed class InEqualExpr : BinExprBase
     {
@@ -22,7 +22,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
             }
             else
             {
-                return lval.GetHashCode() != rval.GetHashCode();
+                return !lval.Equals(rval);
             }
         }
     }

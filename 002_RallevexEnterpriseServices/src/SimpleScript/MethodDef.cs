@@ -61,11 +61,11 @@ namespace Rallevex.EnterpriseServices.SimpleScript
         /// </summary>
         protected object[] ComputeArgs(Runner runner, FunctionCallExpr function)
         {
-            int expected = ArgCounts + (Method.IsStatic || Method.IsConstructor ? 0 : 1);
-            if (function.Parameters.Length != expected)
+            int receiver = Method.IsStatic || Method.IsConstructor ? 0 : 1;
+            if (function.Parameters.Length != ArgCounts + receiver)
             {
-                throw new ExecutionException(ErrorCode.MisParameterCount, "'" + function.Name + "'期望" + expected
-                    + "个参数，实际" + function.Parameters.Length + "个参数。");
+                throw new ExecutionException(ErrorCode.MisParameterCount, "'" + function.Name + "'期望" + ArgCounts
+                    + "个参数，实际" + (function.Parameters.Length - receiver) + "个参数。");
             }
 
             object[] result = new object[mArgMarshals.Length];

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace Rallevex.EnterpriseServices.SimpleScript
 {
@@ -54,7 +55,9 @@ namespace Rallevex.EnterpriseServices.SimpleScript
             }
             foreach (string lib in mRefLibs)
             {
-                result = Type.GetType(fullname + ", " + lib);
+                // A short name such as "System.Xml" is loaded by its partial name.
+                Assembly assembly = Assembly.LoadWithPartialName(lib);
+                result = assembly == null ? null : assembly.GetType(fullname);
                 if (result != null)
                 {
                     return result;

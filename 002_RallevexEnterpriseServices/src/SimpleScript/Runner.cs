@@ -74,8 +74,8 @@ namespace Rallevex.EnterpriseServices.SimpleScript
 
         internal void DefFunction(CustomFunction function)
         {
-            // Dictionary Add throws if a function with the same name is already defined.
-            CustomFunctions.Add(function.Name, function);
+            // A later def of the same name replaces the earlier one.
+            CustomFunctions[function.Name] = function;
         }
     }
 }

@@ -18,17 +18,16 @@ namespace Rallevex.EnterpriseServices.SimpleScript {
         }
 
         /// <summary>
-        /// Keyed by script text only, so the same script parsed with different reflibs reuses the
-        /// first result.
+        /// Keyed by the reflibs and the script text, as the reflibs decide which types resolve.
         /// </summary>
-        private static readonly LruCache<string, IStatement> mCache = new(100, null, null);
+        private static readonly LruCache<Tuple<string, string>, IStatement> mCache = new(100, null, null);
 
         public static IStatement Parse(string script, string[] reflibs) {
-            return mCache.Get(script, x => {
+            return mCache.Get(Tuple.Create(string.Join("\n", reflibs), script), x => {
                 // Registers the clear hook each time a new script is parsed, so a reset drops
                 // every cached tree.
                 ResetUtil.Add(ResetCache);
-                return new StatParser(x, reflibs).Parse();
+                return new StatParser(script, reflibs).Parse();
             });
         }
 

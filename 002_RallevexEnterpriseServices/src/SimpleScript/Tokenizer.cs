@@ -32,9 +32,9 @@ namespace Rallevex.EnterpriseServices.SimpleScript
                 case "else":
                     return AsSymbol(Symbol.Else, pos);
                 case "true":
-                    return Token.ValueToken(true, new Location(mLineNo, pos));
+                    return Token.ValueToken(true, GetLocation(pos));
                 case "false":
-                    return Token.ValueToken(false, new Location(mLineNo, pos));
+                    return Token.ValueToken(false, GetLocation(pos));
                 case "error":
                     return AsSymbol(Symbol.Error, pos);
                 case "for":
@@ -64,7 +64,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
                 case "global":
                     return AsSymbol(Symbol.Global, pos);
                 default:
-                    return new IdentifierToken(name, new Location(mLineNo, pos));
+                    return new IdentifierToken(name, GetLocation(pos));
             }
         }
 
@@ -106,7 +106,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
 
         private SymbolToken AsSymbol(Symbol symbol, int pos)
         {
-            return new SymbolToken(symbol, new Location(mLineNo, pos));
+            return new SymbolToken(symbol, GetLocation(pos));
         }
     }
 }

@@ -135,7 +135,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
         /// <summary>
         /// Columns are measured from the start of the current physical line.
         /// </summary>
-        private Location GetLocation(int pos)
+        protected Location GetLocation(int pos)
         {
             return new Location(mLineNo, pos - mLineStartPos);
         }
@@ -282,16 +282,19 @@ namespace Rallevex.EnterpriseServices.SimpleScript
         }
 
         /// <summary>
-        /// A number such as "1.2.3" makes decimal.Parse throw a FormatException here, not a
-        /// SyntaxException.
+        /// A malformed number such as "1.2.3" is a syntax error at its start.
         /// </summary>
         private Token AsNumber()
         {
             int start = mBuffer.Pos;
+            decimal value;
             while (mBuffer.Inc() && (ScriptUtil.IsDigit(mBuffer.Current) || mBuffer.Current == '.')) ;
-            return Token.ValueToken(decimal.Parse(mBuffer.GetString(start),
-                NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint,
-                NumberFormatInfo.InvariantInfo), GetLocation(start));
+            if (!decimal.TryParse(mBuffer.GetString(start), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint,
+                NumberFormatInfo.InvariantInfo, out value))
+            {
+                throw new SyntaxException(ErrorCode.ParseError, "语法错误。", GetLocation(start));
+            }
+            return Token.ValueToken(value, GetLocation(start));
         }
 
         private Token AsTwoCharSymbol(Symbol symbol)

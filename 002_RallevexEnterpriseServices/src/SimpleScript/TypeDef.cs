@@ -357,7 +357,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
             for (int i = 0; i < ctors.Length; i++)
             {
                 var ctor = ctors[i];
-                result.AddRealConstructor(ctor);
+                IgnoreArgumentException(() => result.AddRealConstructor(ctor));
             }
             return result;
         }

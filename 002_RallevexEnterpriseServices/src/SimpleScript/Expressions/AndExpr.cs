@@ -6,7 +6,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript.Expressions
     internal sealed class AndExpr : BinExprBase
     {
         public AndExpr(IExpression left, IExpression right)
-            : base(left, right, Expr.PRIORTY_LOW, " and ")
+            : base(left, right, Expr.PRIORTY_AND, " and ")
         { }
 
         public override object Compute(Runner runner)

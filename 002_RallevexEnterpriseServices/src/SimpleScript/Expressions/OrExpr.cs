@@ -6,7 +6,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript.Expressions
     internal sealed class OrExpr : BinExprBase
     {
         public OrExpr(IExpression left, IExpression right)
-            : base(left, right, Expr.PRIORTY_LOW, " or ")
+            : base(left, right, Expr.PRIORTY_OR, " or ")
         { }
 
         public override object Compute(Runner runner)

@@ -11,7 +11,12 @@ namespace Rallevex.EnterpriseServices.SimpleScript.TypeSystems {
         }
 
         public override object Invoke(Runner runner, FunctionCallExpr function) {
-            return Method.Invoke(null, ComputeArgs(runner, function));
+            try {
+                return Method.Invoke(null, ComputeArgs(runner, function));
+            }
+            catch (TargetInvocationException e) {
+                throw e.InnerException;
+            }
         }
     }
 }

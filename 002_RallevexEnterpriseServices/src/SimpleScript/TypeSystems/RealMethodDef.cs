@@ -16,7 +16,12 @@ namespace Rallevex.EnterpriseServices.SimpleScript.TypeSystems {
             PCheck.Assert(function.Parameters.Length > 0);
             object obj = function.Parameters[0].Compute(runner);
 
-            return Method.Invoke(obj, ComputeArgs(runner, function));
+            try {
+                return Method.Invoke(obj, ComputeArgs(runner, function));
+            }
+            catch (TargetInvocationException e) {
+                throw e.InnerException;
+            }
         }
     }
 }

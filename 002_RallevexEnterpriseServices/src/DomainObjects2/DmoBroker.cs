@@ -144,8 +144,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
                     dom.Where.Conditions.Add(DQCondition.EQ(jc.RightProp, dmoInfo.Fields[jc.LeftProp].GetValue(dmoObject)));
                 using (IDQDataReader reader = ((IDmoSession) session).ExecuteReader(dom))
                 {
-                    // If no referenced row exists, the fields keep their old values rather than
-                    // being cleared.
+                    // If no referenced row exists, the fields take the value a fresh load gives.
                     if (reader.Read())
                     {
                         // Columns were added in group order, so reader column i belongs to
@@ -153,6 +152,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
                         PCheck.Assert(reader.FieldCount == group.Count);
                         for (int i = 0; i < group.Count; i++)
                             group[i].SetValue(dmoObject, reader[i]);
+                    }
+                    else
+                    {
+                        foreach (IDmoFieldInfo field in group)
+                            field.SetValue(dmoObject, field.TypeConverter.FromDB(null));
                     }
                 }
             }

@@ -427,9 +427,12 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
         T IList<T>.this[int index]
         {
             get { return this[index]; }
-            // The indexed setter ignores the value, so assigning an item through IList<T> does
-            // nothing.
-            set { }
+            // The old item is marked deleted and the new one new, in its place.
+            set
+            {
+                RemoveAt(index);
+                Insert(index, value);
+            }
         }
 
         void ICollection<T>.Add(T item)

@@ -21,10 +21,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
 
 
         /// <summary>
-        /// Holds the outer queue while Push has swapped in a fresh one; only one level is kept, so
-        /// nested Push calls would lose the outer queue.
+        /// Holds the outer queues while Push has swapped in a fresh one, innermost on top.
         /// </summary>
-        public TaskQueue mLastTaskQueue;
+        private readonly Stack<TaskQueue> mLastTaskQueues = new Stack<TaskQueue>();
 
         public TaskQueue mCurrentTaskQueue = new TaskQueue();
         private readonly IDmoTransaction mTransaction;
@@ -211,16 +210,15 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         /// Saves the current queue and starts an empty one; must be paired with Pop.
         /// </summary>
         public void Push() {
-            mLastTaskQueue = CurrentTaskQueue;
+            mLastTaskQueues.Push(CurrentTaskQueue);
             mCurrentTaskQueue = new TaskQueue();
         }
         /// <summary>
-        /// Executes the inner queue first, then restores the saved queue and clears the slot.
+        /// Executes the inner queue first, then restores the queue saved by the matching Push.
         /// </summary>
         public void Pop() {
             ExecuteTasks();
-            mCurrentTaskQueue = mLastTaskQueue;
-            mLastTaskQueue = null;
+            mCurrentTaskQueue = mLastTaskQueues.Pop();
         }
 
 

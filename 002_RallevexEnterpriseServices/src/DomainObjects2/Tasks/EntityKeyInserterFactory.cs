@@ -1,7 +1,9 @@
 namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 {
+    using System.Collections.Concurrent;
     using System.Data;
     using System.Linq;
+    using System.Runtime.CompilerServices;
     using System.Threading;
     using Rallevex.EnterpriseServices.DomainObjects2.DQuery;
     using Rallevex.EnterpriseServices.SqlDoms;
@@ -15,9 +17,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
     {
         private readonly IDmoFieldInfo mEntityKeyField;
         private readonly short mEntityKey;
-        private long mLastNo;
-        private bool mLastNoInited;
-        private object mLock = new object();
+        /// <summary>
+        /// One counter per database; sessions without a Database share the one keyed by this factory.
+        /// </summary>
+        private readonly ConcurrentDictionary<object, StrongBox<long>> mLastNos = new ConcurrentDictionary<object, StrongBox<long>>();
 
         public EntityKeyInserterFactory(IDmoInserterFactory baseFactory, IDmoFieldInfo entityKeyField)
             : base(baseFactory)
@@ -51,15 +54,15 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
         }
 
         /// <summary>
-        /// The counter is seeded once from MAX(key) on first use, then incremented atomically.
-        /// Example: stored max No 41 gives next keys 42, 43, and so on.
+        /// A database's counter is seeded once from its MAX(key) on first use, then incremented
+        /// atomically. Example: stored max No 41 gives next keys 42, 43, and so on.
         /// </summary>
         private EntityKey NewKey(IDmoSessionService session)
         {
             // The session must be an IDmoSessionWithTransaction or the cast throws on the first
             // insert.
-            LazyInitializer.EnsureInitialized(ref mLastNo, ref mLastNoInited, ref mLock, () => InitLastNo((IDmoSessionWithTransaction)session));
-            return new EntityKey(mEntityKey, Interlocked.Increment(ref mLastNo));
+            StrongBox<long> lastNo = mLastNos.GetOrAdd((object)session.Database ?? this, x => new StrongBox<long>(InitLastNo((IDmoSessionWithTransaction)session)));
+            return new EntityKey(mEntityKey, Interlocked.Increment(ref lastNo.Value));
         }
 
         /// <summary>

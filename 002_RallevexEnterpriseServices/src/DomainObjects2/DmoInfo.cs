@@ -456,7 +456,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
 
         void DoRaiseNotification(NotificationRec rec, Dictionary<DmoInfo, List<IWatch>> watches)
         {
-            var watchs = watches[this];
+            // A notice for a class with no watch for this operation is skipped.
+            var watchs = watches.Get(this) ?? new List<IWatch>();
             foreach (var watch in watchs)
             {
                 watch.OnChange(rec);

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using Rallevex.EnterpriseServices.DomainObjects2;
+using Rallevex.EnterpriseServices.DomainObjects2.Notification;
+using Xunit;
+
+namespace Rallevex.Tests.Orm
+{
+    public class OrmFaultNotice
+    {
+        public int ID { get; set; }
+    }
+
+    /// <summary>Issue 18: change notifications (DmoNotification's service is process-wide).</summary>
+    [Collection("Database")]
+    public class NotificationFaultTests
+    {
+        private sealed class Watch : IWatch
+        {
+            public readonly List<string> Seen = new List<string>();
+
+            public void OnChange(NotificationRec notify)
+            {
+                Seen.Add(notify.OpType + ":" + ((OrmFaultNotice)notify.DmoObject).ID);
+            }
+        }
+
+        [Fact]
+        public void NoticeWithoutAWatchIsSkipped()
+        {
+            Database.InitDmo();
+            Watch watch = new Watch();
+            DmoInfo.Get(typeof(OrmFaultNotice)).WatchChanges(OpTypes.Insert, watch);
+            DmoNotification.Init(new TestDmoNotificationService());
+
+            using (IDmoSessionWithTransaction session = Dmo.NewSession(SessionBehaviors.NoTransaction))
+            {
+                session.NotifyLostSync(typeof(OrmFaultNotice));
+                session.NotifyInsert(new OrmFaultNotice { ID = 1 });
+                session.Commit();
+            }
+            DmoNotification.WaitAll();
+
+            Assert.Equal(new[] { "Insert:1" }, watch.Seen);
+        }
+    }
+}

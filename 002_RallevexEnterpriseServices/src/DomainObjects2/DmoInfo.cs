@@ -189,8 +189,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
         IDmoInserterFactory mInserterFactory = DefaultTasksFactory.Default;
         IDmoDeleterFactory mDeleterFactory = DefaultTasksFactory.Default;
         /// <summary>
-        /// This field is replaced only when a row version field exists (only RowVersionFactory
-        /// also handles delete by id) or when delete triggers are registered.
+        /// This field is replaced only when a row version field or one-to-many fields exist, or
+        /// when delete triggers are registered.
         /// </summary>
         IDmoDeleterByIDFactory mDeleterByIDFactory = DefaultTasksFactory.Default;
         IDmoUpdaterFactory mUpdaterFactory = DefaultTasksFactory.Default;
@@ -382,13 +382,14 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
             // Keys are fixed here. Later code sees them as a read-only list in field order.
             mKeys = mKeys.ReadOnly();
             // The one-to-many wrapper is applied last, so it sits outside every key and row
-            // version wrapper. Delete by id is not wrapped.
+            // version wrapper.
             if (mOneToManyFields.Any())
             {
-                var oneToMany = new OneToManyFactory(dmoClass, mInserterFactory, mUpdaterFactory, mDeleterFactory);
+                var oneToMany = new OneToManyFactory(dmoClass, mInserterFactory, mUpdaterFactory, mDeleterFactory, mDeleterByIDFactory);
                 mInserterFactory = oneToMany;
                 mUpdaterFactory = oneToMany;
                 mDeleterFactory = oneToMany;
+                mDeleterByIDFactory = oneToMany;
             }
 
             InitTriggers();

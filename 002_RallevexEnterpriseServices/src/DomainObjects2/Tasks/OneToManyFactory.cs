@@ -13,24 +13,27 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 	/// Wraps the inner save tasks so that one-to-many detail collections are saved with their
 	/// owner.
 	/// </summary>
-	internal sealed class OneToManyFactory : IDmoUpdaterFactory, IDmoInserterFactory, IDmoDeleterFactory
+	internal sealed class OneToManyFactory : IDmoUpdaterFactory, IDmoInserterFactory, IDmoDeleterFactory, IDmoDeleterByIDFactory
 	{
 		private readonly ITypeDesc mDmoClass;
 		private readonly IDmoInserterFactory mInnerInsert;
 		private readonly IDmoUpdaterFactory mInnerUpdate;
 		private readonly IDmoDeleterFactory mInnerDelete;
+		private readonly IDmoDeleterByIDFactory mInnerDeleteByID;
 		private DmoInfo mDmoInfo;
 
 		public OneToManyFactory(
 				ITypeDesc dmoClass,
 				IDmoInserterFactory innerInsert,
 				IDmoUpdaterFactory innerUpdate,
-				IDmoDeleterFactory innerDelete)
+				IDmoDeleterFactory innerDelete,
+				IDmoDeleterByIDFactory innerDeleteByID)
 		{
 			mDmoClass = dmoClass;
 			mInnerInsert = innerInsert;
 			mInnerUpdate = innerUpdate;
 			mInnerDelete = innerDelete;
+			mInnerDeleteByID = innerDeleteByID;
 		}
 
 		public IDmoObjectTask CreateUpdater(object dmoObject)
@@ -49,6 +52,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 		{
 			var task = mInnerDelete.CreateDeleter(dmoObject);
 			return new Deleter(task, DmoInfo);
+		}
+
+		public IDmoTask CreateDeleter(IDmoIdentity id)
+		{
+			return new DeleterByID(mInnerDeleteByID.CreateDeleter(id), DmoInfo, id);
 		}
 
 		private DmoInfo DmoInfo
@@ -115,24 +123,22 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 				session.IsNotNullA("session");
 				// The owner row is deleted first, and the detail deletes are then queued.
 				Inner.Execute(session);
-				DeleteDetails(session);
+				DeleteDetails(session, mDmoInfo, DmoObject);
 			}
 
-			private void DeleteDetails(IDmoSessionService session)
+			public static void DeleteDetails(IDmoSessionService session, DmoInfo dmoInfo, object dmoObject)
 			{
 				// Details of details are visited before this level's delete is queued, so deeper
-				// deletes are queued before shallower ones. The cast assumes that the detail's
-				// deleter is this same Deleter type.
-				foreach (var field in mDmoInfo.OneToManyFields) {
+				// deletes are queued before shallower ones.
+				foreach (var field in dmoInfo.OneToManyFields) {
 					var detailInfo = field.DetailInfo;
 					if (detailInfo.OneToManyFields.Any()) {
-						foreach (var obj in field.GetValue(DmoObject)) {
-							var detailDeleter = (Deleter)detailInfo.CreateDeleter(obj);
-							detailDeleter.DeleteDetails(session);
+						foreach (var obj in field.GetValue(dmoObject)) {
+							DeleteDetails(session, detailInfo, obj);
 						}
 					}
 
-					session.AddTask(new DetailsDeleter(field, detailInfo, DmoObject));
+					session.AddTask(new DetailsDeleter(field, detailInfo, dmoObject));
 				}
 			}
 
@@ -142,6 +148,30 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 				{
 					return ((IDeleteTask) Inner).RowAffetcted;
 				}
+			}
+		}
+
+		/// <summary>
+		/// Loads the owner before the delete by id, so its details are deleted as Deleter does.
+		/// </summary>
+		private sealed class DeleterByID : DecorateTask<IDmoTask>, IDmoTask
+		{
+			private readonly DmoInfo mDmoInfo;
+			private readonly IDmoIdentity mID;
+
+			public DeleterByID(IDmoTask baseTask, DmoInfo dmoInfo, IDmoIdentity id)
+				: base(baseTask)
+			{
+				mDmoInfo = dmoInfo;
+				mID = id;
+			}
+
+			public void Execute(IDmoSessionService session)
+			{
+				object dmoObject = ((IDmoSession)session).Load(mID);
+				BaseTask.Execute(session);
+				if (dmoObject != null)
+					Deleter.DeleteDetails(session, mDmoInfo, dmoObject);
 			}
 		}
 
@@ -168,11 +198,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 					// so UpdateCascade skips them.
 					var deletedAndNewItems = new HashSet<object>();
 
-					foreach (var item in mList.GetNewObjects()) {
-						var obj = item;
-						deletedAndNewItems.Add(obj);
-						session.AddTask(mDetailInfo.CreateInserter(obj));
-					}
+					// Deletes go first so a new item can reuse a key freed by a deleted one.
 					foreach (var item in mList.GetDeletedObjects()) {
 						var obj = item;
 						deletedAndNewItems.Add(obj);
@@ -180,6 +206,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 					}
 					foreach (var id in mList.GetDeletedByIDs()) {
 						session.AddTask(mDetailInfo.CreateDeleter(id));
+					}
+					foreach (var item in mList.GetNewObjects()) {
+						var obj = item;
+						deletedAndNewItems.Add(obj);
+						session.AddTask(mDetailInfo.CreateInserter(obj));
 					}
 
 					foreach (var item in mList.GetModifedObjects()) {

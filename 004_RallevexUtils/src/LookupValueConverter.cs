@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using Rallevex.Utils.Collections;
 
 namespace Rallevex.Utils
@@ -44,13 +45,11 @@ namespace Rallevex.Utils
 		private static ushort ParseIndex(ushort typeID, string name)
 		{
 			ushort result;
-			// A non-numeric index is looked up by name in the type's pairs; the stored index is
-			// one-based, so position 0 becomes 1.
+			// A non-numeric index is looked up by name in the type's pairs and gives that pair's Index.
 			if (!ushort.TryParse(name, out result))
 			{
-                // When the name is not found EIndexOf presumably gives -1, which becomes 0 here
-                // rather than an error.
-                return (ushort)(LookupValue.Settings.GetPairs(typeID).EIndexOf(x => x.Name == name) + 1);
+                // When the name is not found this gives 0 rather than an error.
+                return LookupValue.Settings.GetPairs(typeID).Where(x => x.Name == name).Select(x => x.Index).FirstOrDefault();
 			}
             else return result;
 		}

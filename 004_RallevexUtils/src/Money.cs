@@ -151,8 +151,8 @@ namespace Rallevex.Utils
             // to trimmed plain digits, e.g. precision 2 prints 1.50 as "1.5".
             string format = string.IsNullOrEmpty(enforceFormat) ? setting.DefaultFormat : enforceFormat;
             string normalFormat = "0." + new string('#', setting.Precision);
-            // Grouped with fixed decimals: precision 2 prints 1234.5 as "1,234.50".
-            string decoratedFormat = "#,#." + new string('0', setting.Precision);
+            // Grouped with fixed decimals: precision 2 prints 1234.5 as "1,234.50" and 0.5 as "0.50".
+            string decoratedFormat = "#,0." + new string('0', setting.Precision);
 
             if (format.Length == 0)
                 return value.ToString(normalFormat);

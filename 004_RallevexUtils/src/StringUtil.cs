@@ -252,28 +252,22 @@ namespace Rallevex.Utils
 
         public static string GetFirstWord(string s, params char[] seperators)
         {
-            // Separators are tried in argument order, not by position in s, so the first separator
-            // found wins even if another occurs earlier.
-            for (int i = 0; i < seperators.Length; i++)
-            {
-                int index = s.IndexOf(seperators[i]);
-                if (index != -1)
-                    return s.Substring(0, index);
-            }
-            return s;
+            int index = s.IndexOfAny(seperators);
+            return index == -1 ? s : s.Substring(0, index);
         }
 
         public static string GetFirstWord(string s, params string[] seperators)
         {
+            int first = -1;
             for (int i = 0; i < seperators.Length; i++)
             {
                 int index = s.IndexOf(seperators[i], StringComparison.Ordinal);
-                if (index != -1)
+                if (index != -1 && (first == -1 || index < first))
                 {
-                    return s.Substring(0, index);
+                    first = index;
                 }
             }
-            return s;
+            return first == -1 ? s : s.Substring(0, first);
         }
 
         public static string[] ToUpper(IList values)

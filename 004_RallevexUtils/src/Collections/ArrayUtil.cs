@@ -91,14 +91,14 @@ namespace Rallevex.Utils.Collections
         }
 
         /// <summary>
-        /// Swaps each position from the end of the range down with a random slot anywhere in
-        /// [start, start+len).
+        /// Fisher-Yates: swaps each position from the end of the range down with a random slot in
+        /// [start, i].
         /// </summary>
         public static void Shuffle<T>(T[] arr , int start , int len)
         {
             for (int i = start + len - 1; i > start; i--)
             {
-                int rdx = MathUtil.Random.Next() % len + start;
+                int rdx = MathUtil.Random.Next(i - start + 1) + start;
                 T t = arr[i];
                 arr[i] = arr[rdx];
                 arr[rdx] = t;

@@ -21,7 +21,7 @@ namespace Rallevex.Utils.Collections
             {
                 var n = s[0];
                 s.RemoveAt(0);
-                result.Add(n);
+                result.Insert(0, n);
                 // foreach node m with an edge e from n to m do
                 foreach (var m in n.DependsOn.ToList())
                 {

@@ -224,10 +224,11 @@ namespace Rallevex.Utils.Configuration
         private static readonly ConfigurationCenter mDefault = new ConfigurationCenter();
 
         /// <summary>
+        /// Anchored right after the item name, so "PortSsl$Env$Dev" is not taken for item "Port".
         /// Group 1 is the switch variable name, made of word characters. Group 2 is the switch
         /// value, which runs up to whitespace or '='.
         /// </summary>
-        private static readonly Regex SwitchedItemNamePattern = new Regex(@"\$([\w\d]+)\$([^\s=]+)", RegexOptions.Compiled);
+        private static readonly Regex SwitchedItemNamePattern = new Regex(@"^\$([\w\d]+)\$([^\s=]+)", RegexOptions.Compiled);
 
         #region readers
 

@@ -83,17 +83,16 @@ namespace Rallevex.Utils.Data{
             // whatever the source holds.
             oleDbConSettings.Add("Provider","SQLOLEDB.1");
             oleDbConSettings.Add("Persist Security Info","true");
-            TestAndSet(oleDbConSettings,sqlClientConSettings,"UID","User ID");
+            TestAndSet(oleDbConSettings,sqlClientConSettings,"UID","UID","User ID");
             // The first listed name present wins, e.g. a source with both PWD and Password gives
             // PWD's value.
             TestAndSet(oleDbConSettings,sqlClientConSettings,"PWD","PWD","Password");
             TestAndSet(oleDbConSettings,sqlClientConSettings,
                 "Integrated Security","Trusted_Connection","Integrated Security");
-            // Only a source value of "true" in any case becomes SSPI; "SSPI", "yes" or "false" all
-            // drop the key, so such a connection carries only the user and password keys.
+            // "true", "SSPI" or "yes" in any case becomes SSPI; any other value drops the key.
             if(oleDbConSettings["Integrated Security"]!=null
-                && oleDbConSettings["Integrated Security"].Equals("true",
-                    StringComparison.OrdinalIgnoreCase)){
+                && Array.IndexOf(new string[]{"true","sspi","yes"},
+                    oleDbConSettings["Integrated Security"].ToLowerInvariant())!=-1){
                 oleDbConSettings["Integrated Security"]="SSPI";
             }else{
                 oleDbConSettings.Remove("Integrated Security");

@@ -254,7 +254,7 @@ namespace Rallevex.Utils.Data
 			
 			foreach (object rawKey in nvc.Keys) {
 				String key = (string)rawKey;
-				switch (key.ToLowerInvariant ()) {
+				switch (key.Trim ().ToLowerInvariant ()) {
 				case "data source":
 				case "server":
 				case "address":

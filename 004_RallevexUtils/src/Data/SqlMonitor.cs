@@ -165,14 +165,12 @@ namespace Rallevex.Utils.Data
 			} else {
 				while (node != null) {
 					if (rec.Elapsed < node.Value.Elapsed) {
-						if (node.Next != null) {
-							mSlowestQueries.AddAfter (node, rec);
-							
-							// The list is trimmed as soon as it reaches 15, so it holds at most 14
-							// entries.
-							if (mSlowestQueries.Count == 15)
-								mSlowestQueries.RemoveLast ();
-						}
+						mSlowestQueries.AddAfter (node, rec);
+						
+						// The list is trimmed as soon as it reaches 15, so it holds at most 14
+						// entries.
+						if (mSlowestQueries.Count == 15)
+							mSlowestQueries.RemoveLast ();
 						return;
 					} else
 						node = node.Previous;

@@ -152,10 +152,11 @@ namespace Rallevex.Utils.IO
             if (!mDict.TryGetValue(name, out raw) || raw.Length == 0)
                 return CollectionUtil.GetNullList<T>();
 
-            // The lookbehind splits only on a colon that has no backslash directly before it.
-            // Escaped colons stay inside the element, with the backslash kept, and the converter
-            // is left to remove it. For example, "a:b\:c" gives "a" and "b\:c".
-            return Regex.Split(raw, @"(?<!\\):").Select(func).ToList();
+            // The lookbehind splits only on a colon after an even number of backslashes, so "\\"
+            // before a separator does not escape it. Escaped colons stay inside the element, with
+            // the backslash kept, and the converter is left to remove it. For example, "a:b\:c"
+            // gives "a" and "b\:c".
+            return Regex.Split(raw, @"(?<=(?:^|[^\\])(?:\\\\)*):").Select(func).ToList();
         }
 
         /// <summary>
@@ -169,7 +170,7 @@ namespace Rallevex.Utils.IO
 
             var dict = new Dictionary<string, T>();
             string[] tmp;
-            foreach (var item in Regex.Split(raw, @"(?<!\\):")) {
+            foreach (var item in Regex.Split(raw, @"(?<=(?:^|[^\\])(?:\\\\)*):")) {
                 // The split is capped at two parts, so only the first '=' separates key from
                 // value. For example, "k=a=b" gives key "k" and value "a=b". An item with no '='
                 // has no tmp[1] and throws IndexOutOfRangeException. A repeated inner key throws
@@ -596,7 +597,7 @@ namespace Rallevex.Utils.IO
             if (s.Length == 0)
                 return Array<T>.Empty;
             return Regex
-                .Split(s, @"(?<!\\):")
+                .Split(s, @"(?<=(?:^|[^\\])(?:\\\\)*):")
                 .Select(func)
                 .ToArray();
         }
@@ -609,7 +610,7 @@ namespace Rallevex.Utils.IO
                 return Object<TDictionary>.Instance;
             var dict = new TDictionary();
             string[] tmp;
-            foreach (var item in Regex.Split(s, @"(?<!\\):")) {
+            foreach (var item in Regex.Split(s, @"(?<=(?:^|[^\\])(?:\\\\)*):")) {
                 tmp = item.Split(new[] { '=' }, 2);
                 dict.Add(tmp[0], func(tmp[1]));
             }

@@ -31,7 +31,7 @@ namespace Rallevex.Utils.Json
         private static readonly Dictionary<Char, Char> BACKSLASH = CreateBackSlash();
 
         // Regular expression for matching DateTime UTC Epoch string
-        private static readonly Regex mDateTimeRegex = new Regex(@"^\\/datetime\((\d+(\.\d+)?)\)\\/$",
+        private static readonly Regex mDateTimeRegex = new Regex(@"^\\/datetime\((-?\d+(\.\d+)?)\)\\/$",
                                         RegexOptions.Compiled |
                                         RegexOptions.Singleline |
                                         RegexOptions.CultureInvariant);

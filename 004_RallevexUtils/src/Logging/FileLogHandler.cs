@@ -160,7 +160,7 @@ namespace Rallevex.Utils.Logging
         /// </summary>
         private string[] GetArchievedFiles(bool compressedFile)
         {
-            var path = Path.GetDirectoryName(mFile);
+            var path = Path.GetDirectoryName(Path.GetFullPath(mFile));
             var search = Path.GetFileNameWithoutExtension(mFile) + "-*" + Path.GetExtension(mFile);
             if (compressedFile)
             {

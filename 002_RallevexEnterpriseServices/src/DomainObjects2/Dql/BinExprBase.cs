@@ -18,10 +18,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
                 4,
                 11,
                 12,
-                2,
+                11, // Not: ties with And stay outside, so "not a and b" is "(not a) and b"
                 PRIORTY_INVALID,
                 PRIORTY_INVALID,
-                PRIORTY_INVALID,
+                10,
                 10,
                 10,
                 PRIORTY_INVALID,

@@ -228,8 +228,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 						break;
 
 					case Operator.In:
-						Tokens.Inc();
-						cur = Expr.In(cur, ParseList());
+						cur = ParseBinExpr(cur, left => Expr.In(left, ParseList()));
 						break;
 					case Operator.Not:
 						// Inc returns false at the end of input, which falls into the error branch
@@ -243,8 +242,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 									cur = ParseBinExpr(cur, Expr.NotLike);
 									break;
 								case Operator.In:
-									Tokens.Inc();
-									cur = Expr.NotIn(cur, ParseList());
+									cur = ParseBinExpr(cur, left => Expr.NotIn(left, ParseList()));
 									break;
 
 								case Operator.Contains:
@@ -273,7 +271,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 						break;
 
 					case Operator.Is:
-						cur = ParseIsNull(cur);
+						cur = ParseBinExpr(cur, ParseIsNull);
 						break;
 					default:
 						throw new DqlSyntaxException("不应当出现的操作符：" + ((OperatorToken)Tokens.Current).Value + "。", Tokens.Current.Location);
@@ -294,6 +292,14 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 		/// </summary>
 		private IExpression ParseBinExpr(IExpression cur, CreateBinExprFunc func)
 		{
+			return ParseBinExpr(cur, left => func(left, ParseSubExpr()));
+		}
+
+		/// <summary>
+		/// As above, with build making the node from its left operand and reading the rest itself.
+		/// </summary>
+		private IExpression ParseBinExpr(IExpression cur, Func<IExpression, IExpression> build)
+		{
 			Operator opr = ((OperatorToken)Tokens.Current).Value;
 			Tokens.Inc();
 
@@ -304,12 +310,12 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 				{
 					while (curAsBinOpr.Right is BinExprBase && ((BinExprBase)curAsBinOpr.Right).Priority > BinExprBase.Priorties[(Int32)opr])
 						curAsBinOpr = (BinExprBase)curAsBinOpr.Right;
-					curAsBinOpr.Right = func(curAsBinOpr.Right, ParseSubExpr());
+					curAsBinOpr.Right = build(curAsBinOpr.Right);
 					return cur;
 				}
 			}
 
-			return func(cur, ParseSubExpr());
+			return build(cur);
 		}
 
 		private IExpression ParseSubExpr()
@@ -371,9 +377,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 
 				case Operator.Not:
 					Tokens.Inc();
-					// NOT takes everything up to the end of the current level as its operand, not
-					// just the next term.
-					return Expr.Not(Parse());
+					// NOT takes the next term; ParseBinExpr then extends it by priority.
+					return Expr.Not(ParseSubExpr());
 
 				case Operator.Case:
 					Tokens.Inc();
@@ -616,12 +621,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 
 		private IExpression ParseIsNull(IExpression cur)
 		{
-			// Skips IS; then accepts NULL or NOT NULL.
-			if (!Tokens.Inc())
-			{
-				throw new DqlSyntaxException("缺少Null。", Tokens.Last.Location);
-			}
-
+			// IS is already skipped; accepts NULL or NOT NULL.
 			if (IsNull())
 			{
 				return Expr.IsNull(cur);

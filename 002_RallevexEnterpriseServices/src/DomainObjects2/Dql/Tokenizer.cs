@@ -80,6 +80,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 					mCurrentLine++;
 					mBuffer.Inc();
 					mCurrentLineOffset = mBuffer.Pos;
+					continue;
 				}
 
 				if ( Char.IsWhiteSpace( mBuffer.Current ) )
@@ -247,9 +248,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 
 			string paramName = mBuffer.GetString( start );
 
-			// The location records the buffer offset as the column, with line 0, and not the line
-			// and column of the current line.
-			return Token.Param( paramName, new Location( 0, start ) );
+			return Token.Param( paramName, new Location( mCurrentLine, start - mCurrentLineOffset ) );
 		}
 
 		private InstanceValueToken AsString()
@@ -268,7 +267,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 					string val = mBuffer.GetString( start + 1 );
 					mBuffer.Inc();
 
-					return Token.InstanceValue( val, new Location( 0, start ) );
+					return Token.InstanceValue( val, new Location( mCurrentLine, start - mCurrentLineOffset ) );
 				}
 			}
 		}

@@ -216,8 +216,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
 
         /// <summary>
         /// The pattern is split on spaces. "ab cd" becomes an OR of LIKE 'ab' and LIKE 'cd', and a
-        /// single word becomes one LIKE. NotLike is also ORed per word. A pattern made only of
-        /// spaces gives an empty OR group.
+        /// single word becomes one LIKE. NotLike ANDs its NOT LIKEs, so it excludes every word. A
+        /// pattern made only of spaces gives an empty group.
         /// </summary>
         private static IDQExpression  doLikeParse(ParseContext context, bool @not )
         {
@@ -231,10 +231,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
                     return new DQLikeCondition( expr, tmp[0], @not, false );
                 else
                 {
-                    DQGroupCondition orGroup = new DQGroupCondition( SqlConditionGroupOperator.Or );
+                    DQGroupCondition group = new DQGroupCondition( @not ? SqlConditionGroupOperator.And : SqlConditionGroupOperator.Or );
                     foreach (string item in tmp)
-                        orGroup.Conditions.Add( new DQLikeCondition( expr, item, @not, false ) );
-                    return orGroup;
+                        group.Conditions.Add( new DQLikeCondition( expr, item, @not, false ) );
+                    return group;
                 }
             }
             else

@@ -50,9 +50,29 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
             if (left == null || right == null)
                 parser.AnalyzeStack.Push(null);
             else
-                parser.AnalyzeStack.Push(new BinaryOperationExpression(
-                    left, (SqlBinaryOperatorType)op.Value, right));
+                parser.AnalyzeStack.Push(Combine(left, (SqlBinaryOperatorType)op.Value, right));
             parser.PopState();
+        }
+
+        /// <summary>
+        /// As Dql's ExprParser.ParseBinExpr: an operator that binds more tightly than the left
+        /// operation takes over its right operand, so "a+b*c" gives a+(b*c).
+        /// </summary>
+        private static IDQExpression Combine(IDQExpression left, SqlBinaryOperatorType op, IDQExpression right)
+        {
+            BinaryOperationExpression bin = left as BinaryOperationExpression;
+            if (bin != null && Priority(bin.Operator) > Priority(op))
+                return new BinaryOperationExpression(bin.Left, bin.Operator, Combine(bin.Right, op, right));
+            return new BinaryOperationExpression(left, op, right);
+        }
+
+        /// <summary>
+        /// The Dql parser's priority of the operator: its SQL text read by the Dql tokenizer.
+        /// </summary>
+        private static int Priority(SqlBinaryOperatorType op)
+        {
+            Dql.OperatorToken token = (Dql.OperatorToken)new Dql.Tokenizer(DQuerySqlVisitor.BinOperatorToSql(op)).Parse()[0];
+            return Dql.BinExprBase.Priorties[(int)token.Value];
         }
     }
 
@@ -88,8 +108,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
         }
 
         /// <summary>
-        /// After an operand, a following operator starts a binary operation. There is no
-        /// precedence, so "a+b*c" groups by stack order, not by arithmetic rules.
+        /// After an operand, a following operator starts a binary operation; OnPopup of the
+        /// operator state applies precedence.
         /// </summary>
         protected static void AfterState(DqlParser parser)
         {

@@ -61,8 +61,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
         }
 
         /// <summary>
-        /// Only the names listed are known; any other name throws. Extra arguments are ignored, for
-        /// example Count(x) becomes Count().
+        /// Only the names listed are known; any other name throws. Extra arguments are ignored;
+        /// Count() counts rows and Count(x) the non-null values of x.
         /// </summary>
         private static IDQExpression CreateFunction(string name, IList<IDQExpression> parameters)
         {
@@ -76,7 +76,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
                         // choose another unit.
                         return DQExpression.DateDiff(parameters[0], parameters[1], "day");
                     case "Count":
-                        return DQExpression.Count();
+                        return parameters.Count == 0 ? DQExpression.Count() : DQExpression.Count(parameters[0]);
                     case "Sum":
                         return DQExpression.Sum(parameters[0]);
                     case "Min":

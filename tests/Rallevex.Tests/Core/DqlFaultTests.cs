@@ -81,8 +81,8 @@ namespace Rallevex.Tests.Core
             // in, not in and is [not] null take the operand on their left.
             Assert.Equal("select [c].[ID] from [OrmCustomer] [c] where (([c].[Name] = @P1) or [c].[ID] in (@P2, @P3))",
                          Where("c.Name='x' or c.ID in (1,2)"));
-            Assert.Equal("select [c].[ID] from [OrmCustomer] [c] where (([c].[ID] = @P1) and [c].[Name] is not null)",
-                         Where("c.ID = 1 and c.Name is not null"));
+            Assert.Equal("select [c].[ID] from [OrmCustomer] [c] where (([c].[ID] = @P1) and ([c].[Credit] + @P2) is not null)",
+                         Where("c.ID = 1 and c.Credit + 1 is not null"));
             Assert.Equal(new object[] { 3 }, Column(DQueryDom.Parse(Select + " where c.Name='Cy' and c.ID not in (1,2)")));
         }
 

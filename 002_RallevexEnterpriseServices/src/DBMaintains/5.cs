@@ -1,6 +1,5 @@
 using Rallevex.Utils;
 using Rallevex.EnterpriseServices.DataDictionary;
-using Rallevex.EnterpriseServices.DBProperty;
 using Rallevex.EnterpriseServices;
 using Rallevex.Utils.IO;
 namespace Rallevex.EnterpriseServices.DBMaintains

@@ -27,6 +27,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 
         #region IDeleteTask 成员
 
+        public object DmoObject
+        {
+            get { return mBaseDeleter.DmoObject; }
+        }
+
         public int RowAffetcted
         {
             get { return mBaseDeleter.RowAffetcted; }

@@ -27,6 +27,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 
         #region IDeleteTask 成员
 
+        public object DmoObject
+        {
+            get { return mDmoObject; }
+        }
+
         public int RowAffetcted
         {
             get

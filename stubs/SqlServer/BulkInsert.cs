@@ -1,3 +1,4 @@
+// Stand-in for SQL Server: a TDS server over SQLite (see Program.cs).
 using System.Collections.Generic;
 
 namespace SqlServerStandIn

@@ -9,7 +9,7 @@ namespace Rallevex.Server
 {
     /// <summary>
     /// The server's named values, from a NUT file with one line per id type:
-    /// <c>&lt;type name, assembly&gt;=Name1=1:Name2=2</c>. No masks.
+    /// <c>&lt;type name, assembly&gt;=Name1=1:Name2=2</c>, and one line per mask: <c>&lt;type name, assembly&gt;/mask=1:2</c>.
     /// </summary>
     internal sealed class NutNamedValueSettings : INamedValueSettings
     {
@@ -19,7 +19,7 @@ namespace Rallevex.Server
         public NutNamedValueSettings(string path)
         {
             mFile = NutFile.Parse(File.OpenText(path), path);
-            mKeys = mFile.ToDictionary(x => Type.GetType(x.Key, true), x => x.Key);
+            mKeys = mFile.Where(x => !x.Key.Contains("/")).ToDictionary(x => Type.GetType(x.Key, true), x => x.Key);
         }
 
         public IEnumerable<NameValuePair> GetPairs(Type idType)
@@ -29,12 +29,14 @@ namespace Rallevex.Server
 
         public short[] GetMask(Type idType, string mask)
         {
-            return null;
+            string key = mKeys[idType] + "/" + mask;
+            return mFile.Any(x => x.Key == key) ? mFile.AsList(key, short.Parse).ToArray() : null;
         }
 
         public string[] GetMasks(Type idType)
         {
-            return new string[0];
+            string prefix = mKeys[idType] + "/";
+            return mFile.Where(x => x.Key.StartsWith(prefix)).Select(x => x.Key.Substring(prefix.Length)).ToArray();
         }
 
         public IEnumerable<Type> GetIdTypes()

@@ -3,7 +3,7 @@
 // code's own registration and Init calls.
 // Settings are key=value arguments, read as NUT lines:
 //   url=<listen url>           default http://127.0.0.1:8080/
-//   db=<connection string>     SQL Server; Dmo.Init only when given
+//   db=<connection string>     SQL Server; Dmo.Init and DmoNotification.Init only when given
 //   namedvalues=<NUT file>     named values (NutNamedValueSettings); NamedValue.Init only when given
 //   reports=<connection string> reportdb=<name>   MongoDB of the stored reports; ReportService.Init only when given
 using System;
@@ -18,6 +18,7 @@ using System.Threading;
 using Rallevex.EnterpriseServices;
 using Rallevex.EnterpriseServices.BusinessInterfaces;
 using Rallevex.EnterpriseServices.DomainObjects2;
+using Rallevex.EnterpriseServices.DomainObjects2.Notification;
 using Rallevex.EnterpriseServices.Ert;
 using Rallevex.EnterpriseServices.JsonRpc;
 using Rallevex.EnterpriseServices.Messaging;
@@ -25,6 +26,7 @@ using Rallevex.EnterpriseServices.ReportServices;
 using Rallevex.Utils;
 using Rallevex.Utils.Data;
 using Rallevex.Utils.IO;
+using Rallevex.Utils.Logging;
 using Rallevex.Utils.Reflection;
 
 namespace Rallevex.Server
@@ -46,6 +48,7 @@ namespace Rallevex.Server
         public static HttpListener Start(string[] args)
         {
             NutFile settings = NutFile.Parse(new StringReader(string.Join("\n", args)));
+            Log.Init(new ConsoleLogHandler());
 
             // As ASP.NET loads bin/: every assembly in this program's folder.
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
@@ -58,6 +61,7 @@ namespace Rallevex.Server
             if (db != null)
             {
                 Dmo.Init(DbFactory.GetDmoSettings(DmoSettingsType.Direct, db, DbProviderType.SqlClient));
+                DmoNotification.Init(new TestDmoNotificationService());
             }
             string namedValues = settings.AsString("namedvalues", null);
             if (namedValues != null)

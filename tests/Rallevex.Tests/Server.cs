@@ -1,8 +1,8 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using Rallevex.EnterpriseServices.JsonRpc;
 
 namespace Rallevex.Tests
 {
@@ -33,16 +33,21 @@ namespace Rallevex.Tests
 
         private static string Start()
         {
-            // NamedValue.Init may run once per process and NamedValueLookupTests makes that call, so the
-            // server gets no namedvalues= setting here; its id types are scanned as the server scans its own.
+            // NamedValueLookupTests' NamedValue.Init comes first and the server's, on a file with the same values and
+            // one more mask, replaces it (the once-only check is DEBUG's); LookupValue stays NamedValueLookupTests'.
+            // The server's db= is the tests' database, whose Dmo.Init comes first so that it stays the default.
             Utils.NamedValueLookupTests.EnsureInit();
+            Database.InitDmo();
+            string namedValues = Path.GetTempFileName();
+            string color = "Rallevex.Tests.Utils.NamedValueLookupTests+Color, Rallevex.Tests";
+            File.WriteAllText(namedValues, color + "=Red=1:Green=2:Blue=3\n" + color + "/warm=1\n" + color + "/cool=2:3\n");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             string url = "http://127.0.0.1:" + port + "/";
-            Rallevex.Server.Program.Start(new[] { "url=" + url, "reports=" + Reports.StoredReports.ConString, "reportdb=" + Reports.StoredReports.DbName });
-            NamedValueScanner.Scan();
+            Rallevex.Server.Program.Start(new[] { "url=" + url, "reports=" + Reports.StoredReports.ConString, "reportdb=" + Reports.StoredReports.DbName,
+                "db=" + Database.ConnectionString("Tests"), "namedvalues=" + namedValues });
             return url;
         }
     }

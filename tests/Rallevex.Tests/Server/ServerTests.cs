@@ -2,14 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
+using Rallevex.EnterpriseServices.DomainObjects2;
+using Rallevex.EnterpriseServices.DomainObjects2.Notification;
 using Rallevex.EnterpriseServices.JsonRpc;
+using Rallevex.Tests.Orm;
 using Xunit;
 
 namespace Rallevex.Tests.Server
 {
     /// <summary>
     /// Each job over HTTP on loopback, against the server running in this process (TestServer).
+    /// In the Database collection: the server's Dmo and DmoNotification are process-wide.
     /// </summary>
+    [Collection("Database")]
     public class ServerTests
     {
         private const string Rpcs = "/Rallevex/Tests/Server/ServerRpcs/";
@@ -58,9 +63,22 @@ namespace Rallevex.Tests.Server
         [Fact]
         public void GivesNamedValueDefinitions()
         {
-            // NamedValueLookupTests' settings (TestServer).
-            Assert.Equal("{\"id\":1,\"result\":[{\"Value\":1,\"Name\":\"Red\",\"Masks\":[\"warm\"]},{\"Value\":2,\"Name\":\"Green\"},{\"Value\":3,\"Name\":\"Blue\"}]}",
+            // The server's namedvalues file (TestServer), masks included.
+            Assert.Equal("{\"id\":1,\"result\":[{\"Value\":1,\"Name\":\"Red\",\"Masks\":[\"warm\"]},{\"Value\":2,\"Name\":\"Green\",\"Masks\":[\"cool\"]},{\"Value\":3,\"Name\":\"Blue\",\"Masks\":[\"cool\"]}]}",
                 Call("/sbin/NamedValue/GetDefinition", "\"/Rallevex/Tests/Utils/Color\""));
+        }
+
+        [Fact]
+        public void AWatcherHearsACommitThroughTheServer()
+        {
+            OrmDb.Tables(typeof(ServerNote));
+            ServerNoteWatch watch = new ServerNoteWatch();
+            DmoInfo.Get(typeof(ServerNote)).WatchChanges(OpTypes.Insert, watch);
+
+            Assert.Equal("{\"id\":1,\"result\":null}", Call(Rpcs + "AddNote", "1"));
+            DmoNotification.WaitAll();
+
+            Assert.Equal(new[] { 1 }, watch.Seen);
         }
 
         [Fact]

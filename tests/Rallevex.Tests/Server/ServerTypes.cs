@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Rallevex.EnterpriseServices.BusinessInterfaces;
+using Rallevex.EnterpriseServices.DomainObjects2;
+using Rallevex.EnterpriseServices.DomainObjects2.Notification;
 using Rallevex.EnterpriseServices.JsonRpc;
 
 namespace Rallevex.Tests.Server
@@ -19,6 +22,32 @@ namespace Rallevex.Tests.Server
         public static void Fail(string message)
         {
             throw new InvalidOperationException(message);
+        }
+
+        [Rpc]
+        public static void AddNote(int id)
+        {
+            using (IDmoSessionWithTransaction session = Dmo.NewSession())
+            {
+                session.Insert(new ServerNote { ID = id });
+                session.Commit();
+            }
+        }
+    }
+
+    [MapToTable("ServerNote")]
+    public class ServerNote
+    {
+        public int ID { get; set; }
+    }
+
+    public sealed class ServerNoteWatch : IWatch
+    {
+        public readonly List<int> Seen = new List<int>();
+
+        public void OnChange(NotificationRec notify)
+        {
+            Seen.Add(((ServerNote)notify.DmoObject).ID);
         }
     }
 

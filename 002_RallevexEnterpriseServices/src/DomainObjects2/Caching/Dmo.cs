@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using Rallevex.EnterpriseServices.DataDictionary;
@@ -27,6 +28,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
             mTableHash = new ConcurrentDictionary<ITypeDesc, ISet<string>>();
 
         private readonly HashSet<ITypeDesc> mNotCacheableTypes = new HashSet<ITypeDesc>();
+        private readonly ConditionalWeakTable<Database, string> mDbKeys = new ConditionalWeakTable<Database, string>();
 
         public void Update(DQueryDomHash hash, object value)
         {
@@ -56,6 +58,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
             DQueryDomHash hash;
             if (!query.TryGetQueryHash(out hash))
                 return onNotExist(query);
+            // onNotExist runs on its session's database, whose own key keeps its results apart.
+            IDmoSessionService session = onNotExist.Target as IDmoSessionService;
+            if (session != null && session.Database != null)
+                hash.Append(mDbKeys.GetValue(session.Database, x => Guid.NewGuid().ToString()));
 
             object val;
             if (TryGet(hash, out val))

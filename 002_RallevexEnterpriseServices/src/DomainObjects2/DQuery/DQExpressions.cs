@@ -35,12 +35,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery {
             }
         }
 
-        /// <summary>
-        /// The clone keeps only the value; the expression type and custom converter fall back to
-        /// their defaults.
-        /// </summary>
         public object Clone() {
-            return new DQValueRefExpression(Value);
+            return new DQValueRefExpression(Value, mExpressionType, mToDB);
         }
 
 

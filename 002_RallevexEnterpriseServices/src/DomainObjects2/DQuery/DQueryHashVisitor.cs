@@ -99,10 +99,12 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery
 		public void VisitGroupCondition(DQGroupCondition expression)
 		{
 			// OR is marked only when there are two or more conditions; with zero or one condition,
-			// an OR group and an AND group hash the same.
+			// an OR group and an AND group hash the same. The brackets keep the grouping.
 			if (expression.Operator == SqlConditionGroupOperator.Or && expression.Conditions.Count > 1)
 				Hash.Append("OR");
+			Hash.Append("(");
 			expression.Conditions.EForEach(x => x.Accept(this));
+			Hash.Append(")");
 		}
 
 		public void VisitIfNull(DQIfNullFunction expression)
@@ -143,6 +145,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery
 			// Clauses are appended in a fixed order. WHERE and HAVING are added only when they
 			// hold conditions, and empty ORDER BY, GROUP BY or UNION parts add nothing.
 			Hash.Append("SELECT");
+			if (dqueryDom.Distinct)
+				Hash.Append("DISTINCT");
+			Hash.Append("RANGE(" + dqueryDom.Range.Offset + "," + dqueryDom.Range.Length + ")");
 			dqueryDom.Columns.EForEach(x => x.Accept(this));
 			dqueryDom.From.Accept(this);
 			ConditionedDomAppendQueryHash(dqueryDom.Where, "WHERE");
@@ -258,9 +263,12 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery
 
 		public void VisitValueRef(DQValueRefExpression valueRef)
 		{
-			// A null value is written as "NULL"; any other value is written with its ToString()
-			// result.
-			Hash.Append(valueRef.Value == null ? "NULL" : valueRef.Value.ToString());
+			// The value sent to the database is written quoted (bytes as hex), so that the values of
+			// a list stay apart; a null value is written as NULL.
+			object value = valueRef.ConvertToDBValue();
+			byte[] bytes = value as byte[];
+			Hash.Append(value == null || value == DBNull.Value ? "NULL"
+				: "'" + (bytes != null ? BitConverter.ToString(bytes) : value.ToString()).Replace("'", "''") + "'");
 		}
 
 		public void VisitNot(DQNotCondition expression)

@@ -320,11 +320,13 @@ namespace Rallevex.EnterpriseServices.DataDictionary
                 IStatement statement = DqlCompiler.Parse(dql);
                 var dqlContext = new DqlContext();
                 var query = statement.Build(dqlContext);
-                // Always compiled for SQL Server; the assert requires the DQL to compile to SQL
-                // with no parameters.
+                // Always compiled for SQL Server. A view takes no parameters: each value is written
+                // into the text, the last first so that @P1 does not match the start of @P10.
                 var result = query.NewBuild(DbProviderType.SqlClient, DbmsType.SqlServer);
-                Contract.Assert(result.Parameters.Count() == 0);
-                return result.Sql;
+                string sql = result.Sql;
+                foreach (IDbDataParameter parameter in result.Parameters.Reverse())
+                    sql = sql.Replace(parameter.ParameterName, new ConstValueDom(parameter.Value).GetSqlString());
+                return sql;
             }
 
             private static MapToViewAttribute GetMapToViewAttribute(Type dmoClass)

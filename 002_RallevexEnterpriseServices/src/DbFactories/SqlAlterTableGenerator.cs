@@ -476,7 +476,10 @@ namespace Rallevex.EnterpriseServices.DbFactories {
             PCheck.Assert(max < 50);
 
             int[] arr = ArrayUtil.Init(max+1, Int32.MaxValue);
-            arr[(int)TypeKind.Int32] = 256;
+            arr[(int)TypeKind.Byte] = 253;
+            arr[(int)TypeKind.Int16] = 254;
+            arr[(int)TypeKind.Int32] = 255;
+            arr[(int)TypeKind.Int64] = 256;
             arr[(int)TypeKind.Decimal] = 257;
             arr[(int)TypeKind.Text] = 258;
             arr[(int)TypeKind.Bytes] = 259;

@@ -265,7 +265,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         /// Results are cached per query; DoExecuteScalar runs only when the cache has no entry.
         /// </summary>
         public object ExecuteScalar(DQueryDom dquery) {
-            return Dmo.InterCache.Get(dquery, DoExecuteScalar);
+            return Dmo.InterCache.Get(dquery, DoExecuteScalar, Database);
         }
 
         /// <summary>

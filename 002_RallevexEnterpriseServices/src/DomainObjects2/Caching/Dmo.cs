@@ -50,7 +50,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
         /// Falls back to onNotExist without caching when caching is off or the query yields no
         /// hash; on a miss the fresh result is stored for later calls.
         /// </summary>
-        public T Get<T>(DQueryDom query, Func<DQueryDom, T> onNotExist)
+        public T Get<T>(DQueryDom query, Func<DQueryDom, T> onNotExist, Database database)
         {
             if (!Dmo.CacheEnabled)
                 return onNotExist(query);
@@ -58,10 +58,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
             DQueryDomHash hash;
             if (!query.TryGetQueryHash(out hash))
                 return onNotExist(query);
-            // onNotExist runs on its session's database, whose own key keeps its results apart.
-            IDmoSessionService session = onNotExist.Target as IDmoSessionService;
-            if (session != null && session.Database != null)
-                hash.Append(mDbKeys.GetValue(session.Database, x => Guid.NewGuid().ToString()));
+            // Each database has its own key, which keeps its results apart.
+            if (database != null)
+                hash.Append(mDbKeys.GetValue(database, x => Guid.NewGuid().ToString()));
 
             object val;
             if (TryGet(hash, out val))

@@ -94,6 +94,8 @@ namespace Rallevex.Tests.Orm
         public void WatchHearsCommittedChangesOnceAServiceIsSet()
         {
             OrmDb.Tables(typeof(OrmWatched));
+            // The server's start sets a notification service too: it goes first, so that it can't undo the Init(null) below.
+            Assert.NotNull(TestServer.Url);
             Watch watch = new Watch();
             DmoInfo.Get(typeof(OrmWatched)).WatchChanges(OpTypes.Insert | OpTypes.Update, watch);
 

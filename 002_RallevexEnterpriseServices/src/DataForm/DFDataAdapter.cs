@@ -76,7 +76,7 @@ namespace Rallevex.EnterpriseServices.DataForm
                 }
                 // Totals are cached by query through Dmo.InterCache, so the same filter can reuse
                 // an earlier result.
-                onSumRow(Dmo.InterCache.Get<object[]>(sumQuery, ExecuteRow, (mSession as IDmoSessionService)?.Database));
+                onSumRow(Dmo.InterCache.Get<object[]>(sumQuery, ExecuteRow, mSession as IDmoSessionService));
             }
         }
 

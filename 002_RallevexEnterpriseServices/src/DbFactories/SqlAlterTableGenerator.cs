@@ -396,7 +396,7 @@ namespace Rallevex.EnterpriseServices.DbFactories {
         private static bool IsTypeWeightExtended(ColumnDef dbCol, ColumnDef newCol) {
             int newWeight = GetTypeWeight(newCol);
             int dbWeight = GetTypeWeight(dbCol);
-            bool b = newWeight > dbWeight;
+            bool b = newWeight > dbWeight && newWeight != Int32.MaxValue;
             // Char types to text or ntext count as widening even though their type weights might
             // not rank them so.
             return b || IsCharsToText(dbCol, newCol); //这点是定制逻辑，数据库级别没这种关系

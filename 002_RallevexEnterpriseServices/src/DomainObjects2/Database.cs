@@ -128,5 +128,16 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
                 return session.Database.GetUpdateSqlProto(dmoInfo).Clone();
             return CreateUpdateSql(dmoInfo, session);
         }
+
+        /// <summary>
+        /// The server and database that the session's connection reaches, however the session was
+        /// opened: one entity-key counter and one cache scope each.
+        /// </summary>
+        internal static string GetKey(IDmoSessionService session)
+        {
+            ISqlUtil sqlUtil = session.Transaction.SqlUtil;
+            DbConnection con = (DbConnection)sqlUtil.GetType().GetProperty("Connection").GetValue(sqlUtil);
+            return con.DataSource + "/" + con.Database;
+        }
     }   
 }

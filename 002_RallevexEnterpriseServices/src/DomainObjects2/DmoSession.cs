@@ -137,11 +137,13 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         }
 
         /// <summary>
-        /// Recorded notices are not played here; they describe changes the rollback undid.
+        /// Recorded notices are not played here; they describe changes the rollback undid. Results
+        /// cached in the transaction may come from those changes, so every cached result is evicted.
         /// </summary>
         public void Rollback() {
             TraceLog.NewLine(this, "Rollback");
             Transaction.Rollback();
+            Dmo.InterCache.InvalidAll();
             // no need to play notifications
         }
 
@@ -265,7 +267,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         /// Results are cached per query; DoExecuteScalar runs only when the cache has no entry.
         /// </summary>
         public object ExecuteScalar(DQueryDom dquery) {
-            return Dmo.InterCache.Get(dquery, DoExecuteScalar, Database);
+            return Dmo.InterCache.Get(dquery, DoExecuteScalar, this);
         }
 
         /// <summary>

@@ -15,9 +15,11 @@ namespace Rallevex.Tests.Orm
         public string Name { get; set; }
         public EntityKey Ref { get; set; }
         public byte[] Data { get; set; }
+        public DateTime? At { get; set; }
     }
 
-    /// <summary>The query cache with Dmo.CacheEnabled: each query gets its own result (issue 18, items 6 and 8).</summary>
+    /// <summary>The query cache with Dmo.CacheEnabled: each query gets its own result (issue 18, items 6 and 8; issue 25,
+    /// items 2-4).</summary>
     [Collection("Database")]
     public class CacheFaultTests : IDisposable
     {
@@ -29,6 +31,7 @@ namespace Rallevex.Tests.Orm
             return Dmo.Init(DbFactory.GetDmoSettings(DmoSettingsType.Direct, connectionString, DbProviderType.SqlClient));
         });
 
+        private static readonly DateTime Noon = new DateTime(2026, 1, 2, 12, 0, 0);
         private readonly IDmoSessionWithTransaction mSession;
 
         public CacheFaultTests()
@@ -37,7 +40,7 @@ namespace Rallevex.Tests.Orm
             OrmDb.Insert(new OrmCached { ID = 1, Name = "Ann", Ref = new EntityKey(1, 1), Data = new byte[] { 1 } },
                          new OrmCached { ID = 2, Name = "Bob", Ref = new EntityKey(1, 2), Data = new byte[] { 2 } },
                          new OrmCached { ID = 3, Name = "Ann Bob", Ref = new EntityKey(1, 3), Data = new byte[] { 3 } },
-                         new OrmCached { ID = 4, Name = "Ann", Ref = new EntityKey(1, 4), Data = new byte[] { 4 } });
+                         new OrmCached { ID = 4, Name = "Ann", Ref = new EntityKey(1, 4), Data = new byte[] { 4 }, At = Noon });
             mSession = Dmo.NewSession(SessionBehaviors.NoTransaction);
             CacheManager.Init(new HashtableCacheService());
             Dmo.CacheEnabled = true;
@@ -95,6 +98,33 @@ namespace Rallevex.Tests.Orm
             Assert.Equal(4L, mSession.ExecuteScalar(Query(DQExpression.Count())));
             using (IDmoSessionWithTransaction other = Dmo.NewSession(mOtherDb.Value, SessionBehaviors.NoTransaction))
                 Assert.Equal(0L, other.ExecuteScalar(Query(DQExpression.Count())));
+        }
+
+        [Fact]
+        public void EachDatabaseGroupingAndTimeGetsItsOwnResult()
+        {
+            Assert.Equal(28, mSession.ExecuteScalar(Query(DQExpression.Sum(DQExpression.Multiply(DQExpression.Add(DQExpression.Field("ID"), DQExpression.Value(1)), DQExpression.Value(2))))));
+            Assert.Equal(18, mSession.ExecuteScalar(Query(DQExpression.Sum(DQExpression.Add(DQExpression.Field("ID"), DQExpression.Multiply(DQExpression.Value(1), DQExpression.Value(2)))))));
+            Assert.Equal(1L, Count(DQCondition.GreaterThanOrEqual("At", Noon)));
+            Assert.Equal(0L, Count(DQCondition.GreaterThanOrEqual("At", Noon.AddMilliseconds(100))));
+
+            Assert.True(mOtherDb.Value > Dmo.DefaultDB); // its Dmo.Init made the table
+            using (IDmoSessionWithTransaction other = Dmo.NewSession(Database.ConnectionString("CacheFaultOther")))
+                Assert.Equal(0L, other.ExecuteScalar(Query(DQExpression.Count())));
+            using (IDmoSessionWithTransaction tests = Dmo.NewSession(OrmDb.Instance.ConnectionString))
+                Assert.Equal(4L, tests.ExecuteScalar(Query(DQExpression.Count())));
+        }
+
+        [Fact]
+        public void ARollbackEvictsWhatItsTransactionCached()
+        {
+            using (IDmoSessionWithTransaction session = Dmo.NewSession())
+            {
+                session.Insert(new OrmCached { ID = 5, Name = "Cy" });
+                Assert.Equal(5L, session.ExecuteScalar(Query(DQExpression.Count())));
+                session.Rollback();
+            }
+            Assert.Equal(4L, mSession.ExecuteScalar(Query(DQExpression.Count())));
         }
 
         [Fact]

@@ -23,6 +23,7 @@ namespace Rallevex.Tests.Orm
         public int ID { get; set; }
         public short Qty { get; set; }
         public int Count { get; set; }
+        public short Flag { get; set; }
     }
 
     [MapToTable("OrmSized")]
@@ -31,9 +32,10 @@ namespace Rallevex.Tests.Orm
         public int ID { get; set; }
         public int Qty { get; set; }
         public short Count { get; set; }
+        public bool Flag { get; set; }
     }
 
-    /// <summary>View text and schema updates (issue 18, items 10 and 11).</summary>
+    /// <summary>View text and schema updates (issue 18, items 10 and 11; issue 25, item 1).</summary>
     [Collection("Database")]
     public class SchemaFaultTests
     {
@@ -62,6 +64,7 @@ namespace Rallevex.Tests.Orm
             TableDef live = DbFactory.GetDictionaryParser(DbProviderType.SqlClient).Parse(OrmDb.Instance.ConnectionString).Tables["OrmSized"];
             Assert.Equal(SqlDbType.Int, live.Columns["Qty"].Meta.SqlDbType);
             Assert.Equal(SqlDbType.Int, live.Columns["Count"].Meta.SqlDbType);
+            Assert.Equal(SqlDbType.SmallInt, live.Columns["Flag"].Meta.SqlDbType);
         }
     }
 }

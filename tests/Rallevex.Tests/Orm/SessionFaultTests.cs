@@ -27,7 +27,7 @@ namespace Rallevex.Tests.Orm
         public string CustomerName { get; set; }
     }
 
-    /// <summary>Issue 18: sessions and triggers.</summary>
+    /// <summary>Issue 18: sessions and triggers; issue 25 item 2: entity keys of connection-string sessions.</summary>
     [Collection("Database")]
     public class SessionFaultTests
     {
@@ -94,6 +94,35 @@ namespace Rallevex.Tests.Orm
             Save(second, s => s.Insert(note));
 
             Assert.Equal(1001, note.ID.No);
+        }
+
+        /// <summary>A database holding OrmNote rows up to the key number maxNo, reached by its connection string.</summary>
+        private static string NoteDb(string name, long maxNo)
+        {
+            string connectionString = Database.ConnectionString(name);
+            using (ISqlUtil sqlUtil = new SqlUtil(connectionString))
+            {
+                Dmo.CreateTables(sqlUtil, new[] { typeof(OrmNote) });
+                sqlUtil.ExecuteNonQuery("insert into OrmNote (ID, Text) values (%1, 'old')", "%1", new EntityKey(DmoTypeIDAttribute.GetID(typeof(OrmNote)), maxNo).ToInt64());
+            }
+            return connectionString;
+        }
+
+        [Fact]
+        public void ConnectionStringSessionsNumberKeysPerDatabase()
+        {
+            OrmNote inC = new OrmNote { Text = "c" }, inD = new OrmNote { Text = "d" };
+            foreach (var pair in new[] { Tuple.Create(NoteDb("SessionFaultC", 2), inC), Tuple.Create(NoteDb("SessionFaultD", 20), inD) })
+            {
+                using (IDmoSessionWithTransaction session = Dmo.NewSession(pair.Item1))
+                {
+                    session.Insert(pair.Item2);
+                    session.Commit();
+                }
+            }
+
+            Assert.Equal(3, inC.ID.No);
+            Assert.Equal(21, inD.ID.No);
         }
 
         [Fact]

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using Rallevex.EnterpriseServices.DataDictionary;
@@ -28,7 +27,6 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
             mTableHash = new ConcurrentDictionary<ITypeDesc, ISet<string>>();
 
         private readonly HashSet<ITypeDesc> mNotCacheableTypes = new HashSet<ITypeDesc>();
-        private readonly ConditionalWeakTable<Database, string> mDbKeys = new ConditionalWeakTable<Database, string>();
 
         public void Update(DQueryDomHash hash, object value)
         {
@@ -50,7 +48,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
         /// Falls back to onNotExist without caching when caching is off or the query yields no
         /// hash; on a miss the fresh result is stored for later calls.
         /// </summary>
-        public T Get<T>(DQueryDom query, Func<DQueryDom, T> onNotExist, Database database)
+        public T Get<T>(DQueryDom query, Func<DQueryDom, T> onNotExist, IDmoSessionService session)
         {
             if (!Dmo.CacheEnabled)
                 return onNotExist(query);
@@ -59,8 +57,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
             if (!query.TryGetQueryHash(out hash))
                 return onNotExist(query);
             // Each database has its own key, which keeps its results apart.
-            if (database != null)
-                hash.Append(mDbKeys.GetValue(database, x => Guid.NewGuid().ToString()));
+            if (session != null)
+                hash.Append(Database.GetKey(session));
 
             object val;
             if (TryGet(hash, out val))

@@ -38,10 +38,13 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery
 
 		public void VisitBinaryOperation(BinaryOperationExpression expression)
 		{
-			// Operands bracket the operator in the key, so a = b and b = a produce different keys.
+			// Operands bracket the operator in the key, so a = b and b = a produce different keys, and
+			// brackets keep the grouping: (a + 1) * 2 is not a + (1 * 2).
+			Hash.Append("(");
 			expression.Left.Accept(this);
 			Hash.Append(SqlBinaryOperatorExpression.SqlBinaryOperatorToString(expression.Operator));
 			expression.Right.Accept(this);
+			Hash.Append(")");
 		}
 
 		public void VisitCount(CountExpression expression)
@@ -264,11 +267,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery
 		public void VisitValueRef(DQValueRefExpression valueRef)
 		{
 			// The value sent to the database is written quoted (bytes as hex), so that the values of
-			// a list stay apart; a null value is written as NULL.
+			// a list stay apart; dates keep their ticks; a null value is written as NULL.
 			object value = valueRef.ConvertToDBValue();
 			byte[] bytes = value as byte[];
 			Hash.Append(value == null || value == DBNull.Value ? "NULL"
-				: "'" + (bytes != null ? BitConverter.ToString(bytes) : value.ToString()).Replace("'", "''") + "'");
+				: "'" + (bytes != null ? BitConverter.ToString(bytes) : value is DateTime ? ((DateTime)value).ToString("o") : value.ToString()).Replace("'", "''") + "'");
 		}
 
 		public void VisitNot(DQNotCondition expression)

@@ -18,9 +18,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
         private readonly IDmoFieldInfo mEntityKeyField;
         private readonly short mEntityKey;
         /// <summary>
-        /// One counter per database; sessions without a Database share the one keyed by this factory.
+        /// One counter per database (Database.GetKey), however its sessions were opened.
         /// </summary>
-        private readonly ConcurrentDictionary<object, StrongBox<long>> mLastNos = new ConcurrentDictionary<object, StrongBox<long>>();
+        private readonly ConcurrentDictionary<string, StrongBox<long>> mLastNos = new ConcurrentDictionary<string, StrongBox<long>>();
 
         public EntityKeyInserterFactory(IDmoInserterFactory baseFactory, IDmoFieldInfo entityKeyField)
             : base(baseFactory)
@@ -61,7 +61,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
         {
             // The session must be an IDmoSessionWithTransaction or the cast throws on the first
             // insert.
-            StrongBox<long> lastNo = mLastNos.GetOrAdd((object)session.Database ?? this, x => new StrongBox<long>(InitLastNo((IDmoSessionWithTransaction)session)));
+            StrongBox<long> lastNo = mLastNos.GetOrAdd(Database.GetKey(session), x => new StrongBox<long>(InitLastNo((IDmoSessionWithTransaction)session)));
             return new EntityKey(mEntityKey, Interlocked.Increment(ref lastNo.Value));
         }
 

@@ -1,7 +1,7 @@
 namespace Rallevex.EnterpriseServices.SimpleScript
 {
     /// <summary>
-    /// Equality where null equals only null and other values are compared by Equals.
+    /// Equality where null equals only null, numbers are compared by value and other values by Equals.
     /// </summary>
     internal sealed class EqualExpr : BinExprBase
     {
@@ -21,7 +21,8 @@ namespace Rallevex.EnterpriseServices.SimpleScript
             }
             else
             {
-                return lval.Equals(rval);
+                decimal l, r;
+                return TypeMarshal.TryAsNumber(lval, out l) && TypeMarshal.TryAsNumber(rval, out r) ? l == r : lval.Equals(rval);
             }
         }
     }

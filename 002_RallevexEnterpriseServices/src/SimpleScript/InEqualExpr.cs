@@ -2,7 +2,7 @@ namespace Rallevex.EnterpriseServices.SimpleScript
 {
     /// <summary>
     /// Inequality, the negation of EqualExpr: null differs from every non-null value, and other
-    /// values differ when Equals says so.
+    /// values differ when their values as numbers, or else Equals, say so.
     /// </summary>
     internal sealed class InEqualExpr : BinExprBase
     {
@@ -22,7 +22,8 @@ namespace Rallevex.EnterpriseServices.SimpleScript
             }
             else
             {
-                return !lval.Equals(rval);
+                decimal l, r;
+                return TypeMarshal.TryAsNumber(lval, out l) && TypeMarshal.TryAsNumber(rval, out r) ? l != r : !lval.Equals(rval);
             }
         }
     }

@@ -5,6 +5,14 @@ using Xunit;
 
 namespace Rallevex.Tests.Script
 {
+    public class Gauge
+    {
+        public Gauge(string spec)
+        {
+            throw new FormatException(spec);
+        }
+    }
+
     public class ScriptFaultTests
     {
         public class Book
@@ -46,6 +54,9 @@ namespace Rallevex.Tests.Script
             // equality by value
             r.Execute("e1 = 0 == false\ne2 = 1 == true\ne3 = 1 != true\n");
             Assert.Equal(new object[] { false, false, true }, new[] { r.Global["e1"], r.Global["e2"], r.Global["e3"] });
+            r.Global["qty"] = 6;
+            r.Execute("q1 = qty == 6\nq2 = qty != 6\n");
+            Assert.Equal(new object[] { true, false }, new[] { r.Global["q1"], r.Global["q2"] });
 
             // the parse cache keys on the reflibs too
             const string xml = "import System.Xml\nxdoc = XmlDocument()\n";
@@ -58,6 +69,9 @@ namespace Rallevex.Tests.Script
             Assert.Equal(ErrorCode.FunctionError, Assert.Throws<ExecutionException>(() => r.Execute("d = DATE(2023, 2, 30)\n")).ErrorCode);
             r.Global["book"] = new Book();
             Assert.Equal("closed", Assert.Throws<InvalidOperationException>(() => r.Execute("book.Post(\"cash\", 1)\n")).Message);
+            // and so do those of .NET constructors
+            var gauge = new Runner(typeof(Gauge).Assembly.FullName);
+            Assert.Equal("bad", Assert.Throws<FormatException>(() => gauge.Execute("import Rallevex.Tests.Script\ng = Gauge(\"bad\")\n")).Message);
 
             // a short reflib name loads its library
             var lib = new Runner("System.Configuration.Install");

@@ -13,7 +13,12 @@ namespace Rallevex.EnterpriseServices.SimpleScript.TypeSystems {
         /// Arguments are computed from the call and passed to the constructor in order.
         /// </summary>
         public override object Invoke(Runner runner, FunctionCallExpr function) {
-            return mCtor.Invoke(ComputeArgs(runner, function));
+            try {
+                return mCtor.Invoke(ComputeArgs(runner, function));
+            }
+            catch (TargetInvocationException e) {
+                throw e.InnerException;
+            }
         }
     }
 }

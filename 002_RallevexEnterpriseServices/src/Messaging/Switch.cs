@@ -216,7 +216,8 @@ namespace Rallevex.EnterpriseServices.Messaging
                 return;
             }
 
-            GetByAlias(ep).Add(msg, callbackType);
+            // An unknown alias is queued on the default alias wrapped with its full url, as Send does.
+            GetByAlias(ep).Add(mEndPoints.ContainsKey(ep) ? msg : RepackProxyMessage(ep, msg), callbackType);
         }
 
         private SendQueue GetByAlias(string alias, out bool isDefault)

@@ -38,5 +38,24 @@ namespace Rallevex.Tests.Messaging
             Assert.Equal(new[] { "/System/Proxy" }, hub.Paths);
             Assert.Equal(new[] { "/App/Hello" }, a.Paths);
         }
+
+        [Fact]
+        public void AQueuedSendToAnUnknownAliasGoesThroughTheDefaultAliasAsTheProxy()
+        {
+            // hub's side knows far; this side knows only hub.
+            Switch hubSide = new Switch(new MemoryServices());
+            RecordingEndPoint far = new RecordingEndPoint();
+            hubSide.UpdateEndPoint("far", far);
+            MemoryServices store = new MemoryServices();
+            Switch sw = new Switch(store);
+            sw.UpdateEndPoint("hub", new LocalEndPoint(new Dispatch(hubSide, store)));
+            sw.SetDefaultAlias("hub");
+            Message msg = new Message(Guid.NewGuid().ToString(), new DomainSpace(), "u1") { Sender = "z" };
+
+            sw.QueueSend("/far/App/Hello", msg);
+
+            Assert.True(SpinWait.SpinUntil(() => store.GetEvents().Contains("Sent " + msg.ID), 20000));
+            Assert.Equal(new[] { "/App/Hello" }, far.Paths);
+        }
     }
 }

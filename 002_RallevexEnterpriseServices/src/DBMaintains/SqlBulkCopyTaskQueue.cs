@@ -40,13 +40,13 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 
 		private void Run()
 		{
+			IDataReader reader;
 			try
 			{
-				IDataReader reader;
 				while (GetTask(out reader))
 				{
 					// The reader is disposed only after a successful write; on an exception the
-					// loop ends and later queued readers are left unwritten.
+					// loop ends and later queued readers are taken below, unwritten.
 					mBulkCopy.WriteToServer(reader);
 					reader.Dispose();
 				}
@@ -56,6 +56,9 @@ namespace Rallevex.EnterpriseServices.DBMaintains
 				// The error is kept so that Join can rethrow it on the caller's thread.
 				mInnerException = ex;
 				mLog.Error("error in sqlbulkloader thread: " + ex);
+				// Taking the rest frees their slots, so AddTask does not wait forever.
+				while (GetTask(out reader))
+					reader.Dispose();
 			}
 		}
 

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Rallevex.EnterpriseServices;
 using Rallevex.EnterpriseServices.DataDictionary;
 using Rallevex.EnterpriseServices.DBMaintains;
@@ -18,7 +19,7 @@ namespace Rallevex.Tests.Maintenance
     public class TransferFaultTests
     {
         [Fact]
-        public void BackupRowsAreBulkCopiedBadValuesRejectTheirRowAndDisposeEndsTheWorker()
+        public void BackupRowsAreBulkCopiedBadValuesRejectTheirRowDisposeEndsTheWorkerAndARefusedBatchReachesTheCaller()
         {
             // This assembly sees internals, so what a caller of the library sees is checked here.
             Assert.True(typeof(DBBackupFileDataSource).IsPublic && typeof(SqlBulkCopyDestination).IsPublic);
@@ -68,6 +69,18 @@ namespace Rallevex.Tests.Maintenance
 
                 Assert.Throws<InvalidOperationException>(() => failing.Transfer());
                 Assert.True(worker.Join(5000));
+
+                // A batch the server refuses (Ids 1 and 3 are there) ends the worker; the producer still gets its
+                // queue slots, and Transfer rethrows the server's error. On a task, so a hang fails instead of blocking.
+                sqlUtil.ExecuteNonQuery("create unique index IX_XferFault on XferFault (Id)");
+                DataTable many = rows.Clone();
+                for (int i = 1; i <= 700; i++)
+                    many.Rows.Add(i, "Row", 1m);
+                DataTransfer refused = new DataTransfer(new DataTableDataSource(many), new SqlBulkCopyDestination(con, cols, table));
+                refused.AutoCreateMappedColumns(table, table);
+                Task run = Task.Run(() => refused.Transfer());
+                Assert.Equal(0, Task.WaitAny(new[] { run }, 10000));
+                Assert.Equal(2601, Assert.Throws<SqlException>(() => run.GetAwaiter().GetResult()).Number);
             }
         }
     }

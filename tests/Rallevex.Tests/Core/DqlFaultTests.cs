@@ -100,5 +100,16 @@ namespace Rallevex.Tests.Core
             Assert.Equal(new object[] { 3 }, Column(XDQuery("OrmCustomer", "<Field name='ID'/>",
                                                            "<NotLike><Field name='Name'/><String value='Ann Bob'/></NotLike>")));
         }
+
+        [Fact]
+        public void SubqueryEndsAtItsParenGroupsNestAndXDQueryTakesAnOperatorAfterAParen()
+        {
+            // The subquery's where took the list's ')', and a group closed inside a group was counted as open.
+            Assert.Equal(new object[] { 1, 2 }, Column(DQueryDom.Parse(Select + " where c.ID in (select q.ID from [Rallevex.Tests.Orm.OrmCustomer] as q where q.Credit > 15) order by c.ID")));
+            Assert.Equal("select [c].[ID] from [OrmCustomer] [c] where (([c].[ID] = @P1) or ([c].[ID] = @P2))", Where("((c.ID = 1) or (c.ID = 2))"));
+
+            // After ')' the <Dql> tokenizer wanted an operand, so it refused '*'.
+            Assert.Equal(new object[] { 1, 3 }, Column(XDQuery("OrmGrown", "<Field name='ID'/>", "<Dql>IfNull(Qty, 0) * 2 > 3</Dql>")));
+        }
     }
 }

@@ -159,23 +159,14 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 
 		private Int32 parenLevel;
 
-		private IExpression ParseToRightParen()
-		{
-			return doParse(true);
-		}
-
-		public IExpression Parse()
-		{
-			return doParse(false);
-		}
-
 		/// <summary>
 		/// Left-to-right loop that attaches each binary operator as it is met; precedence is
-		/// handled by ParseBinExpr rewriting the tree. With toRightParaen set, a ')' at depth zero
-		/// ends the loop without being consumed, so the caller can consume it.
+		/// handled by ParseBinExpr rewriting the tree. A ')' at depth zero ends the loop without
+		/// being consumed, so the caller (a list, a function or a subquery) can consume it.
 		/// </summary>
-		private IExpression doParse(bool toRightParaen)
+		public IExpression Parse()
 		{
+			Int32 startLevel = parenLevel;
 			IExpression cur = ParseSubExpr();
 			Boolean closed = false;
 			while (!closed && !Tokens.EOF && Tokens.Current.Type == TokenType.Operator)
@@ -260,9 +251,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 						break;
 					case Operator.ParenRight:
 						// A ')' that closes a group opened inside this parser is consumed and
-						// lowers the depth; at depth zero for a list item it is left for
-						// ParseList.
-						if (!toRightParaen || parenLevel != 0)
+						// lowers the depth; at depth zero it is left for the caller.
+						if (parenLevel != 0)
 						{
 							parenLevel--;
 							Tokens.Inc();
@@ -277,8 +267,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 						throw new DqlSyntaxException("不应当出现的操作符：" + ((OperatorToken)Tokens.Current).Value + "。", Tokens.Current.Location);
 				}
 			}
-			// A non-zero depth on leaving means a '(' was never closed.
-			if (parenLevel != 0)
+			// A depth above the one on entry means a '(' opened here was never closed.
+			if (parenLevel > startLevel)
 			{
 				throw new DqlSyntaxException("括号不匹配。", Tokens[0].Location);
 			}
@@ -488,7 +478,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 		{
 			// A separate parser stops at ')' without consuming it; it is consumed on the next
 			// line.
-			IExpression arg = new ExprParser(Tokens).ParseToRightParen();
+			IExpression arg = new ExprParser(Tokens).Parse();
 			ExpectedOperator(Operator.ParenRight);
 			return Expr.DistinctCount(arg);
 		}
@@ -616,7 +606,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Dql
 		{
 			// Each item gets its own parser so its depth count starts at zero and it stops at the
 			// list's ')'.
-			return ParseList(skipParenLeft, new ExprParser(Tokens).ParseToRightParen);
+			return ParseList(skipParenLeft, new ExprParser(Tokens).Parse);
 		}
 
 		private IExpression ParseIsNull(IExpression cur)

@@ -4,8 +4,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
     using System.Linq;
 
     /// <summary>
-    /// Tokenizer state. Parentheses and commas are handled the same in every state and reset it to
-    /// Expression; anything else goes to the state's own doParse.
+    /// Tokenizer state. Parentheses and commas are handled the same in every state; '(' and ',' reset
+    /// it to Expression, and ')' to BinOperator, as after an operand. Anything else goes to the
+    /// state's own doParse.
     /// </summary>
     internal abstract class TokenParserState
     {
@@ -32,7 +33,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
             if (c == ')')
             {
                 machine.Code.Skip();
-                machine.Switch(Expression);
+                machine.Switch(BinOperator);
                 return new Token(TokenType.RightParenthesis, ")");
             }
             if (c == ',')

@@ -110,6 +110,7 @@ namespace Rallevex.Tests.Core
 
             // After ')' the <Dql> tokenizer wanted an operand, so it refused '*'.
             Assert.Equal(new object[] { 1, 3 }, Column(XDQuery("OrmGrown", "<Field name='ID'/>", "<Dql>IfNull(Qty, 0) * 2 > 3</Dql>")));
+            Assert.Equal(new object[] { 6L }, Column(XDQuery("OrmGrown", "<Dql>Count() * 2</Dql>", null)));
         }
     }
 }

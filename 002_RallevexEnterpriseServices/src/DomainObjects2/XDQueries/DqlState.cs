@@ -93,10 +93,11 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
             case TokenType.ParamNull:
                 parser.TokenQueue.Dequeue();
                 parser.AnalyzeStack.Push(null);
-                parser.PopState();
+                AfterState(parser);
                 break;
+            // An empty argument list: its ')' ends the call, which an operator may follow.
             case TokenType.RightParenthesis:
-                parser.PopState();
+                AfterState(parser);
                 break;
             case TokenType.End:
                 parser.TokenQueue.Dequeue();

@@ -24,7 +24,8 @@ namespace Rallevex.EnterpriseServices.DFXaml2
 			mProps = new Dictionary<string, DFXamlPropInfo>(allProp.Length);
 			foreach (var p in allProp)
 			{
-				mProps.Add(p.Name, new DFXamlPropInfo(p));
+				if (!mProps.ContainsKey(p.Name))
+					mProps.Add(p.Name, new DFXamlPropInfo(p));
 			}
 			
 			// 找 ContentProperty

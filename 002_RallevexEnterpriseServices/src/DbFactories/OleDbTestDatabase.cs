@@ -87,7 +87,7 @@ namespace Rallevex.EnterpriseServices.DbFactories
         {
             get
             {
-                return DbProviderType.OLEDB;
+                return DbProviderType.OleDb;
             }
         }
 

@@ -11,7 +11,7 @@ namespace Rallevex.EnterpriseServices.DbFactories {
         /// Fixes this generator to the SqlClient provider and SQL Server as the target database.
         /// </summary>
         public DbProviderType DbProvider { get { return DbProviderType.SqlClient; } }
-        public DbmsType DBMS { get { return DbmsType.MicrosoftSqlServer; } }
+        public DbmsType DBMS { get { return DbmsType.SqlServer; } }
 
         /// <summary>
         /// 返回创建表结构的DDL方法，输入表对象新建出数据库对应表的DDL语句

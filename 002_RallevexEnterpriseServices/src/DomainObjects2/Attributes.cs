@@ -371,7 +371,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
 
         public static Type ResolveID(Int16 id, bool noerror)
         {
-            return ResolveIDForTypeDesc(id, noerror).NeedDotNetType();
+            var typeDesc = ResolveIDForTypeDesc(id, noerror);
+            return typeDesc == null ? null : typeDesc.NeedDotNetType();
         }
         public static ITypeDesc ResolveIDForTypeDesc(Int16 id)
         {
@@ -393,7 +394,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
                     throw new RallevexLibException("Internal error: 888bdbb1-478f-4cfc-a3d9-1666eed08712");
                 }
                 // When noerror is true, an unknown ID yields null. The ResolveID(id, noerror)
-                // overload then passes that null on to NeedDotNetType.
+                // overload then returns null as well.
                 return null;
             }
             return type;

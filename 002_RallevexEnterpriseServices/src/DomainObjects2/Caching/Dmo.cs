@@ -40,7 +40,9 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
             CacheManager.Put(hash.ToString(), value);
             foreach (var dependTo in hash.GetDepends().Select(x => x))
             {
-                mTableHash.GetOrAdd(dependTo, _ => new HashSet<string>()).Add(hash.ToString());
+                var keys = mTableHash.GetOrAdd(dependTo, _ => new HashSet<string>());
+                lock (keys)
+                    keys.Add(hash.ToString());
             }
         }
 
@@ -96,7 +98,8 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Caching
             // second call finds nothing to evict.
             if (mTableHash.TryRemove(dmoClass, out hashKeys))
             {
-                hashKeys.EForEach(CacheManager.Remove);
+                lock (hashKeys)
+                    hashKeys.EForEach(CacheManager.Remove);
             }
         }
 

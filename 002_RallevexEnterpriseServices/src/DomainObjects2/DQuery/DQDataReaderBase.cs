@@ -57,17 +57,27 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery
 
             // 该读取行为很可能需要独占使用数据库连接, 加锁
             session.Transaction.Lock();
-            mReader = executor.ExecuteReader(session.Transaction.SqlUtil);
+            try
+            {
+                mReader = executor.ExecuteReader(session.Transaction.SqlUtil);
 
-            // 计算每个属性的第一个列的下标位置；而不是每次循环时都会用到
-            mFieldStartIndexs = InitFieldStartIndexs(mDQuery.Columns);
-            //
-            // 跳过指定的行数，SkipRows()会处理它是否已经到了最后，不过此时mDQuery.Range.Offset
-            // 一般会比实际影响的行数要高, 但由于SQL Server没有提供获取该语句所影响的sys.ROWCOUNT
-            // 属性的方式，有没有别的办法呢？
-            //
-            if (!SupportOffset)
-                SkipRows();
+                // 计算每个属性的第一个列的下标位置；而不是每次循环时都会用到
+                mFieldStartIndexs = InitFieldStartIndexs(mDQuery.Columns);
+                //
+                // 跳过指定的行数，SkipRows()会处理它是否已经到了最后，不过此时mDQuery.Range.Offset
+                // 一般会比实际影响的行数要高, 但由于SQL Server没有提供获取该语句所影响的sys.ROWCOUNT
+                // 属性的方式，有没有别的办法呢？
+                //
+                if (!SupportOffset)
+                    SkipRows();
+            }
+            catch
+            {
+                if (mReader != null)
+                    mReader.Dispose();
+                session.Transaction.UnLock();
+                throw;
+            }
         }
 
         private bool SupportOffset

@@ -6,6 +6,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.DQuery
     /// <summary>
     /// SQL length of a string expression.
     /// </summary>
+    [Serializable]
     public sealed class DQLenFunction : CompoundExpressionBase, IDQExpression
     {
         public DQLenFunction(IDQExpression expr)

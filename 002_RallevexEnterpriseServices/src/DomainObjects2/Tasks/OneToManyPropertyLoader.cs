@@ -36,7 +36,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
 
             // The query selects whole detail objects; each join attribute becomes an equality
             // between a detail property and the owner's value.
-            DQueryDom newQueryDom = new DQueryDom(new JoinAlias(mField.DetailInfo));
+            DQueryDom newQueryDom = new DQueryDom(detailAlias);
             newQueryDom.Columns.Add(DQSelectColumn.DmoClass(detailAlias));
 
             // where

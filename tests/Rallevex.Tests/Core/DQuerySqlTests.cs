@@ -73,6 +73,14 @@ namespace Rallevex.Tests.Core
 
             Assert.Equal("select top (@P1) [o].[Id], SUM([o].[Amount]) 'Total' from [DqOrder] [o] group by [o].[Id]",
                          Sql(DQueryDom.Parse(xml)));
+
+            // A Where after a Union is read too.
+            const string union = "<Select xmlns='urn:Rallevex:XDQuery'><Columns><Field name='Id'/></Columns>"
+                               + "<From><DmoClass class='Rallevex.Tests.Core.DqOrder, Rallevex.Tests'/></From>"
+                               + "<Union><Select><Columns><Field name='Id'/></Columns>"
+                               + "<From><DmoClass class='Rallevex.Tests.Core.DqOrder, Rallevex.Tests'/></From></Select></Union>"
+                               + "<Where><Dql>Id > 1</Dql></Where></Select>";
+            Assert.Equal("select [Id] from [DqOrder] where ([Id] > @P1)\nunion\nselect [_t0].[Id] from [DqOrder] [_t0]", Sql(DQueryDom.Parse(union)));
         }
 
         [Fact]

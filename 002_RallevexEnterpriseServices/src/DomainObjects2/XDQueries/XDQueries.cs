@@ -438,6 +438,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.XDQueries
             // The nested Select is parsed recursively, so unions can chain.
             DQueryDom condition = Parse(context);
             reader.Skip();
+            reader.ReadEndElement();
 
             DQUnionItem unionItem = new DQUnionItem() { Select = condition };
             if (unionType != null)

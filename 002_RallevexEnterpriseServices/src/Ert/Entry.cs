@@ -228,7 +228,7 @@ namespace Rallevex.EnterpriseServices.Ert
                 create = true;
             }
 
-            if (twins.Length > 1)
+            if (twins.Length > 0)
                 name = twins[twins.Length - 1];
 
             // "." and ".." are rejected because GetPath treats them as navigation. An empty name

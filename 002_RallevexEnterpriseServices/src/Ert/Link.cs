@@ -73,7 +73,7 @@ namespace Rallevex.EnterpriseServices.Ert
         /// </summary>
         public override IEnumerable<Entry> EnumerateDeepFirst(bool followLink = false)
         {
-            return followLink ? base.EnumerateDeepFirst() : new Link[] { this };
+            return followLink ? base.EnumerateDeepFirst(followLink) : new Link[] { this };
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Rallevex.EnterpriseServices.Ert {
         public sealed override object Data {
             get {
                 var init = this.mData as Func<object>;
-                if (init != null) { this.mData = init(); }
+                if (init != null) { SetData(init()); }
                 return this.mData;
             }
         }

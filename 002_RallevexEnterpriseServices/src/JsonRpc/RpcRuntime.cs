@@ -108,7 +108,7 @@ namespace Rallevex.EnterpriseServices.JsonRpc
             // 因此如到达本处，应记录服务端异常
             mLogger.Error("Server error when process request: " + json);
 
-            // Other errors become 500 with the message and full exception text.
+            // Other errors become 500 with their message; the full exception text is only logged.
             return HandleOtherExceptions(id, e);
         }
 
@@ -138,7 +138,8 @@ namespace Rallevex.EnterpriseServices.JsonRpc
         // 将其他异常转成 Response 错误响应
         private static Response HandleOtherExceptions(int id, Exception e)
         {
-            var error = new Error(500, e.Message, e.ToString());
+            mLogger.Error("Unhandled exception: " + e);
+            var error = new Error(500, e.Message, null);
             return new Response(id, null, error);
         }
 

@@ -134,7 +134,7 @@ namespace Rallevex.Tests.Server
         [Fact]
         public void AHandlerExceptionIsError500WithItsMessage()
         {
-            Assert.StartsWith("{\"id\":1,\"result\":null,\"error\":{\"code\":500,\"message\":\"no luck\",\"detail\":\"System.InvalidOperationException: no luck",
+            Assert.Equal("{\"id\":1,\"result\":null,\"error\":{\"code\":500,\"message\":\"no luck\"}}",
                 Call(Rpcs + "Fail", "\"no luck\""));
         }
 

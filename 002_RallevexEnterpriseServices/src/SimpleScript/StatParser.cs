@@ -301,8 +301,8 @@ namespace Rallevex.EnterpriseServices.SimpleScript {
                 return true;
             }
 
-            result = null;
-            return false;
+            throw new SyntaxException(ErrorCode.ParseError, "语法错误，赋值语句左侧不可赋值。",
+                new Location(mScript.Pos, 0));
         }
 
         private IStatement? AsAssign() {

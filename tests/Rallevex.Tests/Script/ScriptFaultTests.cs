@@ -37,6 +37,9 @@ namespace Rallevex.Tests.Script
             // a malformed number
             Assert.Equal("(0, 4)", Assert.Throws<SyntaxException>(() => Runner.Check("b = 1.2.3\n")).Location.ToString());
 
+            // a line that assigns to a literal
+            Assert.Throws<SyntaxException>(() => Runner.Check("1 = 2\nstr(1)\n"));
+
             // a type with two one-argument constructors
             r.Execute("import System.Text\nsb = StringBuilder()\n");
             Assert.IsType<System.Text.StringBuilder>(r.Global["sb"]);

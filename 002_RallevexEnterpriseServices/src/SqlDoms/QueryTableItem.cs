@@ -34,8 +34,8 @@ namespace Rallevex.EnterpriseServices.SqlDoms
                     first = false;
                 else
                     context.Append(",");
-                // Brackets let a column name be a reserved word or contain spaces.
-                context.Append("[" + field + "]");
+                // The provider's quotes let a column name be a reserved word or contain spaces.
+                context.AppendDBObject(field);
             }
             context.Append(") AS(");
             // SqlDom must be set before Build; its output sits inside the "AS(" parentheses.

@@ -130,7 +130,7 @@ namespace Rallevex.JsonRpc.Client.Data
         /// <summary>插入一个行</summary>
         /// <remarks>插入一个空行，需要后续指定值</remarks> 
         public DFDataRow Insert(int index){
-            if(index>Count && index<0)
+            if(index>Count || index<0)
                 throw new IndexOutOfRangeException();
                 
             EnsureCapacity();

@@ -19,7 +19,7 @@ namespace Rallevex.Utils
         readonly PropertyInfo mProp;
         readonly string mName;
 
-        Func<object, object> mRecGetter;
+        volatile Func<object, object> mRecGetter;
         Func<object, object> mPropGetter;
         Action<object, object> mPropSetter;
         bool mWritable;
@@ -153,11 +153,11 @@ namespace Rallevex.Utils
             {
                 if (mRecGetter == null)
                 {
-                    mRecGetter = PropertyAccessorFactory.CreateGetter(mRecProp);
                     // Both getters are built together here, because PropGetter only asserts that
                     // mPropGetter is set; this is why GetValue must call RecGetter before
                     // PropGetter.
                     mPropGetter = PropertyAccessorFactory.CreateGetter(mProp);
+                    mRecGetter = PropertyAccessorFactory.CreateGetter(mRecProp);
                 }
                 return mRecGetter;
             }

@@ -49,7 +49,8 @@ namespace Rallevex.Utils.Collections
             object value = forwardTable[key];
 
             forwardTable.Remove(key);
-            backwardTable.Remove(value);
+            if (value != null)
+                backwardTable.Remove(value);
         }
 
         /// <summary>
@@ -58,7 +59,9 @@ namespace Rallevex.Utils.Collections
         /// <param name="value">值</param>
         public void RemoveByValue(object value)
         {
-            RemoveByKey(backwardTable[value]);
+            object key = backwardTable[value];
+            if (key != null)
+                RemoveByKey(key);
         }
 
         /// <summary>
@@ -107,6 +110,9 @@ namespace Rallevex.Utils.Collections
             }
             set
             {
+                object oldValue = forwardTable[key];
+                if (oldValue != null)
+                    backwardTable.Remove(oldValue);
                 forwardTable[key] = value;
                 backwardTable[value] = key;
             }

@@ -359,7 +359,7 @@ namespace Rallevex.Utils.Data
                     // no negative range.
                     return new MetaType(DbType.SByte, SqlDbType.SmallInt, oleDbType, typeof(sbyte), 1, 3, 0);
                 case OleDbType.UnsignedBigInt:
-                    return new MetaType(DbType.UInt64, SqlDbType.BigInt, oleDbType, typeof(ulong), 8, 19, 0);
+                    return new MetaType(DbType.UInt64, SqlDbType.Decimal, oleDbType, typeof(ulong), 13, 20, 0);
                 case OleDbType.UnsignedInt:
                     // UnsignedInt is paired with precision 24, not the 10 that the other 4-byte
                     // integers use.
@@ -392,8 +392,7 @@ namespace Rallevex.Utils.Data
         /// </summary>
         public static MetaType CreateDefault(DbType dbType)
         {
-            // This mapping is not the inverse of the other overloads; for example unsigned DbTypes
-            // map to SQL types of the same size, not larger ones.
+            // This mapping is not the inverse of the other overloads.
             switch (dbType)
             {
                 case DbType.AnsiString:
@@ -431,7 +430,7 @@ namespace Rallevex.Utils.Data
                     // since SqlDbType is Image.
                     return new MetaType(dbType, SqlDbType.Image, OleDbType.IDispatch, typeof(object), Int32.MaxValue, 0, 0);
                 case DbType.SByte:
-                    return new MetaType(dbType, SqlDbType.TinyInt, OleDbType.TinyInt, typeof(sbyte), 1, 3, 0);
+                    return new MetaType(dbType, SqlDbType.SmallInt, OleDbType.TinyInt, typeof(sbyte), 1, 3, 0);
                 case DbType.Single:
                     return new MetaType(dbType, SqlDbType.Real, OleDbType.Single, typeof(float), 4, 24, 0);
                 case DbType.String:
@@ -443,11 +442,11 @@ namespace Rallevex.Utils.Data
                     // DBTime to TimeSpan.
                     return new MetaType(dbType, SqlDbType.DateTime, OleDbType.DBTime, typeof(DateTime), 8, 0, 0);
                 case DbType.UInt16:
-                    return new MetaType(dbType, SqlDbType.SmallInt, OleDbType.UnsignedSmallInt, typeof(ushort), 2, 5, 0);
+                    return new MetaType(dbType, SqlDbType.Int, OleDbType.UnsignedSmallInt, typeof(ushort), 2, 5, 0);
                 case DbType.UInt32:
-                    return new MetaType(dbType, SqlDbType.Int, OleDbType.UnsignedInt, typeof(uint), 4, 10, 0);
+                    return new MetaType(dbType, SqlDbType.BigInt, OleDbType.UnsignedInt, typeof(uint), 4, 10, 0);
                 case DbType.UInt64:
-                    return new MetaType(dbType, SqlDbType.BigInt, OleDbType.UnsignedBigInt, typeof(ulong), 8, 19, 0);
+                    return new MetaType(dbType, SqlDbType.Decimal, OleDbType.UnsignedBigInt, typeof(ulong), 13, 20, 0);
                 case DbType.VarNumeric:
                     return new MetaType(dbType, SqlDbType.Decimal, OleDbType.VarNumeric, typeof(decimal), 13, 28, 6);
                 default:
@@ -505,17 +504,17 @@ namespace Rallevex.Utils.Data
                 case TypeKind.Int64:
                     return new MetaType(DbType.Int64, SqlDbType.BigInt, OleDbType.BigInt, type, 8, 19, 0);
                 case TypeKind.SByte:
-                    return new MetaType(DbType.SByte, SqlDbType.TinyInt, OleDbType.TinyInt, type, 1, 3, 0);
+                    return new MetaType(DbType.SByte, SqlDbType.SmallInt, OleDbType.TinyInt, type, 1, 3, 0);
                 case TypeKind.Single:
                     return new MetaType(DbType.Single, SqlDbType.Real, OleDbType.Single, type, 4, 24, 0);
                 case TypeKind.String:
                     return new MetaType(DbType.String, SqlDbType.NVarChar, OleDbType.VarWChar, type, 50, 0, 0);
                 case TypeKind.UInt16:
-                    return new MetaType(DbType.UInt16, SqlDbType.SmallInt, OleDbType.UnsignedSmallInt, type, 2, 5, 0);
+                    return new MetaType(DbType.UInt16, SqlDbType.Int, OleDbType.UnsignedSmallInt, type, 2, 5, 0);
                 case TypeKind.UInt32:
-                    return new MetaType(DbType.UInt32, SqlDbType.Int, OleDbType.UnsignedInt, type, 4, 10, 0);
+                    return new MetaType(DbType.UInt32, SqlDbType.BigInt, OleDbType.UnsignedInt, type, 4, 10, 0);
                 case TypeKind.UInt64:
-                    return new MetaType(DbType.UInt64, SqlDbType.BigInt, OleDbType.UnsignedBigInt, type, 8, 19, 0);
+                    return new MetaType(DbType.UInt64, SqlDbType.Decimal, OleDbType.UnsignedBigInt, type, 13, 20, 0);
                 case TypeKind.ByteArray:
                     return new MetaType(DbType.Binary, SqlDbType.Binary, OleDbType.Binary, type, 50, 0, 0);
                 case TypeKind.Guid:

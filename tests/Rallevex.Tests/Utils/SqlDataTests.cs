@@ -33,6 +33,8 @@ namespace Rallevex.Tests.Utils
             Assert.Equal(OleDbType.Integer, meta.OleDbType);
             Assert.Equal(SqlDbType.Int, meta.GetDbType(DbProviderType.SqlClient));
             Assert.Equal(typeof(string), ((Rallevex.Utils.TypeDescs.IDotNetTypeDesc)MetaType.CreateDefault(SqlDbType.NVarChar).DotNetType).Type);
+            // tinyint holds no negative sbyte
+            Assert.Equal(SqlDbType.SmallInt, MetaType.CreateDefault(typeof(sbyte)).SqlDbType);
         }
 
         [Theory]

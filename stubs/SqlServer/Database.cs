@@ -616,7 +616,7 @@ namespace SqlServerStandIn
                 if (proc == "sp_tables")
                 {
                     object types;
-                    string filter = parameters.TryGetValue("@table_type", out types) && types != null ? ((string)types).ToUpperInvariant() : "'TABLE''VIEW'";
+                    string filter = parameters.TryGetValue("@table_type", out types) && types != null ? ((string)types).ToUpperInvariant() : "'TABLE','VIEW'";
                     string inList = (filter.Contains("'TABLE'") ? "'table'," : string.Empty) + (filter.Contains("'VIEW'") ? "'view'," : string.Empty) + "''";
                     sql = "select " + Token.Str(Name).Text + " as TABLE_QUALIFIER, 'dbo' as TABLE_OWNER, name as TABLE_NAME, " +
                         "case type when 'table' then 'TABLE' else 'VIEW' end as TABLE_TYPE, cast(null as varchar) as REMARKS " +

@@ -163,12 +163,12 @@ namespace Rallevex.Utils.Data {
             case SqlDbType.TinyInt:
                 return Convert.ChangeType(value, typeof(long)).ToString();
             case SqlDbType.Decimal:
-                return ((decimal)value * 1.0M).ToString(CultureInfo.InvariantCulture);
+                return (Convert.ToDecimal(value, CultureInfo.InvariantCulture) * 1.0M).ToString(CultureInfo.InvariantCulture);
             case SqlDbType.Float:
             case SqlDbType.Money:
             case SqlDbType.Real:
             case SqlDbType.SmallMoney:
-                return value.ToString();
+                return Convert.ToString(value, CultureInfo.InvariantCulture);
             case SqlDbType.Binary:
             case SqlDbType.Image:
             case SqlDbType.VarBinary:
@@ -230,10 +230,10 @@ namespace Rallevex.Utils.Data {
                 tables.Append("'TABLE'");
             }
             if ((tableKind & TableKind.systemTable) != 0) {
-                tables.Append("'SYSTEM TABLE'");
+                tables.Append(tables.Length > 0 ? "," : string.Empty).Append("'SYSTEM TABLE'");
             }
             if ((tableKind & TableKind.view) != 0) {
-                tables.Append("'VIEW'");
+                tables.Append(tables.Length > 0 ? "," : string.Empty).Append("'VIEW'");
             }
             try {
                 using(SqlCommand cmd = new SqlCommand("sp_tables", context.Connection, context.Transaction)) {

@@ -53,6 +53,7 @@ namespace Rallevex.Tests.Utils
             string sql = SqlUtil.FillParam("select * from t where a=%1 and b=%2 and c=%11", "%1,int;%2;%11", "5", "o'k", true);
 
             Assert.Equal("select * from t where a=5 and b=N'o''k' and c=1", sql);
+            Assert.Equal("d=2.50", SqlUtil.FillParam("d=%1", "%1,decimal", 2.5));
         }
 
         [Theory]

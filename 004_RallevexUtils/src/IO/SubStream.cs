@@ -94,7 +94,7 @@ namespace Rallevex.Utils.IO
 
             if (LimitedMode)
             {
-                if (localPos >= Length)
+                if (localPos > Length)
                 {
                     throw new RallevexLibException("[SubStream] Seek超出了边界 ({0}/{1})", localPos, Length);
                 }
@@ -105,7 +105,7 @@ namespace Rallevex.Utils.IO
 
         public override void SetLength(long value)
         {
-            mStream.SetLength(value);
+            mStream.SetLength(value + mStartPos);
         }
 
         public override void Write(byte[] buffer, int offset, int count)

@@ -84,6 +84,7 @@ namespace Rallevex.Tests.Utils
             Assert.Equal(4, read);
             Assert.Equal("2345", Encoding.ASCII.GetString(buf, 0, read));
             Assert.Throws<ArgumentException>(() => sub.Write(new byte[1], 0, 1));
+            Assert.Equal(4, sub.Seek(0, SeekOrigin.End));
             sub.Dispose();
             Assert.True(disposed);
         }

@@ -47,7 +47,7 @@ namespace Rallevex.Utils.Internal
 
     private static string PPrintPrimitiveType(Type val)
     {
-      switch (Type.GetTypeCode(val))
+      switch (val.IsEnum ? TypeCode.Object : Type.GetTypeCode(val))
       {
         case TypeCode.Boolean:
           return "bool";

@@ -94,7 +94,7 @@ namespace Rallevex.Utils.Logging
         /// Drains everything queued, then writes one warning if records were dropped. It flushes
         /// only when something was written.
         /// </summary>
-        private static void OnTimer()
+        private static bool TryDrain()
         {
             if (Interlocked.CompareExchange(ref mInTimer, 1, 0) == 0)
             {
@@ -130,6 +130,19 @@ namespace Rallevex.Utils.Logging
                     PCheck.Assert(mInTimer == 1);
                     mInTimer = 0;
                 }
+
+                return true;
+            }
+
+            return false;
+        }
+
+        private static void OnTimer()
+        {
+            if (!TryDrain())
+            {
+                // mInTimer is taken by a concurrent caller; drain again one second later.
+                mAsyncLogDelayId = TimerUtil.Delay(TIMER_NAME, OnTimer, 1000);
             }
         }
 
@@ -193,7 +206,7 @@ namespace Rallevex.Utils.Logging
         /// </summary>
         public static void ShutDown()
         {
-            OnTimer();
+            SpinWait.SpinUntil(TryDrain);
 
             mHandler.Dispose();
             mHandler = new EmptyHandler();

@@ -141,6 +141,7 @@ namespace Rallevex.Utils.Net
                         return 0;
                     }
                     mSocket.Blocking = true;
+                    count = (int)Math.Min(count, Length - mPosition);
                     var ret = mSocket.Receive(buffer, offset, count, SocketFlags.None);
                     if (ret > 0)
                     {

@@ -52,6 +52,15 @@ namespace Rallevex.Tests.Utils
                         Assert.Equal(404, status.Code);
                         Assert.Equal("Not Found", status.Reason);
                         Assert.Equal(0, clientIn.ReadHeaders().GetContentLength(-1));
+
+                        // A body ends at its length, though the next message follows it on the wire.
+                        response.Write(new HttpStatusLine(200, "OK", "HTTP/1.1"));
+                        responseHeaders.SetContentLength(2);
+                        response.Write(responseHeaders);
+                        clientIn.ReadStatusLine();
+                        clientIn.SetLength(clientIn.ReadHeaders().GetContentLength(0));
+                        response.Write("okHTTP/1.1 200 OK\r\n");
+                        Assert.Equal(2, clientIn.Read(new byte[64], 0, 64));
                     }
                 }
             }

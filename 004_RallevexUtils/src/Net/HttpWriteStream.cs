@@ -11,7 +11,7 @@ namespace Rallevex.Utils.Net
         public HttpWriteStream(Socket socket)
         {
             mSocket = socket;
-            mSocket.SendTimeout = 30;
+            mSocket.SendTimeout = 30 * 1000;
         }
 
         public override bool CanRead

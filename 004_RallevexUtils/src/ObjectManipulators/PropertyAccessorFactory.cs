@@ -23,7 +23,7 @@ namespace Rallevex.Utils.ObjectManipulators
     /// </summary>
     private static readonly OnLoadObjectCache<PropertyInfo, Action<object, object>>
         mSetterCache = new OnLoadObjectCache<PropertyInfo, Action<object, object>>(
-            key => key.CanWrite 
+            key => key.GetSetMethod() != null
                 ? DynamicPropertySetterCreater.Create(key)
                 : DynamicFieldPropertySetterCreater.Create(key),
                 PropEqualityComparer.Default);

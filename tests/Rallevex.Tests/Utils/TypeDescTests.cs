@@ -10,6 +10,8 @@ namespace Rallevex.Tests.Utils
         {
             public string Name { get; set; }
             public int? Age { get; set; }
+            private string mCode;
+            public string Code { get { return mCode; } private set { mCode = value; } }
         }
 
         [Fact]
@@ -20,9 +22,12 @@ namespace Rallevex.Tests.Utils
 
             desc.Properties["Name"].SetValue(customer, "Ann");
             desc.Properties["Age"].SetValue(customer, 30);
+            // a private setter is passed by for the field behind it
+            desc.Properties["Code"].SetValue(customer, "c1");
 
             Assert.Equal("Ann", ((Customer)customer).Name);
             Assert.Equal(30, desc.Properties["Age"].GetValue(customer));
+            Assert.Equal("c1", ((Customer)customer).Code);
             Assert.Same(desc, desc.Properties["Age"].Owner);
         }
 

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 namespace Rallevex.Utils {
     public static class SecurityUtil {
         public static RSAParameters GenRSAKey() {
-            using(var prov = new RSACryptoServiceProvider()) {
+            using(var prov = new RSACryptoServiceProvider(2048)) {
                 return prov.ExportParameters(true);
             }
         }

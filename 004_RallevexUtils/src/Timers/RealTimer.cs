@@ -34,7 +34,13 @@ namespace Rallevex.Utils.Timers
                     if (!mIsStopped)
                     {
                         watch.Stop();
-                        DoStart(watch.ElapsedMilliseconds);
+                        try
+                        {
+                            DoStart(watch.ElapsedMilliseconds);
+                        }
+                        catch (ObjectDisposedException)
+                        {
+                        }
                     }
                 }
             });

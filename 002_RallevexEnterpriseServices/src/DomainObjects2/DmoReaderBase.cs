@@ -27,13 +27,15 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
             try
             {
                 mReader = builtQuery.ExecuteReader(session.Transaction.SqlUtil);
+                if (!SupportOffset) SkipRows(mQuery.Range);
             }
             catch
             {
+                if (mReader != null)
+                    mReader.Dispose();
                 session.Transaction.UnLock();
                 throw;
             }
-            if (!SupportOffset) SkipRows(mQuery.Range);
         }
 
         private bool SupportOffset

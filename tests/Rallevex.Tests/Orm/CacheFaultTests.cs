@@ -18,8 +18,7 @@ namespace Rallevex.Tests.Orm
         public DateTime? At { get; set; }
     }
 
-    /// <summary>The query cache with Dmo.CacheEnabled: each query gets its own result (issue 18, items 6 and 8; issue 25,
-    /// items 2-4).</summary>
+    /// <summary>The query cache with Dmo.CacheEnabled: each query gets its own result.</summary>
     [Collection("Database")]
     public class CacheFaultTests : IDisposable
     {

@@ -32,7 +32,7 @@ namespace Rallevex.Tests.Orm
         public int DocID { get; set; }
     }
 
-    /// <summary>Issue 18: one-to-many details.</summary>
+    /// <summary>One-to-many details.</summary>
     [Collection("Database")]
     public class DetailFaultTests
     {

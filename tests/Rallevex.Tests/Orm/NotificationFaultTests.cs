@@ -10,7 +10,7 @@ namespace Rallevex.Tests.Orm
         public int ID { get; set; }
     }
 
-    /// <summary>Issue 18: change notifications (DmoNotification's service is process-wide).</summary>
+    /// <summary>Change notifications (DmoNotification's service is process-wide).</summary>
     [Collection("Database")]
     public class NotificationFaultTests
     {

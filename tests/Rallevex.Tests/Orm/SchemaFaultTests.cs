@@ -35,7 +35,7 @@ namespace Rallevex.Tests.Orm
         public bool Flag { get; set; }
     }
 
-    /// <summary>View text and schema updates (issue 18, items 10 and 11; issue 25, item 1).</summary>
+    /// <summary>View text and schema updates.</summary>
     [Collection("Database")]
     public class SchemaFaultTests
     {

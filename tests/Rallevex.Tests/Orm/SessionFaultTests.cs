@@ -27,7 +27,7 @@ namespace Rallevex.Tests.Orm
         public string CustomerName { get; set; }
     }
 
-    /// <summary>Issue 18: sessions and triggers; issue 25 item 2: entity keys of connection-string sessions.</summary>
+    /// <summary>Sessions and triggers; entity keys of connection-string sessions.</summary>
     [Collection("Database")]
     public class SessionFaultTests
     {

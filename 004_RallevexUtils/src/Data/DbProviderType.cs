@@ -13,7 +13,6 @@ namespace Rallevex.Utils.Data
         Undefined = 4,
 
         SqlServer = SqlClient,
-        OLEDB = OleDb,
         Sqlite = SQLite,
     }
 }

@@ -19,7 +19,6 @@ namespace Rallevex.Utils.Data
         Undefined = unknow,
         UnDefine = unknow,
         SqlServer = sqlserver,
-        MicrosoftSqlServer = sqlserver,
         Sql2005 = SqlServer2005,
         Excel8Linux = excel,
         DBase = dBase,

@@ -288,7 +288,7 @@ namespace Rallevex.Utils.Json
         {
             String rslt = DoParseString();
           
-            // Match DateTime UTC epoch regex     \/datetime(1266879946001)\/
+            // Match DateTime epoch regex, seconds since 1970-01-01     \/datetime(1266879946.001)\/
             var m = mDateTimeRegex.Match(rslt);
 
             if (m.Success)

@@ -206,11 +206,11 @@ namespace Rallevex.EnterpriseServices.Ert
                 name = name.Substring(1);
             }
 
-            string[] twins = name.Split(new[] {'/'}, StringSplitOptions.RemoveEmptyEntries);
+            string[] segments = name.Split(new[] {'/'}, StringSplitOptions.RemoveEmptyEntries);
             bool create = false;
-            for (int i = 0; i < twins.Length - 1; i++)
+            for (int i = 0; i < segments.Length - 1; i++)
             {
-                string sub = twins[i];
+                string sub = segments[i];
                 // Once one segment has been created, the later ones cannot already exist, so
                 // lookup is skipped.
                 if (create)
@@ -228,8 +228,8 @@ namespace Rallevex.EnterpriseServices.Ert
                 create = true;
             }
 
-            if (twins.Length > 0)
-                name = twins[twins.Length - 1];
+            if (segments.Length > 0)
+                name = segments[segments.Length - 1];
 
             // "." and ".." are rejected because GetPath treats them as navigation. An empty name
             // is allowed only for an entry without a parent.

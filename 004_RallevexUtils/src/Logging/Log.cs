@@ -17,7 +17,7 @@ namespace Rallevex.Utils.Logging
 
         private static int mAsyncLogDelayId = -1;
 
-        private const int IMDIENT_TIMER = -2;
+        private const int IMMEDIATE_TIMER = -2;
         
         private const int LOCK_ID = -3;
 
@@ -72,7 +72,7 @@ namespace Rallevex.Utils.Logging
                             TimerUtil.AbortDelay(mAsyncLogDelayId);
                         }
 
-                        mAsyncLogDelayId = IMDIENT_TIMER;
+                        mAsyncLogDelayId = IMMEDIATE_TIMER;
                         TimerUtil.Delay(TIMER_NAME, OnTimer);
                     }
                     else if (Interlocked.CompareExchange(ref mAsyncLogDelayId, LOCK_ID, NO_TIMER) == NO_TIMER)

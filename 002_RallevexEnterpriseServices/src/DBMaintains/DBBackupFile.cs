@@ -300,7 +300,7 @@ namespace Rallevex.EnterpriseServices.DBMaintains
             {
                 cols.Add(new DataColumnDef(
                     reader.ReadString(),
-                    (Type)SerializeUtil.BinDeserialize(reader.ReadByteArray())));
+                    (Type)SerializeUtil.BinDeserializeValue(reader.ReadByteArray())));
             }
             reader.ReadListEnd();
             return cols.ToArray();

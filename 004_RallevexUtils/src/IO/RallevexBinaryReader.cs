@@ -69,7 +69,7 @@ namespace Rallevex.Utils.IO
                 case RallevexBinaryWriter.NullTag: return DBNull.Value;
                 case RallevexBinaryWriter.BytesTag: return ReadByteArray();
                 case RallevexBinaryWriter.GuidTag: return new Guid(mReader.ReadBytes(16));
-                case RallevexBinaryWriter.SerializedTag: return SerializeUtil.BinDeserialize(ReadByteArray());
+                case RallevexBinaryWriter.SerializedTag: return SerializeUtil.BinDeserializeValue(ReadByteArray());
             }
 
             switch ((TypeCode)tag)

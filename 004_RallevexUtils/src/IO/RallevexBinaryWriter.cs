@@ -57,7 +57,8 @@ namespace Rallevex.Utils.IO
 
         /// <summary>
         /// Writes the length, then each element with its type tag; null and DBNull are both read
-        /// back as DBNull. Types without a tag of their own are binary-serialized.
+        /// back as DBNull. Types without a tag of their own are binary-serialized; the reader takes
+        /// back only mscorlib's value types among them (SerializeUtil.BinDeserializeValue).
         /// </summary>
         public void Write(Array values)
         {

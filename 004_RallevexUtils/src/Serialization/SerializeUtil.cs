@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Diagnostics;
 
@@ -32,6 +33,26 @@ namespace Rallevex.Utils.Serialization
         public static object BinDeserialize(Stream stream) {
             BinaryFormatter formatter = new BinaryFormatter();
             return formatter.UnsafeDeserialize(stream, null);
+        }
+
+        /// <summary>
+        /// Deserializes data read from a file: only a Type (mscorlib's UnitySerializationHolder) or a
+        /// value type of mscorlib, such as TimeSpan, is created; any other type is refused.
+        /// </summary>
+        public static object BinDeserializeValue(byte[] buf) {
+            BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new ValueBinder();
+            return formatter.Deserialize(new MemoryStream(buf, false));
+        }
+
+        private sealed class ValueBinder : SerializationBinder {
+            public override Type BindToType(string assemblyName, string typeName) {
+                Type type = new System.Reflection.AssemblyName(assemblyName).Name == typeof(object).Assembly.GetName().Name
+                    ? typeof(object).Assembly.GetType(typeName) : null;
+                if (type == null || !(type.IsValueType || typeName == "System.UnitySerializationHolder"))
+                    throw new SerializationException("[SerializeUtil] " + typeName + ", " + assemblyName + " is not deserialized here");
+                return type;
+            }
         }
 
         public static object Clone(object value) {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Rallevex.EnterpriseServices.DBMaintains;
 using Rallevex.Utils;
 using Xunit;
@@ -65,6 +66,20 @@ namespace Rallevex.Tests.Maintenance
                 Assert.Equal("X", reader.BeginRead("Empty")[0].Name);
                 Assert.Null(reader.ReadNextRow());
                 reader.EndRead();
+            }
+        }
+
+        [Fact]
+        public void RowValuesOfMscorlibValueTypesReadBackAndOthersAreRefused()
+        {
+            WriteOrders(new object[] { 1, "Tea", TimeSpan.FromMinutes(5), DateTimeKind.Utc },
+                        new object[] { 2, "Cup", new Uri("http://example.org/"), DBNull.Value });
+
+            using (DBBackupFileReader reader = new DBBackupFileReader(mFile))
+            {
+                reader.BeginRead("Orders");
+                Assert.Equal(new object[] { 1, "Tea", TimeSpan.FromMinutes(5), DateTimeKind.Utc }, reader.ReadNextRow());
+                Assert.IsType<SerializationException>(Assert.Throws<RallevexLibException>(() => reader.ReadNextRow()).InnerException);
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using Rallevex.EnterpriseServices.DomainObjects2;
+using Rallevex.EnterpriseServices.DomainObjects2.Tasks;
 using Xunit;
 
 namespace Rallevex.Tests.Orm
@@ -79,6 +80,24 @@ namespace Rallevex.Tests.Orm
             }
 
             Assert.Equal(new object[] { 0, 0, 0 }, new[] { Count("OrmFaultFolder"), Count("OrmFaultDoc"), Count("OrmFaultPage") });
+        }
+
+        [Fact]
+        public void ANewDetailWithItsOwnDetailsIsInsertedOnce()
+        {
+            OrmDb.Insert(Folder(1, 1));
+            OrmFaultFolder loaded = (OrmFaultFolder)Dmo.Load(typeof(OrmFaultFolder), 1);
+            OrmFaultDoc doc = new OrmFaultDoc { ID = 3 };
+            doc.Pages.Add(new OrmFaultPage { ID = 30 });
+            loaded.Docs.Add(doc);
+
+            using (IDmoSessionWithTransaction session = Dmo.NewSession())
+            {
+                ((IDmoSessionService)session).AddTask(new OneToManyDetailsUpdater(DmoInfo.Get(typeof(OrmFaultDoc)), loaded.Docs));
+                session.Commit();
+            }
+
+            Assert.Equal(new object[] { 2, 2 }, new[] { Count("OrmFaultDoc"), Count("OrmFaultPage") });
         }
 
         [Fact]

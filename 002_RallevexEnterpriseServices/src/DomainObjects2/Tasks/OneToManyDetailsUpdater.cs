@@ -1,3 +1,4 @@
+using System.Linq;
 using Rallevex.EnterpriseServices.DomainObjects2.DmoInfos;
 
 namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
@@ -49,12 +50,15 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
         // 级联
         private void UpdateCascade(IDmoSessionService session)
         {
-            // Every item of the list is visited, not only modified ones, because a nested list may
-            // change while its owner stays unchanged.
+            // Every item of the list but a new one is visited, not only modified ones, because a
+            // nested list may change while its owner stays unchanged. A new item's inserter saves
+            // its own details.
+            var newObjects = mList.GetNewObjects().Cast<object>().ToList();
             foreach (OneToManyFieldInfo oneToManyField in mDetailInfo.OneToManyFields)
             {
                 foreach (object dmo in mList)
                 {
+                    if (newObjects.Contains(dmo)) continue;
                     IDmoList childList = oneToManyField.GetValue(dmo);
                     session.AddTask(new OneToManyDetailsUpdater(oneToManyField.DetailInfo, childList));
                 }

@@ -37,8 +37,10 @@ namespace Rallevex.EnterpriseServices.DomainObjects2
                 var rootType = mQuery.RootType;
                 var dmoClass = DmoInfo.Get(rootType);
                 // Results are streamed, and each row becomes a Dmo object only as the caller moves
-                // through the enumeration.
-                while (mReader.Read())
+                // through the enumeration. Without length support in SQL, reading stops at the
+                // range's length here.
+                long rows = 0;
+                while (mReader.Read() && (SupportLength || rows++ < mQuery.Range.Length))
                 {
                     object ret;
                     // Outside batch mode, each row is loaded inside its own session Push/Pop pair.

@@ -137,14 +137,17 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
         }
 
         /// <summary>
-        /// Recorded notices are not played here; they describe changes the rollback undid. Results
-        /// cached in the transaction may come from those changes, so every cached result is evicted.
+        /// Recorded notices and queued tasks are dropped here; they describe changes the rollback
+        /// undid. Results cached in the transaction may come from those changes, so every cached
+        /// result is evicted.
         /// </summary>
         public void Rollback() {
             TraceLog.NewLine(this, "Rollback");
             Transaction.Rollback();
             Dmo.InterCache.InvalidAll();
             // no need to play notifications
+            mNotifies.Clear();
+            mCurrentTaskQueue = new TaskQueue();
         }
 
         /// <summary>
@@ -438,6 +441,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2 {
 
         private void PlayNotifications() {
             mNotifies.EForEach(DmoNotification.SaveNotify);
+            mNotifies.Clear();
         }
 
         public void NotifyLostSync(Type dmoClass) {

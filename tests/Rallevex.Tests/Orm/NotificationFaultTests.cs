@@ -42,5 +42,42 @@ namespace Rallevex.Tests.Orm
 
             Assert.Equal(new[] { "Insert:1" }, watch.Seen);
         }
+
+        private sealed class Recorded : IDmoTask
+        {
+            public bool Ran;
+
+            public void Execute(IDmoSessionService session)
+            {
+                Ran = true;
+            }
+        }
+
+        [Fact]
+        public void ACommitSendsOnlyItsOwnNoticesAndARollbackDropsItsWork()
+        {
+            Database.InitDmo();
+            Watch watch = new Watch();
+            DmoInfo.Get(typeof(OrmFaultNotice)).WatchChanges(OpTypes.Insert, watch);
+            DmoNotification.Init(new TestDmoNotificationService());
+            Recorded rolledBack = new Recorded();
+
+            using (IDmoSessionWithTransaction session = Dmo.NewSession(SessionBehaviors.NoTransaction))
+            {
+                session.NotifyInsert(new OrmFaultNotice { ID = 2 });
+                session.Commit();
+                session.NotifyInsert(new OrmFaultNotice { ID = 3 });
+                session.Commit();
+                session.NotifyInsert(new OrmFaultNotice { ID = 4 });
+                ((IDmoSessionService)session).AddTask(rolledBack);
+                session.Rollback();
+                session.NotifyInsert(new OrmFaultNotice { ID = 5 });
+                session.Commit();
+            }
+            DmoNotification.WaitAll();
+
+            Assert.Equal(new[] { "Insert:2", "Insert:3", "Insert:5" }, watch.Seen);
+            Assert.False(rolledBack.Ran);
+        }
     }
 }

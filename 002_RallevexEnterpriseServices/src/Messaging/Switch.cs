@@ -102,7 +102,7 @@ namespace Rallevex.EnterpriseServices.Messaging
             // the results and exceptions of the calls are never collected.
             Action<string, byte[]> action = (alias, m) => doSend(alias, m);
             var list = new List<IAsyncResult>();
-            foreach (var ep in mEndPoints.Keys)
+            foreach (var ep in Aliases)
             {
                 // The default endpoint is left out of the loop so it is sent to once, after all
                 // the others.
@@ -116,14 +116,16 @@ namespace Rallevex.EnterpriseServices.Messaging
                 list.Add(action.BeginInvoke(mDefaultAlias, rawmsg, null, null));
             }
 
-            WaitHandle.WaitAll(list.Select(x => x.AsyncWaitHandle).ToArray(), 30000);
+            // WaitAll refuses an empty array: with only the sender registered nothing was sent.
+            if (list.Count > 0)
+                WaitHandle.WaitAll(list.Select(x => x.AsyncWaitHandle).ToArray(), 30000);
         }
 
         private void BroadcastSend(Message msg)
         {
             Action<string, Message> action = (alias, m) => doSend(alias, m);
             var list = new List<IAsyncResult>();
-            foreach (string ep in mEndPoints.Keys)
+            foreach (string ep in Aliases)
             {
                 if (ep != msg.Sender && ep != mDefaultAlias)
                 {
@@ -137,7 +139,9 @@ namespace Rallevex.EnterpriseServices.Messaging
                 list.Add(action.BeginInvoke(mDefaultAlias, RepackProxyMessage(BroadcastAlias, msg), null, null));
             }
 
-            WaitHandle.WaitAll(list.Select(x => x.AsyncWaitHandle).ToArray(), 30000);
+            // WaitAll refuses an empty array: with only the sender registered nothing was sent.
+            if (list.Count > 0)
+                WaitHandle.WaitAll(list.Select(x => x.AsyncWaitHandle).ToArray(), 30000);
         }
 
         private static Message UnpackProxyReturnMessage(Message msg)
@@ -200,7 +204,7 @@ namespace Rallevex.EnterpriseServices.Messaging
             {
                 // Each alias but the default is queued separately. The callback type is not passed
                 // on to these sends.
-                foreach (string e in mEndPoints.Keys)
+                foreach (string e in Aliases)
                 {
                     if (e != msg.Sender && e != mDefaultAlias)
                     {
@@ -217,13 +221,17 @@ namespace Rallevex.EnterpriseServices.Messaging
             }
 
             // An unknown alias is queued on the default alias wrapped with its full url, as Send does.
-            GetByAlias(ep).Add(mEndPoints.ContainsKey(ep) ? msg : RepackProxyMessage(ep, msg), callbackType);
+            bool known;
+            lock (mEndPoints) known = mEndPoints.ContainsKey(ep);
+            GetByAlias(ep).Add(known ? msg : RepackProxyMessage(ep, msg), callbackType);
         }
 
         private SendQueue GetByAlias(string alias, out bool isDefault)
         {
             SendQueue e;
-            if (mEndPoints.TryGetValue(alias, out e))
+            bool found;
+            lock (mEndPoints) found = mEndPoints.TryGetValue(alias, out e);
+            if (found)
             {
                 isDefault = false;
             }
@@ -243,7 +251,7 @@ namespace Rallevex.EnterpriseServices.Messaging
         {
             try
             {
-                return mEndPoints[alias];
+                lock (mEndPoints) return mEndPoints[alias];
             }
             catch (KeyNotFoundException)
             {
@@ -303,7 +311,16 @@ namespace Rallevex.EnterpriseServices.Messaging
 
         private SendQueue DefaultSendQueue
         {
-            get { return mDefaultAlias == null ? null : mEndPoints.Get(mDefaultAlias); }
+            get { lock (mEndPoints) return mDefaultAlias == null ? null : mEndPoints.Get(mDefaultAlias); }
+        }
+
+        /// <summary>
+        /// The registered aliases, copied under the lock that UpdateEndPoint writes under, so a
+        /// send may run while an endpoint is updated.
+        /// </summary>
+        private string[] Aliases
+        {
+            get { lock (mEndPoints) return mEndPoints.Keys.ToArray(); }
         }
 
         /// <summary>

@@ -72,6 +72,12 @@ namespace Rallevex.Tests.Messaging
             sw.Send("/_bc/Test/Name", NewMessage("a"));
 
             Assert.Equal(new[] { 0, 1, 1 }, new[] { a.Count, b.Count, c.Count });
+
+            // With only the sender registered and no default alias, a broadcast reaches no one.
+            Switch alone = new Switch(new MemoryServices());
+            NameHandler only = AddNode(alone, "a");
+            alone.Send("/_bc/Test/Name", NewMessage("a"));
+            Assert.Equal(0, only.Count);
         }
 
         [Fact]

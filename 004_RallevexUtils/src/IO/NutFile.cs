@@ -171,12 +171,13 @@ namespace Rallevex.Utils.IO
             var dict = new Dictionary<string, T>();
             string[] tmp;
             foreach (var item in Regex.Split(raw, @"(?<=(?:^|[^\\])(?:\\\\)*):")) {
-                // The split is capped at two parts, so only the first '=' separates key from
-                // value. For example, "k=a=b" gives key "k" and value "a=b". An item with no '='
+                // The split is capped at two parts, so only the first unescaped '=' separates key
+                // from value, and the key's escapes are undone. For example, "k=a=b" gives key "k"
+                // and value "a=b", and "a\:b\=c=1" gives key "a:b=c". An item with no '='
                 // has no tmp[1] and throws IndexOutOfRangeException. A repeated inner key throws
                 // from Add.
-                tmp = item.Split(new[] { '=' }, 2);
-                dict.Add(tmp[0], func(tmp[1]));
+                tmp = NutFromConverters.KeySeparator.Split(item, 2);
+                dict.Add(NutFromConverters.StringConverter(tmp[0]), func(tmp[1]));
             }
             return dict;
         }
@@ -471,6 +472,11 @@ namespace Rallevex.Utils.IO
     internal static class NutFromConverters
     {
         /// <summary>
+        /// 字典项中键与值的分隔符：前面没有转义的'='
+        /// </summary>
+        internal static readonly Regex KeySeparator = new Regex(@"(?<=(?:^|[^\\])(?:\\\\)*)=");
+
+        /// <summary>
         /// 将字符串转换为<see cref="DateTime"/>
         /// </summary>
         public static DateTime DateTimeConverter(string s) {
@@ -611,8 +617,8 @@ namespace Rallevex.Utils.IO
             var dict = new TDictionary();
             string[] tmp;
             foreach (var item in Regex.Split(s, @"(?<=(?:^|[^\\])(?:\\\\)*):")) {
-                tmp = item.Split(new[] { '=' }, 2);
-                dict.Add(tmp[0], func(tmp[1]));
+                tmp = NutFromConverters.KeySeparator.Split(item, 2);
+                dict.Add(NutFromConverters.StringConverter(tmp[0]), func(tmp[1]));
             }
             return dict;
         }
@@ -752,7 +758,7 @@ namespace Rallevex.Utils.IO
         /// <summary>
         /// 字典
         /// </summary>
-        public static string DictionaryConverter<T>(IDictionary<string, T> list, Func<T, string> func) { return string.Join(":", list.Select(x => x.Key + "=" + func(x.Value))); }
+        public static string DictionaryConverter<T>(IDictionary<string, T> list, Func<T, string> func) { return string.Join(":", list.Select(x => StringConverter(x.Key).Replace("=", @"\=") + "=" + func(x.Value))); }
 
         /// <summary>
         /// 为Nut提供的类型转换器

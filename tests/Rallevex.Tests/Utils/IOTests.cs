@@ -25,12 +25,14 @@ namespace Rallevex.Tests.Utils
 
             nut.SetValue("when", new DateTime(2020, 1, 2, 3, 4, 5));
             nut.SetList("nums", new[] { 1, 2 });
+            nut.SetDictionary("odd", new Dictionary<string, int> { { "a:b", 1 }, { "c=d", 2 } });
             var text = new StringWriter();
             nut.Write(text);
             NutFile back = NutFile.Parse(new StringReader(text.ToString()));
 
             Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), back.RequireDateTime("when"));
             Assert.Equal(new[] { 1, 2 }, back.AsInt32List("nums"));
+            Assert.Equal(new Dictionary<string, int> { { "a:b", 1 }, { "c=d", 2 } }, back.AsInt32Dictionary("odd"));
         }
 
         [Fact]

@@ -23,11 +23,11 @@ namespace Rallevex.Utils.Data{
             NameValueCollection dic=new NameValueCollection();
             string[] items=conString.Split(';');
             foreach(string i in items){
-                if(i.Length==0)continue;
+                if(i.Trim().Length==0)continue;
                 // Splitting on every '=' means a value that itself contains '=' yields more than
                 // two parts and throws; a value quoted to hold ';' is split apart before this
-                // point.
-                string[] nameAndValue=i.Split('=');
+                // point. Spaces around names and values are dropped, as in "a=1; b = 2".
+                string[] nameAndValue=Array.ConvertAll(i.Split('='),x=>x.Trim());
                 if(nameAndValue.Length!=2)
                     throw new FormatException(string.Format(
                         "连接字符串'{0}'中的项目'{1}'格式不正确",conString,i));

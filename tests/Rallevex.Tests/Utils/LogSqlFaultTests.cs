@@ -65,6 +65,7 @@ namespace Rallevex.Tests.Utils
             Assert.Contains("Integrated Security=SSPI;", ConnectionStringUtil.SqlClientToOleDb("Server=.;Integrated Security=SSPI"));
             Assert.Contains("Integrated Security=SSPI;", ConnectionStringUtil.SqlClientToOleDb("Server=.;Trusted_Connection=yes"));
             Assert.Contains("UID=sa;", ConnectionStringUtil.SqlClientToOleDb("Server=.;UID=sa;PWD=x"));
+            Assert.Contains("Initial Catalog=App;", ConnectionStringUtil.SqlClientToOleDb("Server=.; Database = App; "));
 
             SqlConnectionString parsed = SqlConnectionString.Parse("Server=.; Database=App; User ID=sa; Password=x");
             Assert.Equal("App", parsed.Database);

@@ -76,9 +76,12 @@ namespace Rallevex.Utils.Timers
         }
 
         static readonly List<DelayTimer> mDelays = new List<DelayTimer>();
+        static int mLastDelayId;
 
         sealed class DelayTimer
         {
+            // The id Delay returns: a slot of mDelays is reused once its delay has run, an id is not.
+            public readonly int Id = Interlocked.Increment(ref mLastDelayId);
             readonly string mName;
             readonly Action mFunc;
             readonly bool mDisableLog;
@@ -141,7 +144,7 @@ namespace Rallevex.Utils.Timers
                     {
                         mDelays[idx] = timer;
                     }
-                    return idx;
+                    return timer.Id;
                 }
             }
         }
@@ -157,11 +160,12 @@ namespace Rallevex.Utils.Timers
             {
                 try
                 {
-                    var timer = mDelays[delayId];
+                    var idx = mDelays.FindIndex(x => x != null && x.Id == delayId);
+                    var timer = mDelays[idx];
                     if (timer != null)
                     {
                         timer.Abort();
-                        mDelays[delayId] = null;
+                        mDelays[idx] = null;
                     }
                 }
                 catch (ArgumentOutOfRangeException)

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Threading;
 using Rallevex.Utils;
 using Rallevex.Utils.IO;
 using Rallevex.Utils.Logging;
+using Rallevex.Utils.Timers;
 using Xunit;
 
 namespace Rallevex.Tests.Utils
@@ -43,6 +45,21 @@ namespace Rallevex.Tests.Utils
                 Assert.Contains("[Warning] U2Module: disk low", console.ToString());
                 Assert.Contains("[Warning] U2Module: disk low", File.ReadAllText(file));
             }
+        }
+
+        [Fact]
+        public void AbortingADelayThatHasRunLeavesANewerDelayAlone()
+        {
+            var first = new ManualResetEvent(false);
+            int firstId = TimerUtil.Delay("U2First", () => first.Set(), 10);
+            Assert.True(first.WaitOne(5000));
+            Thread.Sleep(200);
+
+            var second = new ManualResetEvent(false);
+            TimerUtil.Delay("U2Second", () => second.Set(), 100);
+            TimerUtil.AbortDelay(firstId);
+
+            Assert.True(second.WaitOne(5000));
         }
     }
 }

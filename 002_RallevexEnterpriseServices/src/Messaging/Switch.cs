@@ -221,9 +221,9 @@ namespace Rallevex.EnterpriseServices.Messaging
             }
 
             // An unknown alias is queued on the default alias wrapped with its full url, as Send does.
-            bool known;
-            lock (mEndPoints) known = mEndPoints.ContainsKey(ep);
-            GetByAlias(ep).Add(known ? msg : RepackProxyMessage(ep, msg), callbackType);
+            bool isDefault;
+            var queue = GetByAlias(ep, out isDefault);
+            queue.Add(isDefault ? RepackProxyMessage(ep, msg) : msg, callbackType);
         }
 
         private SendQueue GetByAlias(string alias, out bool isDefault)
@@ -245,22 +245,6 @@ namespace Rallevex.EnterpriseServices.Messaging
                 isDefault = true;
             }
             return e;
-        }
-
-        private SendQueue GetByAlias(string alias)
-        {
-            try
-            {
-                lock (mEndPoints) return mEndPoints[alias];
-            }
-            catch (KeyNotFoundException)
-            {
-                if (mDefaultAlias != null)
-                {
-                    return DefaultSendQueue;
-                }
-            }
-            throw new RallevexLibException("[MessagingSwitch] EndPoint '{0}' 没有注册", alias);
         }
 
         private void ParseCmdPath(string cmdPath, out string alias, out string cmd)

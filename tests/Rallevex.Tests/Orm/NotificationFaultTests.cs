@@ -24,13 +24,19 @@ namespace Rallevex.Tests.Orm
             }
         }
 
-        [Fact]
-        public void NoticeWithoutAWatchIsSkipped()
+        private static Watch WatchInserts()
         {
             Database.InitDmo();
             Watch watch = new Watch();
             DmoInfo.Get(typeof(OrmFaultNotice)).WatchChanges(OpTypes.Insert, watch);
             DmoNotification.Init(new TestDmoNotificationService());
+            return watch;
+        }
+
+        [Fact]
+        public void NoticeWithoutAWatchIsSkipped()
+        {
+            Watch watch = WatchInserts();
 
             using (IDmoSessionWithTransaction session = Dmo.NewSession(SessionBehaviors.NoTransaction))
             {
@@ -56,10 +62,7 @@ namespace Rallevex.Tests.Orm
         [Fact]
         public void ACommitSendsOnlyItsOwnNoticesAndARollbackDropsItsWork()
         {
-            Database.InitDmo();
-            Watch watch = new Watch();
-            DmoInfo.Get(typeof(OrmFaultNotice)).WatchChanges(OpTypes.Insert, watch);
-            DmoNotification.Init(new TestDmoNotificationService());
+            Watch watch = WatchInserts();
             Recorded rolledBack = new Recorded();
 
             using (IDmoSessionWithTransaction session = Dmo.NewSession(SessionBehaviors.NoTransaction))

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Rallevex.EnterpriseServices.DomainObjects2.DmoInfos;
 
@@ -53,7 +54,7 @@ namespace Rallevex.EnterpriseServices.DomainObjects2.Tasks
             // Every item of the list but a new one is visited, not only modified ones, because a
             // nested list may change while its owner stays unchanged. A new item's inserter saves
             // its own details.
-            var newObjects = mList.GetNewObjects().Cast<object>().ToList();
+            var newObjects = new HashSet<object>(mList.GetNewObjects().Cast<object>());
             foreach (OneToManyFieldInfo oneToManyField in mDetailInfo.OneToManyFields)
             {
                 foreach (object dmo in mList)
